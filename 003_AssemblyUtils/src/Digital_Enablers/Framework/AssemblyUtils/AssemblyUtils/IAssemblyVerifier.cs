@@ -1,0 +1,7 @@
+namespace Weltador.Cloud.AssemblyUtils
+{
+    public interface IAssemblyVerifier
+    {
+        VerificationResult GetVerificationResult();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Weltador.Cloud.Downlink.Interface
+{
+    public enum AuthenticationType
+    {
+        Authentication,
+        Session,
+        AuthenticatorToken
+    };
+}

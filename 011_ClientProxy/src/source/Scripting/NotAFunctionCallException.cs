@@ -1,0 +1,12 @@
+using System;
+
+namespace Weltador.Cloud.Scripting
+{
+    class NotAFunctionCallException : Exception
+    {
+        public NotAFunctionCallException()
+            :base()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Weltador.Cloud.Scripting
+{
+   class ScriptParseException : Exception
+   {
+      public ScriptParseException(string message) : base(message)
+      {
+      }
+   }
+}

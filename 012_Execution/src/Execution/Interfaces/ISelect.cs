@@ -1,0 +1,11 @@
+namespace Weltador.Cloud.Scripting.Execution
+{
+    public interface ISelect : ICommand
+    {
+        int SkipRows { get; set; }
+
+        int MaxRows { get; set; }
+
+        ServerResultSet ExecuteReader();
+    }
+}

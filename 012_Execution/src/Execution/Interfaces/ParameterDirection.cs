@@ -1,0 +1,9 @@
+namespace Weltador.Cloud.Scripting.Execution
+{
+    public enum ParameterDirection
+    {
+        In,
+        Out,
+        InOut
+    }
+}
