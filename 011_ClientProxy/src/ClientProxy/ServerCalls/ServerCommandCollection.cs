@@ -153,10 +153,13 @@ namespace Weltador.Cloud.Scripting
                      }
                   case ServerException.StatusType.System:
                   case ServerException.StatusType.General:
+                  case ServerException.StatusType.Fatal:
+                  case ServerException.StatusType.Error:
                      {
                         throw new PropagatedSystemException(se.UTCTimestamp, se.ExceptionIn, se.Message);
                      }
                   case ServerException.StatusType.Security:
+                  case ServerException.StatusType.AuthenticationError:
                      {
                         throw new PropagatedSecurityException(se.UTCTimestamp, se.ExceptionIn, se.Message);
                      }

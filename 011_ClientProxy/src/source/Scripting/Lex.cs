@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Weltador.Cloud.Scripting
 {
-   internal class Lex : ILex
+   internal partial class Lex : ILex
    {
       string mScript;
       int mPos;
@@ -179,6 +179,7 @@ namespace Weltador.Cloud.Scripting
                      case LEX_AUTH_STATUS          : return LexToken.TOK_AUTH_STATUS;
                      case LEX_STATUS_OK            : return LexToken.TOK_STATUS_OK;
                      case LEX_STATUS_FAILED        : return LexToken.TOK_STATUS_FAILED;
+                     case LEX_STATUS_PENDING       : return LexToken.TOK_STATUS_PENDING;
                      case LEX_LINK_TO_PARENT       : return LexToken.TOK_LINK_TO_PARENT;
                      case LEX_AUTH_TOKEN:
                         mValue = "";

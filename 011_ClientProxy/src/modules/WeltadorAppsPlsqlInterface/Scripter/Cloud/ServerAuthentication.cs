@@ -15,7 +15,8 @@ namespace Weltador.Cloud.Scripting
             Pending,
             OK,
             Failed,
-            Undefined
+            Undefined,
+            ERROR = Failed
         }
         
         private const string ServerAuthenticationName = "frameworkServerAuth";
@@ -104,7 +105,7 @@ namespace Weltador.Cloud.Scripting
 
             call.ExpectToken(lex, Lex.TOKENS.AUTH_MESSAGE);
             call.ExpectToken(lex, Lex.TOKENS.QUOTED_LIT);
-            call.mAuthMessage = ScriptUtils.UrlDecode(lex.Value);
+            call.mAuthMessage = ScriptUtils.UrlDecode(ScriptUtils.LitFromQuotedLit(lex.Value));
 
             call.ExpectToken(lex, Lex.TOKENS.AUTH_STATUS);
             int status     = lex.GetNextToken();

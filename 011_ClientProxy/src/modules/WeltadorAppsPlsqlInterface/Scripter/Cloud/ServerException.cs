@@ -34,7 +34,22 @@ namespace Weltador.Cloud.Scripting
             /// <summary>
             /// This error is an exception from security.
             /// </summary>
-            Security
+            Security,
+
+            /// <summary>
+            /// The call could not be run: the application server failed or could not be reached.
+            /// </summary>
+            Fatal,
+
+            /// <summary>
+            /// The application server refused the user's credentials.
+            /// </summary>
+            AuthenticationError,
+
+            /// <summary>
+            /// Any other error whilst running the call.
+            /// </summary>
+            Error
         }
         
         // Script blocks support

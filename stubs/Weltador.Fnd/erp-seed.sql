@@ -1,0 +1,181 @@
+-- Stand-in for the Weltador.Fnd ERP access provider: the ERP application server's data, in its plainest
+-- form, as a PostgreSQL database (weltador_erp). Load it with load-erp-seed.sh (or, once the roles exist,
+-- psql -v ON_ERROR_STOP=1 -d weltador_erp -f erp-seed.sql as a superuser). Each section drops and
+-- creates its own objects, so the file can be loaded again.
+--
+-- The ERP users are PostgreSQL login roles named after the ERP user in lower case (ALAIN -> alain),
+-- members of the group role erp_users; grant what ERP users may use to erp_users.
+-- ERP packages are schemas, their methods functions; &AO. (the app owner prefix) is dropped by the
+-- access provider, so ERP objects live in the schema public or in a package schema.
+
+SET client_min_messages = warning;
+
+-- Oracle idioms the ERP's SQL uses ---------------------------------------------------------------------
+
+DROP TABLE IF EXISTS dual CASCADE;
+CREATE TABLE dual (dummy varchar(1) NOT NULL);
+INSERT INTO dual VALUES ('X');
+GRANT SELECT ON dual TO erp_users;
+
+CREATE OR REPLACE FUNCTION nvl(value_ anycompatible, default_ anycompatible) RETURNS anycompatible
+   LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce(value_, default_) $$;
+
+CREATE OR REPLACE FUNCTION sysdate() RETURNS timestamp(0)
+   LANGUAGE sql STABLE AS $$ SELECT localtimestamp(0) $$;
+
+CREATE OR REPLACE FUNCTION decode(expr_ anyelement, search1_ anyelement, result1_ anycompatible)
+   RETURNS anycompatible LANGUAGE sql IMMUTABLE AS
+   $$ SELECT CASE WHEN expr_ IS NOT DISTINCT FROM search1_ THEN result1_ END $$;
+
+CREATE OR REPLACE FUNCTION decode(expr_ anyelement, search1_ anyelement, result1_ anycompatible,
+   default_ anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS
+   $$ SELECT CASE WHEN expr_ IS NOT DISTINCT FROM search1_ THEN result1_ ELSE default_ END $$;
+
+CREATE OR REPLACE FUNCTION decode(expr_ anyelement, search1_ anyelement, result1_ anycompatible,
+   search2_ anyelement, result2_ anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS
+   $$ SELECT CASE WHEN expr_ IS NOT DISTINCT FROM search1_ THEN result1_
+                  WHEN expr_ IS NOT DISTINCT FROM search2_ THEN result2_ END $$;
+
+CREATE OR REPLACE FUNCTION decode(expr_ anyelement, search1_ anyelement, result1_ anycompatible,
+   search2_ anyelement, result2_ anycompatible, default_ anycompatible) RETURNS anycompatible
+   LANGUAGE sql IMMUTABLE AS
+   $$ SELECT CASE WHEN expr_ IS NOT DISTINCT FROM search1_ THEN result1_
+                  WHEN expr_ IS NOT DISTINCT FROM search2_ THEN result2_ ELSE default_ END $$;
+
+-- Users ------------------------------------------------------------------------------------------------
+
+-- The ERP keeps an LU's data in a table <NAME>_TAB and shows it through the view <NAME>.
+DROP TABLE IF EXISTS fnd_user_tab CASCADE;
+CREATE TABLE fnd_user_tab (
+   identity    varchar(30)  PRIMARY KEY,
+   description varchar(200),
+   active      varchar(5)   NOT NULL DEFAULT 'TRUE' CHECK (active IN ('TRUE', 'FALSE'))
+);
+INSERT INTO fnd_user_tab (identity, description, active) VALUES
+   ('ALAIN', 'Alain Dufresne', 'TRUE'),
+   ('SARAH', 'Sarah Lindqvist', 'TRUE');
+
+DROP VIEW IF EXISTS fnd_user CASCADE;
+CREATE VIEW fnd_user AS
+   SELECT identity, description, active FROM fnd_user_tab;
+GRANT SELECT ON fnd_user TO erp_users;
+
+-- The system privileges granted to users (read through Security_SYS only).
+DROP TABLE IF EXISTS fnd_user_system_privilege_tab CASCADE;
+CREATE TABLE fnd_user_system_privilege_tab (
+   identity  varchar(30) NOT NULL REFERENCES fnd_user_tab (identity),
+   privilege varchar(30) NOT NULL,
+   PRIMARY KEY (identity, privilege)
+);
+INSERT INTO fnd_user_system_privilege_tab (identity, privilege) VALUES ('ALAIN', 'ADMINISTRATOR');
+
+-- Fnd_Session_API ----------------------------------------------------------------------------------------
+
+DROP SCHEMA IF EXISTS fnd_session_api CASCADE;
+CREATE SCHEMA fnd_session_api;
+GRANT USAGE ON SCHEMA fnd_session_api TO erp_users;
+
+-- The ERP user of the session (the login role, in upper case).
+CREATE FUNCTION fnd_session_api.get_fnd_user() RETURNS varchar
+   LANGUAGE sql STABLE AS $$ SELECT upper(session_user::text)::varchar $$;
+REVOKE ALL ON FUNCTION fnd_session_api.get_fnd_user() FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION fnd_session_api.get_fnd_user() TO erp_users;
+
+-- Security_SYS -------------------------------------------------------------------------------------------
+
+DROP SCHEMA IF EXISTS security_sys CASCADE;
+CREATE SCHEMA security_sys;
+GRANT USAGE ON SCHEMA security_sys TO erp_users;
+
+-- 'TRUE' when the session's ERP user has the system privilege, else 'FALSE'.
+CREATE FUNCTION security_sys.has_system_privilege(privilege_ text) RETURNS varchar
+   LANGUAGE sql STABLE SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   SELECT CASE WHEN EXISTS (SELECT 1 FROM fnd_user_system_privilege_tab p
+                            WHERE p.identity = upper(session_user::text) AND p.privilege = upper(privilege_))
+               THEN 'TRUE' ELSE 'FALSE' END::varchar
+$$;
+REVOKE ALL ON FUNCTION security_sys.has_system_privilege(text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION security_sys.has_system_privilege(text) TO erp_users;
+
+-- Dictionary_SYS: the ERP's data dictionary ------------------------------------------------------------
+-- Logical units (LU) and the views showing them are registered here; view and table columns and
+-- package methods are read from PostgreSQL's catalog.
+
+DROP TABLE IF EXISTS dictionary_sys_lu CASCADE;
+CREATE TABLE dictionary_sys_lu (
+   lu_name           varchar(30) PRIMARY KEY,
+   logical_unit_type varchar(20) NOT NULL DEFAULT 'Entity',  -- Entity, Enumeration, ...
+   rowkey_enabled    varchar(5)  NOT NULL DEFAULT 'FALSE' CHECK (rowkey_enabled IN ('TRUE', 'FALSE'))
+);
+INSERT INTO dictionary_sys_lu (lu_name, logical_unit_type) VALUES ('FndUser', 'Entity');
+GRANT SELECT ON dictionary_sys_lu TO erp_users;
+
+DROP TABLE IF EXISTS dictionary_sys_view CASCADE;
+CREATE TABLE dictionary_sys_view (
+   view_name varchar(30) PRIMARY KEY,
+   lu_name   varchar(30) NOT NULL REFERENCES dictionary_sys_lu (lu_name)
+);
+INSERT INTO dictionary_sys_view (view_name, lu_name) VALUES ('FND_USER', 'FndUser');
+GRANT SELECT ON dictionary_sys_view TO erp_users;
+
+-- The enumeration (an LU of type Enumeration) that a view column takes its values from.
+DROP TABLE IF EXISTS dictionary_sys_view_column_enum CASCADE;
+CREATE TABLE dictionary_sys_view_column_enum (
+   view_name   varchar(30) NOT NULL,
+   column_name varchar(30) NOT NULL,
+   enumeration varchar(30) NOT NULL,
+   PRIMARY KEY (view_name, column_name)
+);
+GRANT SELECT ON dictionary_sys_view_column_enum TO erp_users;
+
+DROP VIEW IF EXISTS dictionary_sys_view_column CASCADE;
+CREATE VIEW dictionary_sys_view_column AS
+   SELECT v.view_name,
+          upper(a.attname)::varchar AS column_name,
+          (CASE WHEN t.typcategory = 'N' THEN 'NUMBER'
+                WHEN t.typcategory = 'D' THEN 'DATE'
+                WHEN t.typname = 'bytea' THEN 'BLOB'
+                ELSE 'VARCHAR2' END)::varchar AS column_datatype,
+          upper(a.attname)::varchar AS table_column_name,
+          e.enumeration,
+          NULL::varchar AS column_reference,
+          NULL::varchar AS type_flag,
+          NULL::varchar AS insert_flag
+   FROM dictionary_sys_view v
+   JOIN pg_class c ON upper(c.relname) = v.view_name AND c.relkind IN ('v', 'm', 'r')
+   JOIN pg_namespace n ON n.oid = c.relnamespace AND n.nspname = 'public'
+   JOIN pg_attribute a ON a.attrelid = c.oid AND a.attnum > 0 AND NOT a.attisdropped
+   JOIN pg_type t ON t.oid = a.atttypid
+   LEFT JOIN dictionary_sys_view_column_enum e ON e.view_name = v.view_name AND e.column_name = upper(a.attname);
+GRANT SELECT ON dictionary_sys_view_column TO erp_users;
+
+DROP VIEW IF EXISTS dictionary_sys_tab_columns CASCADE;
+CREATE VIEW dictionary_sys_tab_columns AS
+   SELECT upper(c.relname)::varchar AS table_name, upper(a.attname)::varchar AS column_name
+   FROM pg_class c
+   JOIN pg_namespace n ON n.oid = c.relnamespace AND n.nspname = 'public'
+   JOIN pg_attribute a ON a.attrelid = c.oid AND a.attnum > 0 AND NOT a.attisdropped
+   WHERE c.relkind IN ('r', 'p');
+GRANT SELECT ON dictionary_sys_tab_columns TO erp_users;
+
+-- Package methods: PostgreSQL functions of the package schemas, named in the ERP's Mixed_Case.
+DROP VIEW IF EXISTS dictionary_sys_method CASCADE;
+CREATE VIEW dictionary_sys_method AS
+   SELECT DISTINCT upper(n.nspname)::varchar AS package_name, initcap(p.proname)::varchar AS method_name
+   FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace
+   WHERE n.nspname NOT IN ('pg_catalog', 'information_schema', 'public') AND n.nspname NOT LIKE 'pg\_%';
+GRANT SELECT ON dictionary_sys_method TO erp_users;
+
+-- Database_SYS -------------------------------------------------------------------------------------------
+
+DROP SCHEMA IF EXISTS database_sys CASCADE;
+CREATE SCHEMA database_sys;
+GRANT USAGE ON SCHEMA database_sys TO erp_users;
+
+-- Whether the LU's records carry a row key.
+CREATE FUNCTION database_sys.is_rowkey_enabled__(lu_name_ text) RETURNS boolean
+   LANGUAGE sql STABLE AS
+   $$ SELECT coalesce((SELECT rowkey_enabled = 'TRUE' FROM dictionary_sys_lu WHERE lu_name = lu_name_), false) $$;
+REVOKE ALL ON FUNCTION database_sys.is_rowkey_enabled__(text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION database_sys.is_rowkey_enabled__(text) TO erp_users;
