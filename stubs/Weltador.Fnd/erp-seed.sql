@@ -179,3 +179,89 @@ CREATE FUNCTION database_sys.is_rowkey_enabled__(lu_name_ text) RETURNS boolean
    $$ SELECT coalesce((SELECT rowkey_enabled = 'TRUE' FROM dictionary_sys_lu WHERE lu_name = lu_name_), false) $$;
 REVOKE ALL ON FUNCTION database_sys.is_rowkey_enabled__(text) FROM PUBLIC;
 GRANT EXECUTE ON FUNCTION database_sys.is_rowkey_enabled__(text) TO erp_users;
+
+-- CustomerServer -------------------------------------------------------------------------------------------
+-- What the Touch Apps Server's CustomerServer (007) asks the ERP: the installed modules (components) with
+-- their versions, the installed languages, and whether the session's user is granted a view, a method or
+-- an activity.
+
+-- Installed modules; VERSION is <major.minor.patch>, followed by -(CPS: Core <n>) when a core patch set is
+-- applied. FNDBAS (the foundation) tells the applications version: 4.1.0 = APPS75, 5.0.0 = APPS8, 6.0.0 = APPS9.
+DROP TABLE IF EXISTS module_tab CASCADE;
+CREATE TABLE module_tab (
+   module  varchar(6)  PRIMARY KEY,
+   name    varchar(50) NOT NULL,
+   version varchar(50) NOT NULL
+);
+INSERT INTO module_tab (module, name, version) VALUES
+   ('FNDBAS', 'Foundation', '6.0.0-(CPS: Core 3)'),
+   ('FNDMOB', 'Mobile Framework', '3.0.0'),
+   ('ENTERP', 'Enterprise', '6.0.0');
+
+DROP VIEW IF EXISTS module CASCADE;
+CREATE VIEW module AS
+   SELECT module, name, version FROM module_tab;
+GRANT SELECT ON module TO erp_users;
+
+-- Installed languages (the ERP's language codes: ISO language, or language-territory).
+DROP TABLE IF EXISTS language_code_tab CASCADE;
+CREATE TABLE language_code_tab (
+   lang_code   varchar(5)  PRIMARY KEY,
+   description varchar(50) NOT NULL
+);
+INSERT INTO language_code_tab (lang_code, description) VALUES
+   ('en', 'English'),
+   ('de', 'German'),
+   ('sv', 'Swedish');
+
+DROP VIEW IF EXISTS language_code CASCADE;
+CREATE VIEW language_code AS
+   SELECT lang_code, description FROM language_code_tab;
+GRANT SELECT ON language_code TO erp_users;
+
+-- Activities granted to users (views and methods are granted as PostgreSQL privileges).
+DROP TABLE IF EXISTS fnd_user_activity_tab CASCADE;
+CREATE TABLE fnd_user_activity_tab (
+   identity varchar(30)  NOT NULL REFERENCES fnd_user_tab (identity),
+   activity varchar(100) NOT NULL,
+   PRIMARY KEY (identity, activity)
+);
+INSERT INTO fnd_user_activity_tab (identity, activity) VALUES ('ALAIN', 'ManageMobileApplication');
+
+-- 'TRUE' when the session's ERP user may select from the view, else 'FALSE'.
+CREATE OR REPLACE FUNCTION security_sys.is_view_available(view_name_ text) RETURNS varchar
+   LANGUAGE sql STABLE AS
+$$
+   SELECT CASE WHEN EXISTS (SELECT 1 FROM pg_class c JOIN pg_namespace n ON n.oid = c.relnamespace
+                            WHERE n.nspname = 'public' AND c.relname = lower(view_name_)
+                              AND c.relkind IN ('v', 'm', 'r')
+                              AND has_table_privilege(session_user, c.oid, 'SELECT'))
+               THEN 'TRUE' ELSE 'FALSE' END::varchar
+$$;
+REVOKE ALL ON FUNCTION security_sys.is_view_available(text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION security_sys.is_view_available(text) TO erp_users;
+
+-- 'TRUE' when the session's ERP user may call the method (Package.Method), else 'FALSE'.
+CREATE OR REPLACE FUNCTION security_sys.is_method_available(method_name_ text) RETURNS varchar
+   LANGUAGE sql STABLE AS
+$$
+   SELECT CASE WHEN EXISTS (SELECT 1 FROM pg_proc p JOIN pg_namespace n ON n.oid = p.pronamespace
+                            WHERE n.nspname = lower(split_part(method_name_, '.', 1))
+                              AND p.proname = lower(split_part(method_name_, '.', 2))
+                              AND has_schema_privilege(session_user, n.oid, 'USAGE')
+                              AND has_function_privilege(session_user, p.oid, 'EXECUTE'))
+               THEN 'TRUE' ELSE 'FALSE' END::varchar
+$$;
+REVOKE ALL ON FUNCTION security_sys.is_method_available(text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION security_sys.is_method_available(text) TO erp_users;
+
+-- 'TRUE' when the session's ERP user is granted the activity, else 'FALSE'.
+CREATE OR REPLACE FUNCTION security_sys.is_activity_available(activity_name_ text) RETURNS varchar
+   LANGUAGE sql STABLE SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   SELECT CASE WHEN EXISTS (SELECT 1 FROM fnd_user_activity_tab a
+                            WHERE a.identity = upper(session_user::text) AND upper(a.activity) = upper(activity_name_))
+               THEN 'TRUE' ELSE 'FALSE' END::varchar
+$$;
+REVOKE ALL ON FUNCTION security_sys.is_activity_available(text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION security_sys.is_activity_available(text) TO erp_users;

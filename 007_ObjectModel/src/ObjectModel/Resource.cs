@@ -12,7 +12,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Web.Script.Serialization;
-using Weltador.Cloud.Scripting.Dependencies;
 
 namespace Weltador.Cloud.ObjectModel
 {
@@ -943,7 +942,7 @@ namespace Weltador.Cloud.ObjectModel
             settings.Converters = new List<JsonConverter>() { new WeltadorJsonConverter() };
             settings.ContractResolver = new ResourceContractResolver();
             settings.MissingMemberHandling = MissingMemberHandling.Ignore;
-            settings.MissingMemberHandling = MissingMemberHandling.Ignore;
+            settings.MissingMemberHandling = MissingMemberHandling.Error;
             settings.Error += JsonErrorHandler;
             return settings;
         }
@@ -1208,10 +1207,10 @@ namespace Weltador.Cloud.ObjectModel
             transaction.AddServerCall(doNew);
 
             doNew = ExecuteServerCommands(transaction)[doNew.Name] as ServerMethod;
-            doNew.GetParameter(0, ref info);
-            doNew.GetParameter(1, ref objId);
-            doNew.GetParameter(2, ref objVersion);
-            doNew.GetParameter(3, ref attributeString);
+            doNew.GetParameter(0, out info);
+            doNew.GetParameter(1, out objId);
+            doNew.GetParameter(2, out objVersion);
+            doNew.GetParameter(3, out attributeString);
         }
 
         /// <summary>
@@ -1238,9 +1237,9 @@ namespace Weltador.Cloud.ObjectModel
 
             transaction.AddServerCall(doModify);
             doModify = ExecuteServerCommands(transaction)[doModify.Name] as ServerMethod;
-            doModify.GetParameter(0, ref info);
-            doModify.GetParameter(2, ref objVersion);
-            doModify.GetParameter(3, ref attributeString);
+            doModify.GetParameter(0, out info);
+            doModify.GetParameter(2, out objVersion);
+            doModify.GetParameter(3, out attributeString);
         }
 
         /// <summary>
@@ -1267,7 +1266,7 @@ namespace Weltador.Cloud.ObjectModel
             transaction.AddServerCall(doRemove);
 
             doRemove = ExecuteServerCommands(transaction)[doRemove.Name] as ServerMethod;
-            doRemove.GetParameter(0, ref info);
+            doRemove.GetParameter(0, out info);
             return info;
         }
 

@@ -12,6 +12,7 @@ namespace Weltador.Cloud.ObjectModel
 
 	public enum ClientFlags
 	{
+		None = 0,
 		Hidden = 0x00000001,
 		Password = 0x00000002,
 		InsertAllowed = 0x00000004,
@@ -39,7 +40,18 @@ namespace Weltador.Cloud.ObjectModel
 		Objversion = 15,
 		Enumeration = 16,
 		EnumerationLookup = 17,
-		Boolean = 18
+		Boolean = 18,
+		TEXT = Text,
+		LONG_TEXT = LongText,
+		UPPER_TEXT = UppercaseText,
+		LOWER_TEXT = LowercaseText,
+		CURRENCY = Currency,
+		PERSENT = Percentage,
+		DATE = Date,
+		TIME = Time,
+		ENUM = Enumeration,
+		ENUM_LOOKUP = EnumerationLookup,
+		BOOLEAN = Boolean
 	}
 
 	public enum Direction
@@ -60,9 +72,11 @@ namespace Weltador.Cloud.ObjectModel
 
 	public enum ApplicationVersion
 	{
+		UNKNOWN,
 		APPS75,  // WELTADOR/Applications 7.5
 		APPS8,   // WELTADOR/Applications 8
-		APPS9    // WELTADOR/Applications 9
+		APPS9,   // WELTADOR/Applications 9
+		APPS10   // WELTADOR/Applications 10
 	}
 
 #endregion
@@ -74,15 +88,15 @@ namespace Weltador.Cloud.ObjectModel
 	public enum LogCategory
 	{
 		[Description("Sign In")]
-		SignIn,
+		Access,
 		[Description("Failed Authorization")]
-		FailedAuthorization,
+		Authorization,
 		[Description("Failed Authentication")]
-		FailedAuthentication,
+		Authentication,
 		[Description("Configuration Update")]
-		ConfigurationUpdate,
+		Configuration,
 		[Description("App Management")]
-		AppManagement,
+		AppManager,
 		[Description("Other")]
 		Other
 	}
@@ -98,7 +112,25 @@ namespace Weltador.Cloud.ObjectModel
 		[Description("Other")]
 		Other,
 		[Description("Touch Apps Server")]
-		TAS
+		TAS,
+		[Description("Web")]
+		Web,
+		[Description("App Server")]
+		AppSrv,
+		[Description("Platform Version Received")]
+		PlatformVersionReceived,
+		[Description("Server")]
+		Server,
+		[Description("Server Role")]
+		ServerRole,
+		[Description("Management")]
+		Management,
+		[Description("Application Server")]
+		APPLICATIONSERVER,
+		[Description("Web Page")]
+		WEBPAGE,
+		[Description("Web Client")]
+		WebClient
 	}
 
 #endregion
@@ -209,8 +241,8 @@ namespace Weltador.Cloud.ObjectModel
 	public enum ParamValueType
 	{
 		BOOLEAN,
-		TEXT,
-		NUMBER,
+		Text,
+		Number,
 		DATE,
 		CUSTOM
 	}

@@ -67,7 +67,7 @@ namespace Weltador.Cloud.ObjectModel
 		public string GrantInfo { get; set; }
 
 
-		ApplicationVersion[] applicationVersions = new ApplicationVersion[] { ApplicationVersion.APPS75, ApplicationVersion.APPS8, ApplicationVersion.APPS9 };
+		ApplicationVersion[] applicationVersions = new ApplicationVersion[] { ApplicationVersion.APPS75, ApplicationVersion.APPS8, ApplicationVersion.APPS9, ApplicationVersion.APPS10 };
 
 		/// <summary>
 		/// Application versions where this object is available. If value 

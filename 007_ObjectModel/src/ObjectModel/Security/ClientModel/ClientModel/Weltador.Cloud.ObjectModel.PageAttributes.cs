@@ -146,7 +146,15 @@ namespace Weltador.Cloud.ObjectModel
          Batch = 2,
          OnDemand = 3,
          PushAndBatch = 4,
-         NewBatch = 5
+         NewBatch = 5,
+         Schedule = 6,
+         OnlineSynchronous = 7,
+         OfflineSynchronous = 8,
+         OfflineAsynchronous = 9,
+         LU_ENTITY = 10,
+         MODIFIED_DEPENDENCY_PUBLIC_CONN = 11,
+         ALL_DEPENDENCY_PUBLIC_CONN = 12,
+         NOT_AVAILABLE = 13
       }
 
       /// <summary>
