@@ -208,6 +208,7 @@ namespace Weltador.Cloud.Push
                         writer.WriteEndElement();
                         writer.WriteEndElement();
                         writer.WriteEndElement();
+                        writer.Flush();
 
                         xml.Add(sb.ToString());
                     }
