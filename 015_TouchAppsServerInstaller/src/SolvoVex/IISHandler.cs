@@ -7,7 +7,6 @@ using System.Security.Principal;
 using System.DirectoryServices.ActiveDirectory;
 using System.DirectoryServices;
 
-using Weltador.Fnd.Remote;
 using Microsoft.Web.Administration;
 
 
@@ -222,7 +221,17 @@ namespace TouchAppsServerInstaller
                 directoryInfo = Directory.CreateDirectory(path);
             }
 
-            DirectorySecurity rootSecurity = directoryInfo.GetAccessControl();
+            DirectorySecurity rootSecurity;
+            try
+            {
+                rootSecurity = directoryInfo.GetAccessControl();
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // Mono on Linux has no Windows access rules: the directory keeps its file permissions
+                Trace.TraceWarning(string.Format("Access rules are not supported on this platform: '{0}' keeps its permissions.", path));
+                return;
+            }
 
             //Define the access control rule
             rootSecurity.AddAccessRule(new FileSystemAccessRule(DatabaseHandler.DefaultUser,

@@ -190,6 +190,7 @@ namespace TouchAppsServerInstaller
         public static string GetFQDN()
         {
             string domainName = System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().DomainName;
+            if (domainName == "(none)") domainName = ""; // Linux (Mono) reports a host without a domain as "(none)"
             string hostName = System.Net.Dns.GetHostName().ToLower();
             string fqdn = "";
             if (!hostName.Contains(domainName))
@@ -1115,6 +1116,7 @@ namespace TouchAppsServerInstaller
             {
                 this.Cursor = Cursors.Default;
             }
+            if (localizedErrorMessage != null) AddLogText(localizedErrorMessage);
             return localizedErrorMessage;
         }
 

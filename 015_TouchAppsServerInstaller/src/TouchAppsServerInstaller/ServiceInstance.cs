@@ -1,5 +1,3 @@
-using Weltador.Cloud.ObjectModel.CloudAdmin.ExternalProvision;
-using Weltador.Cloud.ObjectModel.CloudProvision;
 
 namespace TouchAppsServerInstaller
 {

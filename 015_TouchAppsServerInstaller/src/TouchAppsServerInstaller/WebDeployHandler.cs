@@ -1,4 +1,3 @@
-using Weltador.Cloud.ObjectModel.CloudProvision;
 using Microsoft.Web.Administration;
 using System;
 using System.Collections.Generic;
