@@ -64,6 +64,31 @@ namespace Weltador.Cloud.AdminDb
             return result.ToList();
         }
 
+        /// <summary>
+        /// Returns the transaction log entries between two times, of one vendor (as vendor or client vendor), one
+        /// customer and one system where these are given (null selects all).
+        /// </summary>
+        public IEnumerable<TransactionLogView> Select(string vendor, DateTime fromDate, DateTime toDate, string weltadorCustomerID, string systemID)
+        {
+            System.Data.Objects.MergeOption prevSetting = Context.transaction_log.MergeOption;
+            Context.transaction_log.MergeOption = System.Data.Objects.MergeOption.NoTracking;
+            try
+            {
+                var logs = Context.transaction_log.Where(log => (log.timestamp > fromDate) && (log.timestamp < toDate));
+                if (!String.IsNullOrEmpty(vendor))
+                    logs = logs.Where(log => (log.vendor_id == vendor) || (log.client_vendor_id == vendor));
+                if (!String.IsNullOrEmpty(weltadorCustomerID))
+                    logs = logs.Where(log => log.weltador_customer_id == weltadorCustomerID);
+                if (!String.IsNullOrEmpty(systemID))
+                    logs = logs.Where(log => log.cloud_installation_id == systemID);
+                return logs.OrderByDescending(log => log.timestamp).ToList();
+            }
+            finally
+            {
+                Context.transaction_log.MergeOption = prevSetting;
+            }
+        }
+
         public IEnumerable<TransactionLogView> SelectForSystem(string systemID, DateTime fromDate, DateTime toDate)
         {
             System.Data.Objects.MergeOption prevSetting = Context.transaction_log.MergeOption;

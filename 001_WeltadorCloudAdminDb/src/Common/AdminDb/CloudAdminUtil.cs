@@ -16,7 +16,10 @@ namespace Weltador.Cloud.AdminDb
             Connected = 3,
             SystemDoesNotExist = 4,
             CustomerDoesNotExist = 5,
-            Unknown = 6
+            Unknown = 6,
+            SystemForOtherCustomer = 7,
+            NoTransactionsLeft = 8,
+            Expired = 9
         }
 
         public static ServiceInstanceStatus GetStatus(this ServiceInstance serviceInstance)

@@ -26,9 +26,22 @@ namespace Weltador.Cloud.AdminDb
       /// </summary>
       /// <param name="serviceInstanceID"></param>
       /// <returns></returns>
-      public IEnumerable<InstanceAppDeviceRegister> SelectForInstance(int serviceInstanceID)
+      public List<InstanceAppDeviceRegister> SelectForInstance(int serviceInstanceID)
       {
          return Context.instance_app_device_register_tab.Where(item => item.service_instance_id == serviceInstanceID).ToList();
+      }
+
+      /// <summary>
+      /// Returns device records for all systems of the service order (customer).
+      /// </summary>
+      /// <param name="serviceOrderID"></param>
+      /// <returns></returns>
+      public IEnumerable<InstanceAppDeviceRegister> SelectForCustomer(int serviceOrderID)
+      {
+         return (from item in Context.instance_app_device_register_tab
+                 join si in Context.service_instance_tab on item.service_instance_id equals si.service_instance_id
+                 where si.service_order_id == serviceOrderID
+                 select item).ToList();
       }
 
       /// <summary>

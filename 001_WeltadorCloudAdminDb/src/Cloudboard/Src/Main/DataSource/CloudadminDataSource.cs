@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Objects;
-using CloudAdminUtil;
 using System.Data.SqlClient;
-using System.Data.Objects.SqlClient;
 using System.Data.EntityClient;
-using CloudAdminUtil.BillingLibrary;
 using System.Transactions;
 
 
@@ -247,8 +244,8 @@ namespace Weltador.Cloud.AdminDb
 			Context.service_instance_tab.MergeOption = MergeOption.NoTracking;
 			try
 			{
-				string regPending = ServiceInstanceStatus.RegPending.ToString();
-				string connected = ServiceInstanceStatus.Connected.ToString();
+				string regPending = CloudAdminUtil.ServiceInstanceStatus.RegPending.ToString();
+				string connected = CloudAdminUtil.ServiceInstanceStatus.Connected.ToString();
 				return (from si in Context.service_instance_tab where si.service_instance_status == regPending||si.service_instance_status==connected
 						orderby si.service_order_id, si.cloud_installation_id ascending
 						select si).FirstOrDefault();

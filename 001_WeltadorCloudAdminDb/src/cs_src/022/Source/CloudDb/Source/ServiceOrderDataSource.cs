@@ -3,7 +3,6 @@ namespace Weltador.Cloud.AdminDb
     using System;
     using System.Linq;
     using System.Data.Objects;
-    using System.Data.Objects.SqlClient;
     using System.Web.SessionState;
     using System.Collections.Generic;
     using System.Web.Configuration;
@@ -234,18 +233,18 @@ namespace Weltador.Cloud.AdminDb
         {
             if (order != null)
             {
-                this.Context.service_order_tab.AddObject(order);
+                Context.service_order_tab.AddObject(order);
             }
 
             try
             {
-                this.Context.SaveChanges();
+                Context.SaveChanges();
             }
             catch
             {
                 if (order != null)
                 {
-                    this.Context.service_order_tab.Detach(order);
+                    Context.service_order_tab.Detach(order);
                 }
                 throw;
             }
