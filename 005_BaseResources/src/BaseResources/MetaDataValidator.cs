@@ -40,7 +40,7 @@ namespace Weltador.Cloud.BaseResources
       public override ResourceList Get(int pageSize, int page)
       {
          if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
-            throw new CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.ValidationError, "App Secret must be specified");
+            throw new CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.APPLICATION_ERROR, "App Secret must be specified");
 
          bool isValidOSMetaServerVersion = false;
          var fndMobComp = base.GetComponentInfo("FNDMOB");

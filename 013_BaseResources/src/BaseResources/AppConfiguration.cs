@@ -157,7 +157,7 @@ namespace Weltador.Cloud.BaseResources
         {
             if (string.IsNullOrEmpty(Secret) || Secret != ConfigurationManager.AppSettings["CacheSecret"])
             {
-                throw new ObjectModel.Exceptions.CloudAuthorizationException(ObjectModel.Exceptions.CloudAuthorizationException.ErrorType.OTHER, "Invalid Cache Secret");
+                throw new ObjectModel.Exceptions.CloudAuthorizationException(ObjectModel.Exceptions.CloudAuthorizationException.ErrorType.Authentication, "Invalid Cache Secret");
             }
         }
     }

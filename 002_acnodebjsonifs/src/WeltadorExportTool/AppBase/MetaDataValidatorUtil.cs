@@ -702,7 +702,7 @@ namespace Weltador.Cloud.AppBase
             }
             else
             {
-                throw new CloudAppException(CloudAppException.ErrorType.RUNTIME_ERROR, "Either 'Customer Server' or 'Custom Resource' does not exist");
+                throw new CloudAppException(CloudAppException.ErrorType.EXCEPTION, "Either 'Customer Server' or 'Custom Resource' does not exist");
             }
         }
 
@@ -718,7 +718,7 @@ namespace Weltador.Cloud.AppBase
             }
             else
             {
-                throw new CloudAppException(CloudAppException.ErrorType.RUNTIME_ERROR, "Either 'Customer Server' or 'Custom Resource' does not exist");
+                throw new CloudAppException(CloudAppException.ErrorType.EXCEPTION, "Either 'Customer Server' or 'Custom Resource' does not exist");
             }
         }
 

@@ -17,6 +17,11 @@ namespace Weltador.Cloud.Base
 		private static Func<AppManagerBase> g_factory;
 
 		private const int AgentCleanupTimer = 600000;
+
+		/// <summary>
+		/// The app secret that the admin portal sends to the app activation and meta data resources.
+		/// </summary>
+		public const string FNDSvrAppSecret = "FNDMOB";
 		protected ResourceTypeDictionary mResourceTypes;
         protected Dictionary<string, AppConfigurationBase> appConfigurations;
         protected List<App> apps;
@@ -460,10 +465,10 @@ namespace Weltador.Cloud.Base
             if (IsSystemResource(resourceName))
             {
                 Trace.TraceInformation("AppManagerBase.InstantiateResource: Using Old InstantiateResource");
-                Resource resource = InstantiateResource(resourceName);
-                resource.ClientInfo = clientInfo;
+                Resource systemResource = InstantiateResource(resourceName);
+                systemResource.ClientInfo = clientInfo;
 
-                return resource;
+                return systemResource;
             }
 
             int index = resourceName.LastIndexOf('.');

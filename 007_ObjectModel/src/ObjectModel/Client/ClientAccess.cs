@@ -8,27 +8,57 @@ namespace Weltador.Cloud.ObjectModel.Exceptions
   /// </summary>
   public class CloudAuthorizationException : Exception
   {
+    /// <summary>
+    /// One member per meaning; the name travels in the X-WELTADORCloud-AuthorizationError header and is parsed back by name.
+    /// </summary>
     public enum ErrorType
     {
-      ERROR_UNKNOWN,
-      ERROR_INVALID_AUTHORIZATION_HEADER,
-      ERROR_SYSTEM_DOES_NOT_EXIST,
-      ERROR_SYSTEM_BLOCKED,
-      ERROR_SESSION_TIMEOUT,
-      ERROR_SECURITY_EXCEPTION,
+      /// <summary>The header named no known member.</summary>
+      Unknown,
+      /// <summary>The authorization header is missing or malformed.</summary>
+      NoHeader,
+      /// <summary>The system ID names no system.</summary>
+      Unauthorized,
+      /// <summary>The system is blocked.</summary>
+      BLOCKED_SYSTEM,
+      /// <summary>The session (or the authenticator token) has expired; the client signs in again.</summary>
+      SESSION_NOT_FOUND,
+      /// <summary>The application server refused the user (security exception).</summary>
+      ApplicationNotAvailable,
+      /// <summary>The application server refused the sign-in (wrong user or password).</summary>
       ERROR_UPLINK_AUTHENTICATION,
-      APP_DEVICE_REGISTRATION_REQUEST_SENT,
-      APP_DEVICE_PENDING_APPROVAL,
-      ERROR_APP_DEVICE_REJECTED,
-      ERROR_USER_BLOCKED,
-      ERROR_USER_BLOCKED_TIMEOUT,
-      ERROR_CODE_REQUIRED,
-      ERROR_INVALID_CODE,
-      ERROR_RENEW_SECRET,
-      ERROR_TFA_REQUIRED,
-      ERROR_UNSUPPORTED_WELTADOR_APPLICATIONS_VERSION,
+      /// <summary>The device is registered and waits for approval; the request mail is sent.</summary>
+      AppPendingApproval,
+      /// <summary>The device still waits for approval.</summary>
+      AppPendingApprovalMailSent,
+      /// <summary>The device is rejected.</summary>
+      DeviceRejected,
+      /// <summary>The user is blocked after failed sign-ins.</summary>
+      AccountLocked,
+      /// <summary>Timed out waiting for the user's authentication lock.</summary>
+      LockTimeout,
+      /// <summary>Two-factor authentication is on, but no code was sent.</summary>
+      TfaMissingCode,
+      /// <summary>The two-factor code is wrong.</summary>
+      TfaInvalidCode,
+      /// <summary>Two-factor authentication is off, but a code was sent: the secret must be renewed.</summary>
+      TfaMismatch,
+      /// <summary>The app requires two-factor authentication.</summary>
+      TwoFactorAuthenticationRequired,
+      /// <summary>The system's WELTADOR Applications version is not supported.</summary>
+      UnsupportedApps,
+      /// <summary>The application server cannot be reached.</summary>
       ERROR_WELTADOR_APPLICATIONS_SERVER_NOT_REACHABLE,
-      ERROR_CERTIFICATE_NOT_SET,
+      /// <summary>The system certificate that the client encrypts the password with is missing.</summary>
+      InvalidCertificate,
+      /// <summary>The uplink authenticator token cannot be validated (wrong token, or no uplink certificate).</summary>
+      InvalidToken,
+      /// <summary>The system is not configured for the application server.</summary>
+      AuthorisationFailed,
+      /// <summary>The authentication method is not allowed for the resource.</summary>
+      InvalidAuthenticationMethod,
+      /// <summary>The cache secret is missing or wrong.</summary>
+      Authentication,
     }
 
     public ErrorType ErrorID { get; set; }
@@ -106,13 +136,21 @@ namespace Weltador.Cloud.ObjectModel.Exceptions
     public enum ErrorType
     {
       [Description( "Unknown Error" )]
-      ERROR_UNKNOWN,
+      Unknown,
       [Description( "Propagated System Exception" )]
-      ERROR_PROGATED_SYSTEM_EXCEPTION,
+      SystemError,
       [Description( "Propagated Application Exception" )]
-      ERROR_PROPAGATED_APPLICATION_EXCEPTION,
+      ApplicationError,
       [Description( "Resource Exception" )]
-      ERROR_RESOURCE_EXCEPTION
+      ERROR_RESOURCE_EXCEPTION,
+      [Description( "Resource Not Found" )]
+      NoResource,
+      [Description( "Invalid Data" )]
+      DataConstraintException,
+      [Description( "Invalid Parameter" )]
+      INVALID_PARAMETER,
+      [Description( "Unprocessable Entity" )]
+      UnprocessableEntity
     }
 
     public ErrorType ErrorID { get; set; }

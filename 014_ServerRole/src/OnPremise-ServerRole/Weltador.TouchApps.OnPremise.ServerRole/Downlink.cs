@@ -87,7 +87,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             ServiceInstance serviceInstance = ProductionStorageUtil.GetServiceInstance(systemId);
             if (serviceInstance == null)
             {
-                throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.UNKNOWN_SYSTEM, string.Format(Resources.ERROR_SYSTEM_DOES_NOT_EXIST, systemId));
+                throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.Unauthorized, string.Format(Resources.ERROR_SYSTEM_DOES_NOT_EXIST, systemId));
             }
             if (serviceInstance.service_instance_status != null && "BLOCKED".Equals(serviceInstance.service_instance_status))
             {
@@ -137,7 +137,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             if (expectedToken != token)
             {
                 Trace(string.Format("Authentication expected token '{0}'", expectedToken));
-                throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.INVALID_TOKEN, string.Format(Resources.ERROR_AUTHENTICATOR_TOKEN_INVALID, token));
+                throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.InvalidToken, string.Format(Resources.ERROR_AUTHENTICATOR_TOKEN_INVALID, token));
             }
             this.mInstance = instance;
             mTracker.SetAuthentication(serviceInstance.service_instance_id, systemId, null, serviceInstance.is_test);

@@ -66,7 +66,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
                     if (result.Type == ValidationType.Success)
                         type.Style.Add("color", "#74f40f");
-                    else if (result.Type == ValidationType.Warning)
+                    else if (result.Type == ValidationType.WARNING)
                         type.Style.Add("color", "#ffd700");
                     else
                         type.Style.Add("color", "red");

@@ -2,7 +2,7 @@ namespace Weltador.Cloud.AppBase
 {
    public enum ValidationType
    {
-      ERROR, WARNING, INFO
+      ERROR, WARNING, INFO, Success, INVALID_APP
    }
 
    public enum RequestType

@@ -39,7 +39,7 @@ namespace Weltador.Cloud.Downlink.Interface
             var header = FormatErrorHeader(e.ErrorID.ToString(), e.Message);
             WebOperationContext.Current.OutgoingResponse.Headers["X-WELTADORCloud-AuthorizationError"] = header;
             WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.Unauthorized;
-            if (e.ErrorID == CloudAuthorizationException.ErrorType.NotAuthorized)
+            if (e.ErrorID == CloudAuthorizationException.ErrorType.ERROR_UPLINK_AUTHENTICATION)
             {
                 Trace.TraceInformation(header);
             }

@@ -32,7 +32,7 @@ namespace Weltador.Cloud.AppBase
          // in cases where the App cant be found, throw an exception
          if (app == null)
          {
-            throw new CloudResourceException(CloudResourceException.ErrorType.METHOD_FAILED, string.Format("No app  with the name '{0} {1}' could be found", appName, appVersion));
+            throw new CloudResourceException(CloudResourceException.ErrorType.NoResource, string.Format("No app  with the name '{0} {1}' could be found", appName, appVersion));
          }
          Assembly appAssembly = app.Assembly;
          // load app configuration
@@ -445,7 +445,7 @@ namespace Weltador.Cloud.AppBase
             return "Boolean";
          }
          throw new CloudResourceException(
-            CloudResourceException.ErrorType.METHOD_FAILED,
+            CloudResourceException.ErrorType.DataConstraintException,
             string.Format("Unhandled datatype {0}", valueType.ToString()));
       }
 

@@ -31,7 +31,7 @@ namespace Weltador.Cloud.AppBase
             App app = appManager.GetApp(appName,appVersion);
             if (app ==  null)
             {
-                throw new CloudResourceException(CloudResourceException.ErrorType.RESOURCE_NOT_FOUND, String.Format("No app  with the name '{0} {1}' could be found",appName,appVersion));
+                throw new CloudResourceException(CloudResourceException.ErrorType.NoResource, String.Format("No app  with the name '{0} {1}' could be found",appName,appVersion));
             }
             Assembly assembly = app.Assembly;
             String[] resourceNameList = assembly.GetManifestResourceNames();

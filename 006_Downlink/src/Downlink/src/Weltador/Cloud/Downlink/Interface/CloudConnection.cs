@@ -277,7 +277,7 @@ namespace Weltador.Cloud.Downlink.Interface
 			httpWebResponse.Close();
 
 			if (String.IsNullOrEmpty(returnedsessionID))
-				throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.NotAthorized, "Didn't receive a Session ID from the cloud");
+				throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.ERROR_UPLINK_AUTHENTICATION, "Didn't receive a Session ID from the cloud");
 
 			return returnedsessionID;
 		}
@@ -420,7 +420,7 @@ namespace Weltador.Cloud.Downlink.Interface
 			}
 			catch (CloudAuthorizationException x)
 			{
-				if (x.ErrorID == CloudAuthorizationException.ErrorType.SessionExpired && automaticReAuthenticate == true)
+				if (x.ErrorID == CloudAuthorizationException.ErrorType.SESSION_NOT_FOUND && automaticReAuthenticate == true)
 				{
 					Connect ();
 					return ExecuteRequest(resourcePath, resource, method, pageSize, page);
@@ -499,7 +499,7 @@ namespace Weltador.Cloud.Downlink.Interface
 			}
 			catch (CloudAuthorizationException x)
 			{
-				if (x.ErrorID == CloudAuthorizationException.ErrorType.SessionExpired && automaticReAuthenticate == true)
+				if (x.ErrorID == CloudAuthorizationException.ErrorType.SESSION_NOT_FOUND && automaticReAuthenticate == true)
 				{
 					Connect ();
 					return BinaryGet(resource);

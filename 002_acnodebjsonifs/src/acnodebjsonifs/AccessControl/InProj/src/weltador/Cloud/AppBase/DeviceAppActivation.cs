@@ -1,8 +1,6 @@
 using System;
 using Weltador.Cloud.ObjectModel;
 using Weltador.Fnd.Data;
-using Weltador.Cloud.ObjectModel.Json;
-using Weltador.Fnd.Data.FileModel;
 using Weltador.Cloud.Scripting;
 using Weltador.Cloud.Base;
 

@@ -1,7 +1,5 @@
 using System;
 using Weltador.Cloud.ObjectModel;
-using Weltador.Cloud.ObjectModel.Json;
-using Weltador.Fnd.Data.FileModel;
 using Weltador.Fnd.Data;
 using Weltador.Cloud.Scripting;
 

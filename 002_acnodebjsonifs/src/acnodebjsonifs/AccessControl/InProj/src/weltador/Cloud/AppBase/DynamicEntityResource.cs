@@ -114,7 +114,7 @@ namespace Weltador.Cloud.AppBase
         protected FndDataRow ToFndDataRow(Boolean newRow)
         {
             FndDataRow requestBody = CreateBasicRequestRow();
-            Pair<PropertyInfo, FieldAttribute>[] fields = GetAttributes(true);
+            Pair<PropertyInfo, FieldAttribute>[] fields = GetAttributes(true).ToArray();
 
             foreach (Pair<PropertyInfo, FieldAttribute> fieldPair in fields)
             {
@@ -122,7 +122,7 @@ namespace Weltador.Cloud.AppBase
                 if (!fieldPair.Second.IgnoreInServerCalls && mModifiedFields.Contains(columnName))
                 {
                     FndAttribute filter = CreateAttributeFromProperty(fieldPair.First);
-                    filter = requestBody.Add(columnName, filter);
+                    requestBody.Add(columnName, filter);
                     filter.Existent = true;
                     if (newRow || (!fieldPair.Second.Key && !fieldPair.Second.ParentKey))
                     {

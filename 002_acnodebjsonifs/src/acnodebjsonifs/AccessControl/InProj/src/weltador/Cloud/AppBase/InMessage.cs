@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Weltador.Cloud.ObjectModel;
 using Weltador.Cloud.Scripting;
 using Weltador.Fnd.Data;
-using Weltador.Cloud.ObjectModel.Json;
-using Weltador.Fnd.Data.FileModel;
 using System.Collections;
 using Weltador.Cloud.ObjectModel.Exceptions;
 

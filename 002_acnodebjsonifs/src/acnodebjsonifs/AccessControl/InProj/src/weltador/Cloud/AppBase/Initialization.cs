@@ -3,8 +3,6 @@ using Weltador.Cloud.ObjectModel;
 using Weltador.Cloud.Scripting;
 using Weltador.Fnd.Data;
 using Weltador.Cloud.Base;
-using Weltador.Cloud.ObjectModel.Json;
-using Weltador.Fnd.Data.FileModel;
 
 namespace Weltador.Cloud.AppBase
 {

@@ -2,8 +2,6 @@ using System;
 using Weltador.Cloud.ObjectModel;
 using Weltador.Cloud.Scripting;
 using Weltador.Fnd.Data;
-using Weltador.Cloud.ObjectModel.Json;
-using Weltador.Fnd.Data.FileModel;
 
 namespace Weltador.Cloud.AppBase
 {

@@ -199,12 +199,12 @@ namespace Weltador.Cloud.AppBase
                 activity.Interface = "GenericMobileActivity";
                 activity.Operation = operation;
                 FndDataRow requestBody = new FndDataRow();
-                List<Pair<PropertyInfo, ParameterAttribute>> parameterList = GetParameters();
+                List<Pair<PropertyInfo, ParameterAttribute>> parameterList = GetParameters().ToList();
                 foreach (Pair<PropertyInfo, ParameterAttribute> parameter in parameterList)
                 {
                     String paramName = parameter.Second.ParameterName;
                     FndAttribute filter = CreateAttributeFromProperty(parameter.First);
-                    filter = requestBody.Add(paramName, filter);
+                    requestBody.Add(paramName, filter);
                     filter.SetDirty();
                 }
                 requestBody.RowState = FndDataRowState.Unchanged;
