@@ -35,7 +35,7 @@ namespace Weltador.Cloud.Production
          if (insAppDeviceRegister == null)
          {
             bool mailSend = ProductionStorageUtil.SendDeviceRegistrationMail(serviceInstance.service_instance_id);
-            insAppDeviceRegister = new InstanceAppDeviceRegister { service_instance_id = serviceInstance.service_instance_id, app_name = clientInfo.AppName, device_id = clientInfo.ApplicationId, user_id = userID, created = CloudadminDataSource.NowUtc, created_by = SystemUser, status = DeviceApprovalStatus.Pending_Approval.ToString(), client_platform = clientInfo.OS, client_information = string.Format("OS: {0} - {1}. Client Version: {2}." , clientInfo.OS , clientInfo.OSversion ,clientInfo.AppVersion) };
+            insAppDeviceRegister = new InstanceAppDeviceRegister { service_instance_id = serviceInstance.service_instance_id, app_name = clientInfo.AppName, device_id = clientInfo.ApplicationId, user_id = userID, created = CloudadminDataSource.NowUtc, created_by = SystemUser, status = DeviceApprovalStatus.PendingApproval.ToString(), client_platform = clientInfo.OS, client_information = string.Format("OS: {0} - {1}. Client Version: {2}." , clientInfo.OS , clientInfo.OSversion ,clientInfo.AppVersion) };
             ProductionStorageUtil.SaveInstanceAppDeviceRegister(insAppDeviceRegister);
             if (mailSend)
                ProductionStorageUtil.SaveInstanceAppDeviceRegister(insAppDeviceRegister);
@@ -44,7 +44,7 @@ namespace Weltador.Cloud.Production
 
          switch (insAppDeviceRegister.GetApprovalStatus())
          {
-            case DeviceApprovalStatus.Pending_Approval:
+            case DeviceApprovalStatus.PendingApproval:
                PendingApprovalResponse(insAppDeviceRegister, systemID);               
                break;
             case DeviceApprovalStatus.Approved:
@@ -92,7 +92,7 @@ namespace Weltador.Cloud.Production
 
          DeviceApprovalUsage deviceApprovalUsage = serviceInstance.GetDeviceApproval();
 
-         if (deviceApprovalUsage == DeviceApprovalUsage.APPLICATION_BASED)
+         if (deviceApprovalUsage == DeviceApprovalUsage.AppBased)
             ValidateAppBased(serviceInstance, clientInfo, userID);
          
       }

@@ -7,7 +7,6 @@ using System;
 using System.Reflection;
 using System.IO;
 using System.Diagnostics;
-using Weltador.Cloud.Downlink.Rmi.Ifscloud_server;  // local Cloud instance 
 
 namespace Weltador.Cloud.Production
 {

@@ -265,3 +265,37 @@ $$
 $$;
 REVOKE ALL ON FUNCTION security_sys.is_activity_available(text) FROM PUBLIC;
 GRANT EXECUTE ON FUNCTION security_sys.is_activity_available(text) TO erp_users;
+
+-- OnPremiseUplink -------------------------------------------------------------------------------------------
+-- What the Touch Apps Server's OnPremiseUplink (008) asks the ERP besides sign-in (a login and a select from
+-- dual), the modules, the languages and the grants above: UplinkServices.RegisterUplinkURL tells the ERP the
+-- downlink URL of the server registered for a system, and the token with which the ERP authorizes its calls
+-- to it. The ERP keeps one registration per system; a new one replaces the old.
+DROP TABLE IF EXISTS uplink_registration_tab CASCADE;
+CREATE TABLE uplink_registration_tab (
+   system_id              varchar(100) PRIMARY KEY,
+   token                  varchar(100) NOT NULL,
+   push_url               varchar(2000),
+   use_downlink_interface varchar(5)   NOT NULL CHECK (use_downlink_interface IN ('TRUE', 'FALSE')),
+   registered_by          varchar(30)  NOT NULL,
+   registered             timestamp(0) NOT NULL
+);
+
+DROP SCHEMA IF EXISTS uplinkservices CASCADE;
+CREATE SCHEMA uplinkservices;
+GRANT USAGE ON SCHEMA uplinkservices TO erp_users;
+
+CREATE FUNCTION uplinkservices.registeruplinkurl(system_id text, token text, push_u_r_l text,
+   use_downlink_interface text) RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   INSERT INTO uplink_registration_tab (system_id, token, push_url, use_downlink_interface, registered_by, registered)
+   VALUES (system_id, token, push_u_r_l, upper(coalesce(use_downlink_interface, 'FALSE')), upper(session_user::text),
+           localtimestamp(0))
+   ON CONFLICT ON CONSTRAINT uplink_registration_tab_pkey DO UPDATE
+      SET token = excluded.token, push_url = excluded.push_url,
+          use_downlink_interface = excluded.use_downlink_interface,
+          registered_by = excluded.registered_by, registered = excluded.registered
+$$;
+REVOKE ALL ON FUNCTION uplinkservices.registeruplinkurl(text, text, text, text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION uplinkservices.registeruplinkurl(text, text, text, text) TO erp_users;

@@ -243,6 +243,8 @@ namespace Weltador.Fnd.AccessProvider
             }
             builder.Username = mUser.ToLowerInvariant();
             builder.Password = mPassword ?? String.Empty;
+            // The ERP application server is a server of its own: its work never joins the caller's TransactionScope
+            builder.Enlist = false;
             if (ConnectionTimeout > 0)
             {
                 int seconds = (ConnectionTimeout + 999) / 1000;

@@ -131,8 +131,8 @@ namespace Weltador.Cloud.Production
                     {
                         Trace.TraceInformation("### DeleteOldFailures: " + e.Message);
                     }
-                    UsageLogUploader ds = new UsageLogUploader();
-                    ds.CheckForUpload();
+                    UsageLogUploader uploader = new UsageLogUploader();
+                    uploader.CheckForUpload();
                 }
                 finally
                 {
