@@ -299,3 +299,151 @@ $$
 $$;
 REVOKE ALL ON FUNCTION uplinkservices.registeruplinkurl(text, text, text, text) FROM PUBLIC;
 GRANT EXECUTE ON FUNCTION uplinkservices.registeruplinkurl(text, text, text, text) TO erp_users;
+
+-- ExampleApp ------------------------------------------------------------------------------------------------
+-- The ERP objects of the tests' example app (tests/ExampleApp): the LU ExampleOrder, shown by the view
+-- EXAMPLE_ORDER (OBJID/OBJVERSION as the ERP gives them: the record's key and its version), written through
+-- the package Example_Order_API with the ERP's New__/Modify__/Remove__ (info, objid, objversion, attr, action;
+-- attr holds NAME<US>VALUE<RS> pairs; PREPARE fills the defaults, CHECK only checks, DO writes).
+DROP SCHEMA IF EXISTS example_order_api CASCADE;
+DROP TABLE IF EXISTS example_order_tab CASCADE;
+CREATE TABLE example_order_tab (
+   order_no    integer      PRIMARY KEY,
+   description varchar(100) NOT NULL,
+   quantity    integer      NOT NULL,
+   rowversion  integer      NOT NULL DEFAULT 1
+);
+CREATE VIEW example_order AS
+   SELECT order_no, description, quantity, order_no::text AS objid, rowversion::text AS objversion
+   FROM example_order_tab;
+GRANT SELECT ON example_order TO erp_users;
+INSERT INTO example_order_tab (order_no, description, quantity)
+   SELECT n, 'Example order ' || n, n * 10 FROM generate_series(1, 12) AS n;
+
+CREATE SCHEMA example_order_api;
+GRANT USAGE ON SCHEMA example_order_api TO erp_users;
+
+-- The value of the attribute name_ in attr_ (the last one given), else null.
+CREATE FUNCTION example_order_api.get_value(attr_ text, name_ text) RETURNS text
+   LANGUAGE sql IMMUTABLE AS
+$$
+   SELECT split_part(item, chr(31), 2)
+   FROM unnest(string_to_array(attr_, chr(30))) WITH ORDINALITY AS t(item, position)
+   WHERE split_part(item, chr(31), 1) = upper(name_)
+   ORDER BY position DESC LIMIT 1
+$$;
+
+CREATE FUNCTION example_order_api.new__(INOUT info_ text, INOUT objid_ text, INOUT objversion_ text,
+   INOUT attr_ text, INOUT action_ text)
+   LANGUAGE plpgsql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+DECLARE
+   order_no_ integer;
+BEGIN
+   info_ := '';
+   IF action_ = 'PREPARE' THEN
+      attr_ := 'ORDER_NO' || chr(31) || (SELECT coalesce(max(order_no), 0) + 1 FROM example_order_tab) || chr(30)
+               || 'QUANTITY' || chr(31) || '1' || chr(30);
+      RETURN;
+   END IF;
+   order_no_ := example_order_api.get_value(attr_, 'ORDER_NO')::integer;
+   IF action_ = 'DO' THEN
+      INSERT INTO example_order_tab (order_no, description, quantity)
+      VALUES (order_no_, example_order_api.get_value(attr_, 'DESCRIPTION'),
+              example_order_api.get_value(attr_, 'QUANTITY')::integer);
+      objid_ := order_no_::text;
+      objversion_ := '1';
+   END IF;
+END
+$$;
+
+CREATE FUNCTION example_order_api.modify__(INOUT info_ text, INOUT objid_ text, INOUT objversion_ text,
+   INOUT attr_ text, INOUT action_ text)
+   LANGUAGE plpgsql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+DECLARE
+   record_ example_order_tab%ROWTYPE;
+BEGIN
+   info_ := '';
+   SELECT * INTO record_ FROM example_order_tab WHERE order_no::text = objid_ FOR UPDATE;
+   IF NOT FOUND THEN
+      RAISE EXCEPTION 'The example order % does not exist.', objid_;
+   END IF;
+   IF record_.rowversion::text <> objversion_ THEN
+      RAISE EXCEPTION 'The example order % has been changed by another user.', objid_;
+   END IF;
+   IF action_ = 'DO' THEN
+      UPDATE example_order_tab
+         SET description = coalesce(example_order_api.get_value(attr_, 'DESCRIPTION'), description),
+             quantity = coalesce(example_order_api.get_value(attr_, 'QUANTITY')::integer, quantity),
+             rowversion = rowversion + 1
+       WHERE order_no = record_.order_no
+      RETURNING rowversion::text INTO objversion_;
+   END IF;
+END
+$$;
+
+CREATE FUNCTION example_order_api.remove__(INOUT info_ text, INOUT objid_ text, INOUT objversion_ text,
+   INOUT action_ text)
+   LANGUAGE plpgsql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+BEGIN
+   info_ := '';
+   IF action_ = 'DO' THEN
+      DELETE FROM example_order_tab WHERE order_no::text = objid_ AND rowversion::text = objversion_;
+      IF NOT FOUND THEN
+         RAISE EXCEPTION 'The example order % does not exist or has been changed by another user.', objid_;
+      END IF;
+   END IF;
+END
+$$;
+REVOKE ALL ON ALL FUNCTIONS IN SCHEMA example_order_api FROM PUBLIC;
+GRANT EXECUTE ON ALL FUNCTIONS IN SCHEMA example_order_api TO erp_users;
+
+-- ManageDeviceApp (push registration) --------------------------------------------------------------------
+-- What the Touch Apps Server's PushRegistry resource (013) tells the ERP when an app on a device turns push
+-- notifications on or off: the tag under which the server registered the device at the notification hub,
+-- with which the ERP's events address the user's device (PushNotification resource, Tag). The ERP keeps one
+-- row per user, device and app; the user is the session's ERP user.
+-- (A section for stubs/Weltador.Fnd/erp-seed.sql; BaseResources.Tests loads it while the seed lacks it.)
+DROP TABLE IF EXISTS mobile_push_registration_tab CASCADE;
+CREATE TABLE mobile_push_registration_tab (
+   user_id     varchar(30)   NOT NULL,
+   device_id   varchar(200)  NOT NULL,
+   app_name    varchar(100)  NOT NULL,
+   app_version varchar(20)   NOT NULL,
+   tag         varchar(100),
+   valid_to    timestamp(0),
+   enabled     varchar(5)    NOT NULL CHECK (enabled IN ('TRUE', 'FALSE')),
+   changed     timestamp(0)  NOT NULL,
+   PRIMARY KEY (user_id, device_id, app_name)
+);
+
+CREATE SCHEMA IF NOT EXISTS managedeviceapp;
+GRANT USAGE ON SCHEMA managedeviceapp TO erp_users;
+
+CREATE OR REPLACE FUNCTION managedeviceapp.enablepushnotifications(device_id text, app_name text, app_version text,
+   tag text DEFAULT NULL, valid_to timestamp DEFAULT NULL) RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   INSERT INTO mobile_push_registration_tab (user_id, device_id, app_name, app_version, tag, valid_to, enabled, changed)
+   VALUES (upper(session_user::text), device_id, app_name, app_version, tag, valid_to, 'TRUE', localtimestamp(0))
+   ON CONFLICT ON CONSTRAINT mobile_push_registration_tab_pkey DO UPDATE
+      SET app_version = excluded.app_version, tag = excluded.tag, valid_to = excluded.valid_to,
+          enabled = 'TRUE', changed = excluded.changed
+$$;
+REVOKE ALL ON FUNCTION managedeviceapp.enablepushnotifications(text, text, text, text, timestamp) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION managedeviceapp.enablepushnotifications(text, text, text, text, timestamp) TO erp_users;
+
+CREATE OR REPLACE FUNCTION managedeviceapp.disablepushnotifications(device_id text, app_name text, app_version text,
+   tag text DEFAULT NULL) RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   UPDATE mobile_push_registration_tab r
+      SET enabled = 'FALSE', tag = NULL, valid_to = NULL, changed = localtimestamp(0)
+    WHERE r.user_id = upper(session_user::text)
+      AND r.device_id = disablepushnotifications.device_id
+      AND r.app_name = disablepushnotifications.app_name
+$$;
+REVOKE ALL ON FUNCTION managedeviceapp.disablepushnotifications(text, text, text, text) FROM PUBLIC;
+GRANT EXECUTE ON FUNCTION managedeviceapp.disablepushnotifications(text, text, text, text) TO erp_users;

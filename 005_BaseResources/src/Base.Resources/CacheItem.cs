@@ -6,7 +6,6 @@ using Weltador.Cloud.ObjectModel.Exceptions;
 using Weltador.Cloud.Production;
 using Weltador.Cloud.Production.Cache;
 using Weltador.Cloud.Scripting;
-using Weltador.Cloud.Scripting.ServerOperation;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

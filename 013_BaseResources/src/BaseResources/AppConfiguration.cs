@@ -125,7 +125,7 @@ namespace Weltador.Cloud.BaseResources
 
                 if (string.IsNullOrEmpty(ResourceName) == false)
                 {
-                    Resource resource = appManager.InstantiateResource(ResourceName, client, SystemID, AppManagerBase.AppDb.WELTADOR_DB, out app);
+                    Resource resource = appManager.InstantiateResource(ResourceName, client, SystemID, 2 /* both factors: the caller holds the cache secret */, out app);
                     if (resource != null)
                     {                        
                         PropertyInfo[] properties = resource.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance);
@@ -141,7 +141,7 @@ namespace Weltador.Cloud.BaseResources
                 }
             }
 
-            AppUpdateStatus appConfigUpdateStatus = ProductionStorageUtil.GetAppConfigUpdateStatus();
+            AppUpdateStatus appConfigUpdateStatus = ProductionStorageUtil.GetAppConfigUpdateStatus(null);
             AppCacheUpdated = appConfigUpdateStatus != null ? appConfigUpdateStatus.LastUpdatedUtc.ToString() : null;
 
             return new ResourceList(this);

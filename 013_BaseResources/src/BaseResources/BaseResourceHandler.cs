@@ -38,6 +38,9 @@ namespace Weltador.Cloud.BaseResources
                 case "Weltador.Cloud.BaseResources.SystemCertificate":
                     res = new SystemCertificate();
                     break;
+                case "Weltador.Cloud.BaseResources.CacheItem":
+                    res = new CacheItem();
+                    break;
                 case "Weltador.Cloud.BaseResources.UserResource":
                     res = new UserResource();
                     break;

@@ -42,9 +42,9 @@ namespace Weltador.Cloud.BaseResources
                ServiceOrderDataSource dataSource = new ServiceOrderDataSource();
                var customer = dataSource.Get(CustomerID);
                if (customer == null)
-                  Status = CloudAdminUtil.ServiceInstanceStatus.Cancelled;
+                  Status = CloudAdminUtil.ServiceInstanceStatus.CustomerDoesNotExist;
                else
-                  Status = CloudAdminUtil.ServiceInstanceStatus.NotAssigned;
+                  Status = CloudAdminUtil.ServiceInstanceStatus.SystemDoesNotExist;
             }
             else
             {
@@ -59,7 +59,7 @@ namespace Weltador.Cloud.BaseResources
                var customer = dataSource.Get(serviceInstance.service_order_id);
                if (customer == null || customer.weltador_customer_id != CustomerID)
                {
-                  Status = CloudAdminUtil.ServiceInstanceStatus.DuplicateSystemId;
+                  Status = CloudAdminUtil.ServiceInstanceStatus.SystemForOtherCustomer;
                   string msg = String.Format(Resources.ERROR_SYSTEM_FOR_OTHER_CUSTOMER, SystemID);
                   throw new CloudResourceException(CloudResourceException.ErrorType.UnprocessableEntity, msg);
                }
@@ -100,7 +100,7 @@ namespace Weltador.Cloud.BaseResources
          var customer = soDataSource.Get(CustomerID);
          if (customer == null)
          {
-            Status = CloudAdminUtil.ServiceInstanceStatus.Cancelled;
+            Status = CloudAdminUtil.ServiceInstanceStatus.CustomerDoesNotExist;
             return new ResourceList(this);
          }
                
@@ -114,13 +114,13 @@ namespace Weltador.Cloud.BaseResources
                cloud_installation_id = SystemID,
                weltador_installation_id = InstallationID,
                uplink_certificate = Certificate,
-               service_instance_status = CloudAdminUtil.ServiceInstanceStatus.NewStatus.ToString(),
+               service_instance_status = CloudAdminUtil.ServiceInstanceStatus.RegPending.ToString(),
                rowversion = 1
             };
             dataSource.Insert(serviceInstance);
             try
             {
-               Status = CloudAdminUtil.ServiceInstanceStatus.NewStatus;
+               Status = CloudAdminUtil.ServiceInstanceStatus.RegPending;
                MailHelper mailHelper = new MailHelper();
                mailHelper.SendSystemRegistrationMail(SystemID, customer.cust_tech_contact_name, customer.cust_tech_contact_email, customer.weltador_tech_contact_email);
             }

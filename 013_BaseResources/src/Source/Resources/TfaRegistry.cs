@@ -61,7 +61,7 @@ namespace Weltador.Cloud.BaseResources
          byte[] encryptedData = KeyServices.Encrypt(data, KeyServices.DeriveKey(instance.Value, systemName, Username, appId), KeyServices.DeriveIV(instance.Value, systemName, Username, appId));
 
          UserAuthenticationDataSource ds = new UserAuthenticationDataSource();
-         UserAuthentication authentication = ds.Get((int)instance.Value, Username, systemName, appId);
+         UserAuthentication authentication = ds.Get((int)instance.Value, systemName, Username, appId);
 
          if (authentication == null)
          {

@@ -35,7 +35,7 @@ namespace Weltador.Cloud.BaseResources
             commandCollection.AddServerCall(serverMethod);
             try
             {
-               ((ServerMethod)ExecuteServerCommands(commandCollection).ServerCalls[0]).GetReturnValue(ref booleanToString);
+               ((ServerMethod)ExecuteServerCommands(commandCollection).ServerCalls[0]).GetReturnValue(out booleanToString);
                this.IsAdmin = booleanToString;
             }
             catch
