@@ -370,12 +370,12 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             ServiceInstanceDataSource serviceInstanceDS = new ServiceInstanceDataSource();
             DeviceApprovalUsage deviceApproval = ServiceInstanceExt.GetDeviceApproval(ProductionStorageUtil.GetServiceInstance(systemId));
 
-            if (deviceApproval == DeviceApprovalUsage.NO)
+            if (deviceApproval == DeviceApprovalUsage.NotUsed)
             {
                 this.DeviceApprovalCheckBox.Checked = false;
             }
 
-            if (deviceApproval == DeviceApprovalUsage.YES)
+            if (deviceApproval == DeviceApprovalUsage.AppBased)
             {
                 this.DeviceApprovalCheckBox.Checked = true;
             }
@@ -1054,11 +1054,11 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 
                 if (this.DeviceApprovalCheckBox.Checked)
                 {
-                    serviceInstance.device_approval = DeviceApprovalUsage.YES.ToString();
+                    serviceInstance.device_approval = DeviceApprovalUsage.AppBased.ToString();
                 }
                 else
                 {
-                    serviceInstance.device_approval = DeviceApprovalUsage.NO.ToString();
+                    serviceInstance.device_approval = DeviceApprovalUsage.NotUsed.ToString();
                 }
 
                 CloudadminDataSource.ClearContext();

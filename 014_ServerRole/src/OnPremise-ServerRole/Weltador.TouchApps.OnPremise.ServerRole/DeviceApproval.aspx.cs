@@ -38,7 +38,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
             ServiceInstance serviceInstance =  ProductionStorageUtil.GetServiceInstance(systemID);
 
-            if ( serviceInstance == null  || serviceInstance.service_order_id != SessionObjects.GetCustomer(this).service_order_id || serviceInstance.device_approval == DeviceApprovalUsage.NONE.ToString())
+            if ( serviceInstance == null  || serviceInstance.service_order_id != SessionObjects.GetCustomer(this).service_order_id || serviceInstance.device_approval == DeviceApprovalUsage.NotUsed.ToString())
             {
                 Response.Redirect("~/CustomerPortal.aspx");
             }
@@ -67,7 +67,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 if (notApprovedOnly.Checked)
                 {
 
-                    if (e.Row.Cells[5].Text != DeviceApprovalStatus.New.ToString())
+                    if (e.Row.Cells[5].Text != DeviceApprovalStatus.PendingApproval.ToString())
                     {
                         e.Row.Visible = false;
                     }
@@ -84,14 +84,14 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
 
 
-                if (e.Row.Cells[5].Text == DeviceApprovalStatus.New.ToString())
+                if (e.Row.Cells[5].Text == DeviceApprovalStatus.PendingApproval.ToString())
                 {
                     cmdApprove.Text = "Approve";
                     cmdReject.Text = "Reject";
 
                 }
                 
-                else if (e.Row.Cells[5].Text == DeviceApprovalStatus.Authorized.ToString())
+                else if (e.Row.Cells[5].Text == DeviceApprovalStatus.Approved.ToString())
                 {
                     cmdApprove.Text = "Reject";
                 }
@@ -189,7 +189,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
             foreach (InstanceAppDeviceRegister item in instanceAppDevices )
             {
-                if (item.status == DeviceApprovalStatus.New.ToString())
+                if (item.status == DeviceApprovalStatus.PendingApproval.ToString())
                 {
                     DeviceManager.Approve(item);
                   

@@ -15,6 +15,7 @@ using Resources = Weltador.TouchApps.OnPremise.ServerRole.Properties.Resources;
 
 namespace Weltador.TouchApps.OnPremise.ServerRole
 {
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
     public class Downlink : DownlinkBase
     {
 
@@ -70,7 +71,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             mInstance = GetInstance(systemId, true);
             int factors = ProductionStorageUtil.AuthenticateCode(serviceInstance.service_instance_id, appName, Username, deviceId, authCode) ? 2 : 1;
             mInstance.CustomerServer.AuthenticateUser(serviceInstance, Username, authToken, mClientLocale, deviceId);
-            if (serviceInstance.GetDeviceApproval() != DeviceApprovalUsage.NONE)
+            if (serviceInstance.GetDeviceApproval() != DeviceApprovalUsage.NotUsed)
             {
                 DeviceManager.ValidateDevice(systemId, mClientInfo, Username);
             }

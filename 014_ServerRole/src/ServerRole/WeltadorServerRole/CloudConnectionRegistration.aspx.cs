@@ -53,10 +53,10 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                     string confirmStatus = string.Empty;
                     switch (status)
                     {
-                        case CloudAdminUtil.ServiceInstanceStatus.PENDING:
+                        case CloudAdminUtil.ServiceInstanceStatus.RegPending:
                             confirmStatus = String.Format("The System: '{0}' is pending for registration. ",systemID);
                             break;
-                        case CloudAdminUtil.ServiceInstanceStatus.CONNECTED:
+                        case CloudAdminUtil.ServiceInstanceStatus.Connected:
                             confirmStatus = String.Format("The System: '{0}' is connected to WELTADOR Cloud. ",systemID);
                             break;
                     }

@@ -42,17 +42,17 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 CloudAdminUtil.ServiceInstanceStatus instanceStatus = cloudSystemCertificate.Status;
                 switch (instanceStatus)
                 {
-                    case CloudAdminUtil.ServiceInstanceStatus.PENDING:
+                    case CloudAdminUtil.ServiceInstanceStatus.RegPending:
                         error = Resources.CLOUD_REGISTRATION_PENDING;
                         break;
-                    case CloudAdminUtil.ServiceInstanceStatus.INVALID:
+                    case CloudAdminUtil.ServiceInstanceStatus.CustomerDoesNotExist:
                         error = string.Format(Resources.CLOUD_CUSTOMER_DOES_NOT_EXIST, customerID);
                         break;
-                    case CloudAdminUtil.ServiceInstanceStatus.UNKNOWN:
+                    case CloudAdminUtil.ServiceInstanceStatus.Unknown:
                         error = Resources.CLOUD_SYSTEM_STATUS_UNKNOWN;
                         break;
-                    case CloudAdminUtil.ServiceInstanceStatus.ZERO:
-                    case CloudAdminUtil.ServiceInstanceStatus.EXPIRED:
+                    case CloudAdminUtil.ServiceInstanceStatus.NoTransactionsLeft:
+                    case CloudAdminUtil.ServiceInstanceStatus.Expired:
                     default:
                         break;
                 }
@@ -62,13 +62,13 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             catch (Weltador.Cloud.ObjectModel.Exceptions.CloudResourceException ex) {
                 Trace.TraceError(ex.Message);
                 error = ex.Message;
-                return CloudAdminUtil.ServiceInstanceStatus.UNKNOWN;
+                return CloudAdminUtil.ServiceInstanceStatus.Unknown;
             }
             catch (Exception ex)
             {
                 Trace.TraceError(ex.Message);
                 error = ex.Message;
-                return CloudAdminUtil.ServiceInstanceStatus.UNKNOWN;
+                return CloudAdminUtil.ServiceInstanceStatus.Unknown;
             }
         }
 
@@ -93,7 +93,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 Trace.TraceError("Can't connect to WELTADOR Cloud, CloudConnectionSystemID isn't set.");
                 return false;
             }
-            cloudConnection = UsageLogUploader.ConnectToCloud(systemOwner, false, ref error);
+            cloudConnection = UsageLogUploader.ConnectToCloud(systemOwner, false, out error);
 
             return cloudConnection != null;
         }
@@ -119,11 +119,11 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 {
                     switch (certificate.Status)
                     {
-                        case CloudAdminUtil.ServiceInstanceStatus.CONNECTED:
+                        case CloudAdminUtil.ServiceInstanceStatus.Connected:
                             
                             if (EncryptionUtils.AreArraysEqual(certificate.Certificate, EncryptionUtils.GetITASCertificate().GetRawCertData()))
                             {
-                                serviceInstance.service_instance_status = CloudAdminUtil.ServiceInstanceStatus.PENDING.ToString();
+                                serviceInstance.service_instance_status = CloudAdminUtil.ServiceInstanceStatus.RegPending.ToString();
                                 ProductionStorageUtil.SaveServiceInstance(serviceInstance);
                                 if (ConnectToCloud(out status))
                                 {
@@ -137,20 +137,20 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                                 return false;
                             }
 
-                        case CloudAdminUtil.ServiceInstanceStatus.PENDING:
-                            if (CloudAdminUtil.GetStatus(serviceInstance) != CloudAdminUtil.ServiceInstanceStatus.PENDING)
+                        case CloudAdminUtil.ServiceInstanceStatus.RegPending:
+                            if (CloudAdminUtil.GetStatus(serviceInstance) != CloudAdminUtil.ServiceInstanceStatus.RegPending)
                             {
-                                serviceInstance.service_instance_status = CloudAdminUtil.ServiceInstanceStatus.PENDING.ToString();
+                                serviceInstance.service_instance_status = CloudAdminUtil.ServiceInstanceStatus.RegPending.ToString();
                             }
 
                             status = "Cloud registration awaiting approval.";
                             return false;
-                        case CloudAdminUtil.ServiceInstanceStatus.INVALID:
+                        case CloudAdminUtil.ServiceInstanceStatus.CustomerDoesNotExist:
                             status = string.Format(Resources.CLOUD_CUSTOMER_DOES_NOT_EXIST, serviceOrder.weltador_customer_id);
                             return false;
-                        case CloudAdminUtil.ServiceInstanceStatus.ZERO:
-                        case CloudAdminUtil.ServiceInstanceStatus.EXPIRED:
-                        case CloudAdminUtil.ServiceInstanceStatus.UNKNOWN:
+                        case CloudAdminUtil.ServiceInstanceStatus.NoTransactionsLeft:
+                        case CloudAdminUtil.ServiceInstanceStatus.Expired:
+                        case CloudAdminUtil.ServiceInstanceStatus.Unknown:
                             status = "Unexpected status: " + certificate.Status.ToString();
                             return false;
                     }
@@ -169,15 +169,15 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 {
                     switch (cloudSystemCertificate.Status)
                     {
-                        case CloudAdminUtil.ServiceInstanceStatus.PENDING:
-                            serviceInstance.service_instance_status = CloudAdminUtil.ServiceInstanceStatus.PENDING.ToString();
+                        case CloudAdminUtil.ServiceInstanceStatus.RegPending:
+                            serviceInstance.service_instance_status = CloudAdminUtil.ServiceInstanceStatus.RegPending.ToString();
                             ProductionStorageUtil.SaveServiceInstance(serviceInstance);
                             return true;
-                        case CloudAdminUtil.ServiceInstanceStatus.ZERO:
-                        case CloudAdminUtil.ServiceInstanceStatus.EXPIRED:
-                        case CloudAdminUtil.ServiceInstanceStatus.CONNECTED:
-                        case CloudAdminUtil.ServiceInstanceStatus.INVALID:
-                        case CloudAdminUtil.ServiceInstanceStatus.UNKNOWN:
+                        case CloudAdminUtil.ServiceInstanceStatus.NoTransactionsLeft:
+                        case CloudAdminUtil.ServiceInstanceStatus.Expired:
+                        case CloudAdminUtil.ServiceInstanceStatus.Connected:
+                        case CloudAdminUtil.ServiceInstanceStatus.CustomerDoesNotExist:
+                        case CloudAdminUtil.ServiceInstanceStatus.Unknown:
                         default:
                             status = "Unexpected status: " + cloudSystemCertificate.Status.ToString();
                             return false;

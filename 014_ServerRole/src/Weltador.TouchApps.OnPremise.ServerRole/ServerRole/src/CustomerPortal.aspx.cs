@@ -160,9 +160,9 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 			if (instance == null)
 				return false;
 			InstanceAppDeviceRegisterDataSource instanceAppDeviceRegisterDataSource = new InstanceAppDeviceRegisterDataSource();
-			IEnumerable<InstanceAppDeviceRegister> app_device_register = instanceAppDeviceRegisterDataSource.SelectForCustomer(instance.service_order_id).Where(device => device.status == DeviceApprovalStatus.Pending.ToString());
+			IEnumerable<InstanceAppDeviceRegister> app_device_register = instanceAppDeviceRegisterDataSource.SelectForCustomer(instance.service_order_id).Where(device => device.status == DeviceApprovalStatus.PendingApproval.ToString());
 			if (instance != null)
-				if (instance.device_approval != DeviceApprovalUsage.Disabled.ToString())
+				if (instance.device_approval != DeviceApprovalUsage.NotUsed.ToString())
 					return app_device_register.Count() > 0;
 				
 			return false;
@@ -195,7 +195,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 				e.Row.Attributes.Add("class", "rowHover");
 				var path = "'DeviceApproval.aspx?systemId=" + serviceinstance.cloud_installation_id + "';";
 				e.Row.Attributes.Add("onclick", "location.href=" + path);
-				if (serviceinstance.device_approval == DeviceApprovalUsage.Disabled.ToString())
+				if (serviceinstance.device_approval == DeviceApprovalUsage.NotUsed.ToString())
 				{
 					e.Row.Visible = false;
 				}
@@ -279,8 +279,8 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
 				var message = "Are you sure you want to delete the System: " + system_id + " ?";
 				var inUse = CloudAdminUtil.GetStatus(inst);
-				if (inUse == CloudAdminUtil.ServiceInstanceStatus.Bootstrap ||
-					inUse == CloudAdminUtil.ServiceInstanceStatus.Operational)
+				if (inUse == CloudAdminUtil.ServiceInstanceStatus.RegPending ||
+					inUse == CloudAdminUtil.ServiceInstanceStatus.Connected)
 				{
 					message = message + " It is used to communicate with WELTADOR Cloud.";
 				}

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Weltador.TouchApps.OnPremise.ServerRole.Global" Language="C#" %>

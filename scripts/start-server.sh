@@ -1,0 +1,124 @@
+#!/usr/bin/env bash
+# Starts the Touch Apps Server: PostgreSQL with the ERP stand-in's seed, build, the web root under
+# build/web (Web.config, Global.asax, Downlink.svc, bin/, Apps/ with the example app, App_Data/ with the
+# admin database), the first service order and system of a fresh admin database, then
+# fastcgi-mono-server4 and nginx on 127.0.0.1. Prints the URL. A server this script started before is
+# stopped first (scripts/stop-server.sh).
+#   TAS_PORT          port nginx listens on (default 8080)
+#   TAS_FASTCGI_PORT  port of fastcgi-mono-server4 behind it (default TAS_PORT + 1)
+#   TAS_SYSTEM_ID     the first system's ID (default: the machine name in lower case, as the installer)
+#   TAS_ERP_URL       its ERP application server URL (default http://localhost:58080, as the installer)
+#   TAS_SKIP_BUILD=1  lay out what is built already
+set -euo pipefail
+cd "$(dirname "$0")/.."
+root="$(pwd)"
+port="${TAS_PORT:-8080}"
+fastcgi_port="${TAS_FASTCGI_PORT:-$((port + 1))}"
+system_id="${TAS_SYSTEM_ID:-$(hostname | tr '[:upper:]' '[:lower:]')}"
+erp_url="${TAS_ERP_URL:-http://localhost:58080}"
+url="http://127.0.0.1:${port}"
+web="$root/build/web"
+run="$root/build/run"
+log="$root/build/log"
+bin="$root/build/bin"
+
+bash scripts/stop-server.sh
+
+# The ERP stand-in: PostgreSQL with the seed (loaded when the database or the example app's view is missing).
+bash scripts/start-postgresql.sh
+if [ "$(runuser -u postgres -- psql -X -tA -d weltador_erp -c "SELECT to_regclass('example_order') IS NOT NULL" 2>/dev/null || true)" != "t" ]; then
+   bash stubs/Weltador.Fnd/load-erp-seed.sh
+fi
+
+if [ "${TAS_SKIP_BUILD:-}" != "1" ]; then
+   dotnet build -nologo -v q 014_ServerRole/Weltador.TouchApps.OnPremise.ServerRole.csproj
+   dotnet build -nologo -v q 014_ServerRole/FirstSystem/Weltador.TouchApps.OnPremise.FirstSystem.csproj
+   dotnet build -nologo -v q tests/ExampleApp/ExampleApp.csproj
+fi
+
+# The web root: markup and config, the web application's assemblies in bin/, the apps in Apps/.
+mkdir -p "$web/App_Data" "$web/Apps" "$web/Downloads" "$run" "$log"
+rm -rf "$web/bin"
+cp -r "$bin/Weltador.TouchApps.OnPremise.ServerRole/Debug" "$web/bin"
+rm -f "$web/bin/"*.pdb
+cp 014_ServerRole/web/Global.asax 014_ServerRole/web/Downlink.svc "$web/"
+sed -e "s|@BASE_URL@|$url|g" 014_ServerRole/web/Web.config > "$web/Web.config"
+rm -f "$web/Apps/"*.dll
+cp "$bin/ExampleApp/Debug/ExampleApp.dll" "$web/Apps/"
+
+# The first service order and system, as the installer makes them.
+mono "$bin/Weltador.TouchApps.OnPremise.FirstSystem/Debug/Weltador.TouchApps.OnPremise.FirstSystem.exe" "$web/App_Data" "$system_id" "$erp_url"
+
+# fastcgi-mono-server4 serves the web root; nginx passes the requests on. For Downlink.svc nginx
+# - sets the Content-Type application/octet-stream: Mono's WCF then hands the body raw to the Stream
+#   parameter (a JSON Content-Type sends it to the JSON serializer, which fails and takes the process down);
+#   the older operations under resources/ read a JSON Call, so they get application/json;
+# - writes the dots of the resource name as '+', the Downlink's own replacement (Global.DOT_REPLACE_CHAR,
+#   turned back by Downlink.TransformResourceName): Global.Application_BeginRequest would rewrite a path
+#   with dots for IIS, and Mono's rewritten path repeats the resource part, which no operation matches.
+# Debian's fastcgi_params without REQUEST_URI and CONTENT_TYPE, which each location sets itself.
+grep -v -E "^fastcgi_param +(REQUEST_URI|CONTENT_TYPE) " /etc/nginx/fastcgi_params > "$run/fastcgi_params"
+cat >> "$run/fastcgi_params" <<'PARAMS'
+fastcgi_param  PATH_INFO          "";
+fastcgi_param  SCRIPT_FILENAME    $document_root$fastcgi_script_name;
+PARAMS
+cat > "$run/nginx.conf" <<NGINX
+worker_processes 1;
+pid $run/nginx.pid;
+error_log $log/nginx-error.log;
+events { worker_connections 256; }
+http {
+  access_log $log/nginx-access.log;
+  client_body_temp_path $run/nginx-body;
+  fastcgi_temp_path $run/nginx-fastcgi;
+  proxy_temp_path $run/nginx-proxy;
+  uwsgi_temp_path $run/nginx-uwsgi;
+  scgi_temp_path $run/nginx-scgi;
+  client_max_body_size 64m;
+  server {
+    listen 127.0.0.1:$port;
+    root $web;
+    location / {
+      fastcgi_pass 127.0.0.1:$fastcgi_port;
+      include $run/fastcgi_params;
+      fastcgi_param REQUEST_URI \$request_uri;
+      fastcgi_param CONTENT_TYPE \$content_type;
+    }
+    location ~* ^/downlink\.svc/resources/ {
+      rewrite "^(/[^/]+/[^/]+/[^.]*)\.(.*)\$" \$1+\$2 last;
+      fastcgi_pass 127.0.0.1:$fastcgi_port;
+      include $run/fastcgi_params;
+      fastcgi_param REQUEST_URI \$uri\$is_args\$args;
+      fastcgi_param CONTENT_TYPE application/json;
+    }
+    location ~* ^/downlink\.svc(/|\$) {
+      rewrite "^(/[^/]+/[^/]+/[^.]*)\.(.*)\$" \$1+\$2 last;
+      fastcgi_pass 127.0.0.1:$fastcgi_port;
+      include $run/fastcgi_params;
+      fastcgi_param REQUEST_URI \$uri\$is_args\$args;
+      fastcgi_param CONTENT_TYPE application/octet-stream;
+    }
+  }
+}
+NGINX
+
+setsid fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:"$fastcgi_port" \
+   /logfile="$log/fastcgi.log" /loglevels=Standard > "$log/fastcgi.out" 2>&1 < /dev/null &
+echo $! > "$run/fastcgi.pid"
+nginx -c "$run/nginx.conf" -p "$run" -g "daemon on;" > "$log/nginx.out" 2>&1 < /dev/null
+
+# Ready when the Downlink answers (the first request runs Application_Start: the apps are loaded).
+for i in $(seq 1 120); do
+   code=$(curl -s -o /dev/null -w '%{http_code}' -X OPTIONS "$url/Downlink.svc/resource/ping" || true)
+   if [ "$code" = "200" ]; then
+      echo "Touch Apps Server: $url (system '$system_id'; REST API $url/Downlink.svc)"
+      exit 0
+   fi
+   if ! kill -0 "$(cat "$run/fastcgi.pid")" 2>/dev/null; then
+      echo "fastcgi-mono-server4 stopped; see $log/fastcgi.out" >&2
+      exit 1
+   fi
+   sleep 1
+done
+echo "The server did not answer at $url; see $log/" >&2
+exit 1
