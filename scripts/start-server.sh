@@ -53,6 +53,7 @@ mono "$bin/Weltador.TouchApps.OnPremise.FirstSystem/Debug/Weltador.TouchApps.OnP
 # - sets the Content-Type application/octet-stream: Mono's WCF then hands the body raw to the Stream
 #   parameter (a JSON Content-Type sends it to the JSON serializer, which fails and takes the process down);
 #   the older operations under resources/ read a JSON Call, so they get application/json;
+# - passes on only the methods and paths that ICloudService has operations for;
 # - writes the dots of the resource name as '+', the Downlink's own replacement (Global.DOT_REPLACE_CHAR,
 #   turned back by Downlink.TransformResourceName): Global.Application_BeginRequest would rewrite a path
 #   with dots for IIS, and Mono's rewritten path repeats the resource part, which no operation matches.
@@ -84,26 +85,44 @@ http {
       fastcgi_param REQUEST_URI \$request_uri;
       fastcgi_param CONTENT_TYPE \$content_type;
     }
-    location ~* ^/downlink\.svc/resources/ {
+    location ~* ^/downlink\.svc/resources/[^/]+$ {
+      if (\$request_method !~ ^(POST|PUT|DELETE)$) { return 405; }
       rewrite "^(/[^/]+/[^/]+/[^.]*)\.(.*)\$" \$1+\$2 last;
       fastcgi_pass 127.0.0.1:$fastcgi_port;
       include $run/fastcgi_params;
       fastcgi_param REQUEST_URI \$uri\$is_args\$args;
       fastcgi_param CONTENT_TYPE application/json;
     }
-    location ~* ^/downlink\.svc(/|\$) {
+    location ~* ^/downlink\.svc/resource/[^/]+$ {
+      if (\$request_method !~ ^(POST|PUT|DELETE|OPTIONS)$) { return 405; }
       rewrite "^(/[^/]+/[^/]+/[^.]*)\.(.*)\$" \$1+\$2 last;
       fastcgi_pass 127.0.0.1:$fastcgi_port;
       include $run/fastcgi_params;
       fastcgi_param REQUEST_URI \$uri\$is_args\$args;
       fastcgi_param CONTENT_TYPE application/octet-stream;
     }
+    location ~* ^/downlink\.svc/binaryresource/[^/]+$ {
+      if (\$request_method !~ ^(GET|PUT|OPTIONS)$) { return 405; }
+      rewrite "^(/[^/]+/[^/]+/[^.]*)\.(.*)\$" \$1+\$2 last;
+      fastcgi_pass 127.0.0.1:$fastcgi_port;
+      include $run/fastcgi_params;
+      fastcgi_param REQUEST_URI \$uri\$is_args\$args;
+      fastcgi_param CONTENT_TYPE application/octet-stream;
+    }
+    # What ICloudService has no operation for never reaches Mono's WCF: the fault it would write takes the
+    # fastcgi process down.
+    location ~* ^/downlink\.svc(/|\$) {
+      return 404;
+    }
   }
 }
 NGINX
 
-setsid fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:"$fastcgi_port" \
-   /logfile="$log/fastcgi.log" /loglevels=Standard > "$log/fastcgi.out" 2>&1 < /dev/null &
+# Mono's WCF cannot write the fault of a request that no operation takes (e.g. one without its query
+# arguments) and ends the process: it is started again, as IIS starts a failed worker process again.
+export web fastcgi_port log
+setsid bash -c 'while true; do fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:"$fastcgi_port" \
+   /logfile="$log/fastcgi.log" /loglevels=Standard; sleep 1; done' >> "$log/fastcgi.out" 2>&1 < /dev/null &
 echo $! > "$run/fastcgi.pid"
 nginx -c "$run/nginx.conf" -p "$run" -g "daemon on;" > "$log/nginx.out" 2>&1 < /dev/null
 
