@@ -1,13 +1,15 @@
 #!/usr/bin/env bash
 # Starts the Touch Apps Server: PostgreSQL with the ERP stand-in's seed, build, the web root under
-# build/web (Web.config, Global.asax, Downlink.svc, bin/, Apps/ with the example app, App_Data/ with the
-# admin database), the first service order and system of a fresh admin database, then
+# build/web (Web.config, Global.asax, Downlink.svc, the portal's markup, bin/, Apps/ with the example app,
+# App_Data/ with the admin database), the first service order and system of a fresh admin database, then
 # fastcgi-mono-server4 and nginx on 127.0.0.1. Prints the URL. A server this script started before is
 # stopped first (scripts/stop-server.sh).
 #   TAS_PORT          port nginx listens on (default 8080)
 #   TAS_FASTCGI_PORT  port of fastcgi-mono-server4 behind it (default TAS_PORT + 1)
 #   TAS_SYSTEM_ID     the first system's ID (default: the machine name in lower case, as the installer)
 #   TAS_ERP_URL       its ERP application server URL (default http://localhost:58080, as the installer)
+#   TAS_CLOUD_URL     the WELTADOR Cloud's URL, setting CloudBaseUrl (default http://127.0.0.1:TAS_PORT + 2, where
+#                     the cloud stand-in stubs/WeltadorCloud is started when nothing answers there)
 #   TAS_SKIP_BUILD=1  lay out what is built already
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -16,6 +18,7 @@ port="${TAS_PORT:-8080}"
 fastcgi_port="${TAS_FASTCGI_PORT:-$((port + 1))}"
 system_id="${TAS_SYSTEM_ID:-$(hostname | tr '[:upper:]' '[:lower:]')}"
 erp_url="${TAS_ERP_URL:-http://localhost:58080}"
+cloud_url="${TAS_CLOUD_URL:-http://127.0.0.1:$((port + 2))}"
 url="http://127.0.0.1:${port}"
 web="$root/build/web"
 run="$root/build/run"
@@ -34,15 +37,21 @@ if [ "${TAS_SKIP_BUILD:-}" != "1" ]; then
    dotnet build -nologo -v q 014_ServerRole/Weltador.TouchApps.OnPremise.ServerRole.csproj
    dotnet build -nologo -v q 014_ServerRole/FirstSystem/Weltador.TouchApps.OnPremise.FirstSystem.csproj
    dotnet build -nologo -v q tests/ExampleApp/ExampleApp.csproj
+   dotnet build -nologo -v q stubs/WeltadorCloud/WeltadorCloud.csproj
 fi
 
 # The web root: markup and config, the web application's assemblies in bin/, the apps in Apps/.
-mkdir -p "$web/App_Data" "$web/Apps" "$web/Downloads" "$run" "$log"
+mkdir -p "$web/App_Data" "$web/Apps" "$web/AppsDownload" "$web/Downloads" "$run" "$log"
 rm -rf "$web/bin"
 cp -r "$bin/Weltador.TouchApps.OnPremise.ServerRole/Debug" "$web/bin"
 rm -f "$web/bin/"*.pdb
 cp 014_ServerRole/web/Global.asax 014_ServerRole/web/Downlink.svc "$web/"
-sed -e "s|@BASE_URL@|$url|g" 014_ServerRole/web/Web.config > "$web/Web.config"
+# The admin portal's markup (pages, user controls, the master page), its style sheets and scripts, and any
+# folders beside them (images, scripts).
+find 014_ServerRole/web -maxdepth 1 -type f \( -name '*.aspx' -o -name '*.ascx' -o -name '*.Master' \
+   -o -name '*.css' -o -name '*.js' \) -exec cp {} "$web/" \;
+find 014_ServerRole/web -mindepth 1 -maxdepth 1 -type d -exec cp -r {} "$web/" \;
+sed -e "s|@BASE_URL@|$url|g" -e "s|@CLOUD_URL@|$cloud_url|g" 014_ServerRole/web/Web.config > "$web/Web.config"
 rm -f "$web/Apps/"*.dll
 cp "$bin/ExampleApp/Debug/ExampleApp.dll" "$web/Apps/"
 
@@ -119,11 +128,19 @@ http {
 NGINX
 
 # Mono's WCF cannot write the fault of a request that no operation takes (e.g. one without its query
-# arguments) and ends the process: it is started again, as IIS starts a failed worker process again.
+# arguments) and ends the process: it is started again, as IIS starts a failed worker process again. It runs in
+# build/log, where Mono writes its crash reports (mono_crash.*.json).
 export web fastcgi_port log
-setsid bash -c 'while true; do fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:"$fastcgi_port" \
+setsid bash -c 'cd "$log"; while true; do fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:"$fastcgi_port" \
    /logfile="$log/fastcgi.log" /loglevels=Standard; sleep 1; done' >> "$log/fastcgi.out" 2>&1 < /dev/null &
 echo $! > "$run/fastcgi.pid"
+# The WELTADOR Cloud stand-in at CloudBaseUrl (registration, app download, usage-log upload), unless one answers.
+if ! curl -s -o /dev/null "$cloud_url/"; then
+   mkdir -p "$root/build/cloud-apps"
+   setsid mono "$bin/WeltadorCloud/Debug/WeltadorCloud.exe" --url "$cloud_url/" --data "$web/App_Data/weltador-cloud.json" \
+      --apps "$root/build/cloud-apps" --customer "WELTADOR Customer ID" >> "$log/cloud.out" 2>&1 < /dev/null &
+   echo $! > "$run/cloud.pid"
+fi
 nginx -c "$run/nginx.conf" -p "$run" -g "daemon on;" > "$log/nginx.out" 2>&1 < /dev/null
 
 # Ready when the Downlink answers (the first request runs Application_Start: the apps are loaded).

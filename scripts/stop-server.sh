@@ -1,11 +1,15 @@
 #!/usr/bin/env bash
-# Stops the nginx and fastcgi-mono-server4 that scripts/start-server.sh started (their pid files in build/run).
+# Stops the nginx, fastcgi-mono-server4 and WELTADOR Cloud stand-in that scripts/start-server.sh started (their pid files in build/run).
 set -uo pipefail
 cd "$(dirname "$0")/.."
 run="$(pwd)/build/run"
 if [ -f "$run/nginx.pid" ]; then
    kill "$(cat "$run/nginx.pid")" 2>/dev/null
    rm -f "$run/nginx.pid"
+fi
+if [ -f "$run/cloud.pid" ]; then
+   kill "$(cat "$run/cloud.pid")" 2>/dev/null
+   rm -f "$run/cloud.pid"
 fi
 if [ -f "$run/fastcgi.pid" ]; then
    pid="$(cat "$run/fastcgi.pid")"

@@ -447,3 +447,99 @@ $$
 $$;
 REVOKE ALL ON FUNCTION managedeviceapp.disablepushnotifications(text, text, text, text) FROM PUBLIC;
 GRANT EXECUTE ON FUNCTION managedeviceapp.disablepushnotifications(text, text, text, text) TO erp_users;
+
+-- ManageMobileApplication (app metadata and activation) ------------------------------------------------------
+-- What the Touch Apps Server tells the ERP when an app version's metadata is deployed (013 MetaDataDeployment,
+-- 002 MobileApplicationUtil and TranslationsDeployUtil, from the AppConfig page) and when an app version is
+-- activated or deactivated. The ERP keeps one row per app version: its metadata record as sent, its
+-- translations, and whether it is active.
+CREATE TABLE mobile_application_version_tab (
+   app_name          varchar(100)  NOT NULL,
+   app_version       varchar(20)   NOT NULL,
+   assembly_version  varchar(30),
+   meta              jsonb,
+   lng               text,
+   trs               text,
+   active            boolean       NOT NULL DEFAULT false,
+   changed           timestamp(0)  NOT NULL,
+   PRIMARY KEY (app_name, app_version)
+);
+
+CREATE SCHEMA IF NOT EXISTS managemobileapplication;
+GRANT USAGE ON SCHEMA managemobileapplication TO erp_users;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.deployappmetadata(app_name text, app_version text,
+   assembly_version text, description text DEFAULT NULL, mobile_error_handling text DEFAULT NULL,
+   custom_field_enabled boolean DEFAULT NULL, use_messaging boolean DEFAULT NULL,
+   allow_multiple_devices boolean DEFAULT NULL, gps_enabled boolean DEFAULT NULL,
+   create_app_events boolean DEFAULT NULL, session_life numeric DEFAULT NULL,
+   user_profile_enabled boolean DEFAULT NULL, use_device_auth boolean DEFAULT NULL, entities jsonb DEFAULT NULL,
+   sync_rules jsonb DEFAULT NULL, methods jsonb DEFAULT NULL, params jsonb DEFAULT NULL) RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   INSERT INTO mobile_application_version_tab (app_name, app_version, assembly_version, meta, changed)
+   VALUES (app_name, app_version, assembly_version,
+           jsonb_build_object('description', description, 'mobile_error_handling', mobile_error_handling,
+              'custom_field_enabled', custom_field_enabled, 'use_messaging', use_messaging,
+              'allow_multiple_devices', allow_multiple_devices, 'gps_enabled', gps_enabled,
+              'create_app_events', create_app_events, 'session_life', session_life,
+              'user_profile_enabled', user_profile_enabled, 'use_device_auth', use_device_auth,
+              'entities', entities, 'sync_rules', sync_rules, 'methods', methods, 'params', params),
+           localtimestamp(0))
+   ON CONFLICT ON CONSTRAINT mobile_application_version_tab_pkey DO UPDATE
+      SET assembly_version = excluded.assembly_version, meta = excluded.meta, changed = excluded.changed
+$$;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.deployapptranslations(app_name text, app_version text,
+   lng text DEFAULT NULL, lng_last_modified timestamp DEFAULT NULL, trs text DEFAULT NULL,
+   trs_last_modified timestamp DEFAULT NULL) RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   UPDATE mobile_application_version_tab v
+      SET lng = coalesce(deployapptranslations.lng, v.lng), trs = coalesce(deployapptranslations.trs, v.trs),
+          changed = localtimestamp(0)
+    WHERE v.app_name = deployapptranslations.app_name AND v.app_version = deployapptranslations.app_version
+$$;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.isappmetadeployed(app_name text, assembly_version text)
+   RETURNS boolean
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   SELECT EXISTS (SELECT 1 FROM mobile_application_version_tab v
+                   WHERE v.app_name = isappmetadeployed.app_name
+                     AND v.assembly_version = isappmetadeployed.assembly_version)
+$$;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.activateappversion(app_name text, app_version text)
+   RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   UPDATE mobile_application_version_tab v SET active = true, changed = localtimestamp(0)
+    WHERE v.app_name = activateappversion.app_name AND v.app_version = activateappversion.app_version
+$$;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.activateappversiondev(app_name text, app_version text,
+   create_app_events text DEFAULT NULL) RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   SELECT managemobileapplication.activateappversion(app_name, app_version)
+$$;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.deactivateappversion(app_name text, app_version text)
+   RETURNS void
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   UPDATE mobile_application_version_tab v SET active = false, changed = localtimestamp(0)
+    WHERE v.app_name = deactivateappversion.app_name AND v.app_version = deactivateappversion.app_version
+$$;
+
+CREATE OR REPLACE FUNCTION managemobileapplication.isappactive(app_name text, app_version text)
+   RETURNS boolean
+   LANGUAGE sql SECURITY DEFINER SET search_path = public, pg_temp AS
+$$
+   SELECT coalesce((SELECT v.active FROM mobile_application_version_tab v
+                     WHERE v.app_name = isappactive.app_name AND v.app_version = isappactive.app_version), false)
+$$;
+
+REVOKE ALL ON ALL FUNCTIONS IN SCHEMA managemobileapplication FROM PUBLIC;
+GRANT EXECUTE ON ALL FUNCTIONS IN SCHEMA managemobileapplication TO erp_users;

@@ -543,7 +543,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 Session["app_name"] = appName;
                 Session["version"] = version;
                 string msg = "Are you sure you want to disable this app version for system id " + systemId + "?";
-                string script = "DeleteConfirmDialog(this, 'App Configuration','" + msg + "','" + id + "')";
+                string script = "DeleteConfirmDialog(this, 'App Configuration','" + msg + "','" + id + "');";
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
             }
             else
@@ -632,7 +632,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                                 CheckBox checkboxToClick = FindCheckBox(appName, prevMinorAc.version);
                                 var urlToBeRedirected = string.Format("CustomerPortal.aspx?command=enableAppVersion&systemID={0}&appName={1}&version={2}", systemId, appName , version);
                                 string updateMsg = string.Format(Resources.UPGRADE_MINOR_VERSION, prevMinorAc.version);
-                                var upgradeMinorVersion = string.Format("UpgradeConfirmDialog(this, '{0}','{1}','{2}','{3}','{4}')", Resources.APP_CONFIG_TITLE, updateMsg, id, checkboxToClick.ID, urlToBeRedirected);
+                                var upgradeMinorVersion = string.Format("UpgradeConfirmDialog(this, '{0}','{1}','{2}','{3}','{4}');", Resources.APP_CONFIG_TITLE, updateMsg, id, checkboxToClick.ID, urlToBeRedirected);
                                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages",
                                     upgradeMinorVersion, true);
                                 return;
@@ -643,7 +643,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                                 CheckBox checkboxToClick = FindCheckBox(appName, succMinorAc.version);
                                 var urlToBeRedirected = string.Format("CustomerPortal.aspx?command=enableAppVersion&systemID={0}&appName={1}&version={2}", systemId, appName, version);
                                 string updateMsg = string.Format(Resources.DOWNGRADE_MINOR_VERSION, succMinorAc.version, ac.version);
-                                var upgradeMinorVersion = string.Format("UpgradeConfirmDialog(this, '{0}','{1}','{2}','{3}','{4}')", Resources.APP_CONFIG_TITLE, updateMsg, id, checkboxToClick.ID, urlToBeRedirected);
+                                var upgradeMinorVersion = string.Format("UpgradeConfirmDialog(this, '{0}','{1}','{2}','{3}','{4}');", Resources.APP_CONFIG_TITLE, updateMsg, id, checkboxToClick.ID, urlToBeRedirected);
                                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages",
                                     upgradeMinorVersion, true);
                                 return;
@@ -798,7 +798,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             if (!systemID.Equals((string)Session["SystemID"], StringComparison.InvariantCultureIgnoreCase))
             {
                 string msg = "You must be logged in to the System for which you want to Validate Meta Data, Deploy Meta Data or Activate/Deactivate.";
-                string script = string.Format("ShowMessage(this, 'Error','{0}')", msg);
+                string script = string.Format("ShowMessage(this, 'Error','{0}');", msg);
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
                 return false;
             }
@@ -969,7 +969,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 var metaErrors = ValidateMeta(cloudConnection, appName, version, systemId);
                 if (metaErrors == null)
                 {
-                    string script = "ShowMessage(this, 'Validate Meta','Validation completed successfully.')";
+                    string script = "ShowMessage(this, 'Validate Meta','Validation completed successfully.');";
                     ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
                 }
                 else 
@@ -1008,7 +1008,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                                         string.Format("{0} deployed meta data for application \"{1}\" (version {2}) for system {3}.",
                                                         Session["PersonName"], appName, version, systemId));
 
-                    string script = "ShowMessage(this, 'Deploy Meta','Deployment completed successfully.')";
+                    string script = "ShowMessage(this, 'Deploy Meta','Deployment completed successfully.');";
                     ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
                 }
                 catch (Exception ex)

@@ -156,7 +156,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 if (instance.service_instance_id == 0 && svcInstDs.Exist(instance.cloud_installation_id))
                 {
                     String message = String.Format(Resources.ERROR_SYSTEM_ID_ALREADY_EXISTS, instance.cloud_installation_id);
-                    String script = String.Format("OkDialog(this, '{0}','{1}')", Resources.ERROR_TITLE, HttpUtility.UrlEncode(message));
+                    String script = String.Format("OkDialog(this, '{0}','{1}');", Resources.ERROR_TITLE, HttpUtility.UrlEncode(message));
                     ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
                     return;
                 }
@@ -201,7 +201,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             catch (Exception ex)
             {
                 String summary = ex.Message + (ex.InnerException != null ? " - " + ex.InnerException.Message : "");
-                String script = String.Format("OkDialog(this, '{0}','{1}')", Resources.UNHANDLED_ERROR_TITLE, HttpUtility.UrlEncode(summary));
+                String script = String.Format("OkDialog(this, '{0}','{1}');", Resources.UNHANDLED_ERROR_TITLE, HttpUtility.UrlEncode(summary));
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
             }
         }

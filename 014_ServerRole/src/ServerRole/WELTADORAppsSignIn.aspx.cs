@@ -69,13 +69,15 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
                     bool isValid = false;
 
+                    // A method of its own (lambda): Mono has no System.DirectoryServices.AccountManagement, so loading it fails only here.
+                    if (!new Func<bool>(() => {
                     using (var ctx = new System.DirectoryServices.AccountManagement.PrincipalContext(host != null ? System.DirectoryServices.AccountManagement.ContextType.Domain : System.DirectoryServices.AccountManagement.ContextType.Machine, host))
                     {
                         if (!ctx.ValidateCredentials(domain, password))
                         {
                             FailureText.Text = "Invalid Credentials!";
                             AppManagerBase.Instance.SystemLogger.CreateFailedAuthenticationLogEntry(LogSource.APPLICATIONSERVER, null, domain, FailureText.Text);
-                            return;
+                            return false;
                         }
          
                         using (var user = System.DirectoryServices.AccountManagement.UserPrincipal.FindByIdentity(ctx, domain))
@@ -107,6 +109,11 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                                 }
                             }
                         }
+                    }
+                    return true;
+                    })())
+                    {
+                        return;
                     }
 
                     if (!isValid)

@@ -306,7 +306,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
         {
             String errorStr = error.Replace('\'', '"').Replace(Environment.NewLine, "");
             string stringExecScript = "AppResourceDownload.aspx";
-            string stringScriptMethod = String.Format("OkDialog(this, '{0}','{1}','{2}')", 
+            string stringScriptMethod = String.Format("OkDialog(this, '{0}','{1}','{2}');", 
                 Resources.RESOURCE_DOWNLOAD_ERROR_TITLE, 
                 errorStr,
                 stringExecScript);

@@ -15,7 +15,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
         protected void Page_Load(object sender, EventArgs e)
         {
             string category = Request.QueryString["category"];
-            string source = (String) Session["source"];
+            string source = Request.QueryString["source"];
             string from = Request.QueryString["from"];
             string to = Request.QueryString["to"];
             GenerateExcelFile(category, source, from, to);

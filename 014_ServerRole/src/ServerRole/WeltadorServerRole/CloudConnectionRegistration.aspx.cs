@@ -109,14 +109,14 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 string title = Resources.CLOUD_CONNECTION_TITLE;
                 string message = "Registration request successfully sent to WELTADOR.";
                 string okUrl = "CloudConnectionRegistration.aspx?command=registered";
-                string script = "OkDialog(this, '" + title + "','" + message + "','" + okUrl + "')";
+                string script = "OkDialog(this, '" + title + "','" + message + "','" + okUrl + "');";
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
             }
             else
             {
                 string title = Resources.CLOUD_CONNECTION_ERROR_TITLE;
                 string message = error.Replace('\'','"');
-                string script = "OkDialog(this, '" + title + "','" + message + "')";
+                string script = "OkDialog(this, '" + title + "','" + message + "');";
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
             }
         }
@@ -129,7 +129,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             string confrimMessage = "Are you sure you want unregister the cloud connection ?";
 
             string okUrl = "CloudConnectionRegistration.aspx?command=unregister";
-            string script = "UnregisterConfirmDialog(this, '" + Resources.CLOUD_CONNECTION_TITLE + "','" + confrimMessage + "','" + okUrl + "')";
+            string script = "UnregisterConfirmDialog(this, '" + Resources.CLOUD_CONNECTION_TITLE + "','" + confrimMessage + "','" + okUrl + "');";
             ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", script, true);
         }
     }

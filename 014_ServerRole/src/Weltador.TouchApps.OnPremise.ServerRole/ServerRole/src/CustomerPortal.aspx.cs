@@ -285,7 +285,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 					message = message + " It is used to communicate with WELTADOR Cloud.";
 				}
 
-				String cs = "ConfirmDialog(this, 'Customer Portal','" + message + "','" + "')";
+				String cs = "ConfirmDialog(this, 'Customer Portal','" + message + "','" + "');"; // ';': Mono's ScriptManager joins the startup scripts without one
 				ScriptManager.RegisterStartupScript(this, typeof(Page), "showMessages", cs, true);
 				Session[system_id_to_delete] = system_id;
 			}

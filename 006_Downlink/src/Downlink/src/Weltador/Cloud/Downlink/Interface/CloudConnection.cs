@@ -179,7 +179,7 @@ namespace Weltador.Cloud.Downlink.Interface
 					throw new InvalidOperationException(Properties.Resources.ERROR_ITAS_CERTIFICATE);
 				}
 				string pkContainer = (itasCert.PrivateKey as ICspAsymmetricAlgorithm).CspKeyContainerInfo.KeyContainerName;
-				if (string.IsNullOrEmpty(pkContainer))
+				if (string.IsNullOrEmpty(pkContainer) && !itasCert.HasPrivateKey) // Mono names no container for a store certificate's key
 				{
 					throw new InvalidOperationException(Properties.Resources.ERROR_ITAS_CERTIFICATE);
 				}
@@ -188,7 +188,7 @@ namespace Weltador.Cloud.Downlink.Interface
 				{
 					throw new InvalidOperationException(Properties.Resources.ERROR_NO_AUTHENTICATOR_TOKEN);
 				}
-				byte[] authenticatorPlain = EncryptionUtils.Asymetric.Decrypt(pkContainer, token.AuthenticationToken);
+				byte[] authenticatorPlain = string.IsNullOrEmpty(pkContainer) ? ((RSACryptoServiceProvider)itasCert.PrivateKey).Decrypt(token.AuthenticationToken, true) : EncryptionUtils.Asymetric.Decrypt(pkContainer, token.AuthenticationToken);
 				string authenticatorString = Convert.ToBase64String(authenticatorPlain);
 				authenticatorToken = authenticatorString;
 				AuthenticatorTokenDummy dummy = GetAuthenticatorTokenDummy();

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Weltador.TouchApps.OnPremise.ServerRole.GenExcelSystemLogs" %>
