@@ -1,0 +1,143 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Xml.Linq;
+using ExampleApp;
+using Weltador.Cloud.AdminDb;
+using Weltador.Cloud.BaseResources;
+using Weltador.Cloud.Downlink.Interface;
+using Weltador.Cloud.ObjectModel;
+using Xunit;
+
+namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
+{
+   /// <summary>
+   /// The admin portal's metadata deployment to the ERP (AppConfig) and the app download from the WELTADOR Cloud
+   /// (its stand-in, stubs/WeltadorCloud, that start-server.sh runs at CloudBaseUrl) on the running server.
+   /// </summary>
+   [Collection("Server")]
+   public class DeployDownloadTests
+   {
+      private readonly ServerFixture mServer;
+
+      public DeployDownloadTests(ServerFixture server)
+      {
+         mServer = server;
+      }
+
+      [Fact]
+      public void DeployMetaTellsTheErpTheAppVersionsMetadata()
+      {
+         // what AppConfig's "Deploy Meta" puts through the signed-in user's connection (the page offers it for apps
+         // with the AppSettings attribute only; the example app has none)
+         Psql("postgres", "DELETE FROM mobile_application_version_tab WHERE app_name = 'ExampleApp'");
+         CloudConnection connection = mServer.Connect("ALAIN", "alain");
+         MetaDataDeployment deployment = new MetaDataDeployment() { AppName = "ExampleApp", AppVersion = "1.0.0", SystemId = ServerFixture.SYSTEM_ID, AppSecret = "FNDMOB", CreateAppEvents = true };
+         Assert.False(connection.GetOne(deployment).Deployed);
+
+         connection.Put(deployment);
+
+         Assert.True(connection.GetOne(deployment).Deployed);
+         Assert.Equal("t", Psql("alain", "SELECT managemobileapplication.isappmetadeployed('ExampleApp', '" + typeof(ExampleOrder).Assembly.GetName().Version + "')"));
+      }
+
+      [Fact]
+      public void AnAppVersionOfferedByTheCloudIsDownloadedIntoTheAppsFolder()
+      {
+         ServiceInstanceDataSource systems = new ServiceInstanceDataSource();
+         ServiceInstance fixtureSystem = systems.Get(ServerFixture.SYSTEM_ID);
+         string systemID = "downloadtests" + Guid.NewGuid().ToString("N").Substring(0, 8);
+         ServiceInstance system = ServiceInstance.CreateServiceInstance(0, fixtureSystem.service_order_id, "CLOUD", systemID, 0, 0);
+         system.uplink_certificate = fixtureSystem.uplink_certificate;
+         List<ServiceInstance> registered = systems.Select().Where(s => s.service_instance_status != null).ToList();
+         string offered = Path.Combine(mServer.Root, "build", "cloud-apps", "ExampleApp", "2.0.0");
+         string downloaded = Path.Combine(mServer.WebRoot, "Apps", "ExampleApp.2.0.0.dll");
+         string cloudUrl = ((string)XDocument.Load(Path.Combine(mServer.WebRoot, "Web.config")).Descendants("add")
+            .First(a => (string)a.Attribute("key") == "CloudBaseUrl").Attribute("value")).TrimEnd('/');
+         try
+         {
+            Directory.CreateDirectory(offered);
+            File.Copy(typeof(ExampleOrder).Assembly.Location, Path.Combine(offered, "ExampleApp.dll"), true);
+            // the portal registers and downloads for one system at a time
+            foreach (ServiceInstance other in registered)
+            {
+               other.service_instance_status = null;
+               systems.Update(other);
+            }
+            systems.Insert(system);
+
+            using (PortalSession session = PortalSession.SignIn(mServer))
+            using (HttpClient cloud = new HttpClient())
+            {
+               session.PostBack("CloudConnectionRegistration.aspx", session.Get("CloudConnectionRegistration.aspx"), "ButtonRegister",
+                  new Dictionary<string, string>() { { "DropDownListSystems", systemID } });
+               cloud.PostAsync(cloudUrl + "/admin/approve?SystemID=" + systemID, new StringContent("")).Result.EnsureSuccessStatusCode();
+
+               string html = session.Get("AppResourceDownload.aspx");
+               Assert.Contains("id=\"" + PortalSession.CONTENT.Replace('$', '_') + "ExampleApp_2.0.0\"", html);
+
+               session.PostBack("AppResourceDownload.aspx", html, "ButtonDownload", new Dictionary<string, string>() { { "ExampleApp_2.0.0", "on" } });
+            }
+
+            Assert.True(File.Exists(downloaded), "The app version is not in the web root's Apps folder.");
+         }
+         finally
+         {
+            File.Delete(downloaded);
+            Directory.Delete(offered, true);
+            ServiceInstance stored = systems.Get(systemID);
+            if (stored != null)
+            {
+               InstanceAppConfigurationDataSource configurations = new InstanceAppConfigurationDataSource();
+               foreach (InstanceAppConfiguration configuration in configurations.SelectForSystemId(systemID).ToList())
+               {
+                  configurations.Delete(configuration);
+               }
+               systems.Delete(stored);
+            }
+            foreach (ServiceInstance other in registered)
+            {
+               ServiceInstance current = systems.Get(other.cloud_installation_id);
+               current.service_instance_status = other.service_instance_status;
+               systems.Update(current);
+            }
+         }
+      }
+
+      /// <summary>Runs a query on the ERP's database as the PostgreSQL user (alain, or postgres as administrator) and returns its answer.</summary>
+      private static string Psql(string user, string query)
+      {
+         ProcessStartInfo start = user == "postgres"
+            ? new ProcessStartInfo("runuser", "-u postgres -- psql -X -q -tA -d weltador_erp -c \"" + query + "\"")
+            : new ProcessStartInfo("psql", "-X -q -tA -h 127.0.0.1 -U " + user + " -d weltador_erp -c \"" + query + "\"");
+         start.UseShellExecute = false;
+         start.RedirectStandardOutput = true;
+         start.RedirectStandardError = true;
+         start.EnvironmentVariables["PGPASSWORD"] = user;
+         using (Process process = Process.Start(start))
+         {
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, "psql failed: " + process.StandardError.ReadToEnd());
+            return output.Trim();
+         }
+      }
+   }
+}
+
+namespace Weltador.Cloud.BaseResources
+{
+   /// <summary>The client's side of the server's MetaDataDeployment resource (013 BaseResources): an app version's metadata in the ERP.</summary>
+   public class MetaDataDeployment : Resource
+   {
+      public string AppName { get; set; }
+      public string AppVersion { get; set; }
+      public string SystemId { get; set; }
+      public string AppSecret { get; set; }
+      public bool CreateAppEvents { get; set; }
+      public bool Deployed { get; set; }
+   }
+}
