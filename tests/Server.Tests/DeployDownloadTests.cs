@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Net.Http;
-using System.Xml.Linq;
 using ExampleApp;
-using Weltador.Cloud.AdminDb;
 using Weltador.Cloud.BaseResources;
 using Weltador.Cloud.Downlink.Interface;
 using Weltador.Cloud.ObjectModel;
@@ -47,34 +43,20 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       [Fact]
       public void AnAppVersionOfferedByTheCloudIsDownloadedIntoTheAppsFolder()
       {
-         ServiceInstanceDataSource systems = new ServiceInstanceDataSource();
-         ServiceInstance fixtureSystem = systems.Get(ServerFixture.SYSTEM_ID);
-         string systemID = "downloadtests" + Guid.NewGuid().ToString("N").Substring(0, 8);
-         ServiceInstance system = ServiceInstance.CreateServiceInstance(0, fixtureSystem.service_order_id, "CLOUD", systemID, 0, 0);
-         system.uplink_certificate = fixtureSystem.uplink_certificate;
-         List<ServiceInstance> registered = systems.Select().Where(s => s.service_instance_status != null).ToList();
          string offered = Path.Combine(mServer.Root, "build", "cloud-apps", "ExampleApp", "2.0.0");
          string downloaded = Path.Combine(mServer.WebRoot, "Apps", "ExampleApp.2.0.0.dll");
-         string cloudUrl = ((string)XDocument.Load(Path.Combine(mServer.WebRoot, "Web.config")).Descendants("add")
-            .First(a => (string)a.Attribute("key") == "CloudBaseUrl").Attribute("value")).TrimEnd('/');
          try
          {
             Directory.CreateDirectory(offered);
             File.Copy(typeof(ExampleOrder).Assembly.Location, Path.Combine(offered, "ExampleApp.dll"), true);
-            // the portal registers and downloads for one system at a time
-            foreach (ServiceInstance other in registered)
-            {
-               other.service_instance_status = null;
-               systems.Update(other);
-            }
-            systems.Insert(system);
 
+            using (DeviceLogCloudTests.CloudStandIn cloud = new DeviceLogCloudTests.CloudStandIn(mServer))
+            using (DeviceLogCloudTests.LoneCloudSystem system = new DeviceLogCloudTests.LoneCloudSystem("downloadtests"))
             using (PortalSession session = PortalSession.SignIn(mServer))
-            using (HttpClient cloud = new HttpClient())
             {
                session.PostBack("CloudConnectionRegistration.aspx", session.Get("CloudConnectionRegistration.aspx"), "ButtonRegister",
-                  new Dictionary<string, string>() { { "DropDownListSystems", systemID } });
-               cloud.PostAsync(cloudUrl + "/admin/approve?SystemID=" + systemID, new StringContent("")).Result.EnsureSuccessStatusCode();
+                  new Dictionary<string, string>() { { "DropDownListSystems", system.SystemID } });
+               cloud.Approve(system.SystemID);
 
                string html = session.Get("AppResourceDownload.aspx");
                Assert.Contains("id=\"" + PortalSession.CONTENT.Replace('$', '_') + "ExampleApp_2.0.0\"", html);
@@ -88,22 +70,6 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          {
             File.Delete(downloaded);
             Directory.Delete(offered, true);
-            ServiceInstance stored = systems.Get(systemID);
-            if (stored != null)
-            {
-               InstanceAppConfigurationDataSource configurations = new InstanceAppConfigurationDataSource();
-               foreach (InstanceAppConfiguration configuration in configurations.SelectForSystemId(systemID).ToList())
-               {
-                  configurations.Delete(configuration);
-               }
-               systems.Delete(stored);
-            }
-            foreach (ServiceInstance other in registered)
-            {
-               ServiceInstance current = systems.Get(other.cloud_installation_id);
-               current.service_instance_status = other.service_instance_status;
-               systems.Update(current);
-            }
          }
       }
 

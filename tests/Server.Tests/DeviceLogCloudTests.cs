@@ -109,55 +109,19 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       public void CloudConnectionRegistrationSendsTheSystemToTheCloudForApproval()
       {
          ServiceInstanceDataSource systems = new ServiceInstanceDataSource();
-         ServiceInstance fixtureSystem = systems.Get(ServerFixture.SYSTEM_ID);
-         string systemID = "cloudtests" + Guid.NewGuid().ToString("N").Substring(0, 8);
-         ServiceInstance system = ServiceInstance.CreateServiceInstance(0, fixtureSystem.service_order_id, "CLOUD", systemID, 0, 0);
-         system.uplink_certificate = fixtureSystem.uplink_certificate;
-         List<ServiceInstance> registered = systems.Select().Where(s => s.service_instance_status != null).ToList();
          using (CloudStandIn cloud = new CloudStandIn(mServer))
+         using (LoneCloudSystem system = new LoneCloudSystem("cloudtests"))
+         using (PortalSession session = PortalSession.SignIn(mServer))
          {
-            try
-            {
-               // the page registers one system at a time
-               foreach (ServiceInstance other in registered)
-               {
-                  other.service_instance_status = null;
-                  systems.Update(other);
-               }
-               systems.Insert(system);
+            string html = session.PostBack("CloudConnectionRegistration.aspx", session.Get("CloudConnectionRegistration.aspx"), "ButtonRegister",
+               new Dictionary<string, string>() { { "DropDownListSystems", system.SystemID } });
+            Assert.DoesNotContain(CloudStandIn.ERROR_TITLE, html);
+            Assert.Equal("RegPending", systems.Get(system.SystemID).service_instance_status);
+            Assert.Contains("The registration with the WELTADOR Cloud is pending.", session.Get("CloudConnectionRegistration.aspx"));
 
-               using (PortalSession session = PortalSession.SignIn(mServer))
-               {
-                  string html = session.PostBack("CloudConnectionRegistration.aspx", session.Get("CloudConnectionRegistration.aspx"), "ButtonRegister",
-                     new Dictionary<string, string>() { { "DropDownListSystems", systemID } });
-                  Assert.DoesNotContain(CloudStandIn.ERROR_TITLE, html);
-                  Assert.Equal("RegPending", systems.Get(systemID).service_instance_status);
-                  Assert.Contains("The registration with the WELTADOR Cloud is pending.", session.Get("CloudConnectionRegistration.aspx"));
+            cloud.Approve(system.SystemID);
 
-                  cloud.Approve(systemID);
-
-                  Assert.Contains("The System: '" + systemID + "' is connected to WELTADOR Cloud.", session.Get("CloudConnectionRegistration.aspx"));
-               }
-            }
-            finally
-            {
-               ServiceInstance stored = systems.Get(systemID);
-               if (stored != null)
-               {
-                  InstanceAppConfigurationDataSource configurations = new InstanceAppConfigurationDataSource();
-                  foreach (InstanceAppConfiguration configuration in configurations.SelectForSystemId(systemID).ToList())
-                  {
-                     configurations.Delete(configuration);
-                  }
-                  systems.Delete(stored);
-               }
-               foreach (ServiceInstance other in registered)
-               {
-                  ServiceInstance current = systems.Get(other.cloud_installation_id);
-                  current.service_instance_status = other.service_instance_status;
-                  systems.Update(current);
-               }
-            }
+            Assert.Contains("The System: '" + system.SystemID + "' is connected to WELTADOR Cloud.", session.Get("CloudConnectionRegistration.aspx"));
          }
       }
 
@@ -215,10 +179,65 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       /// <summary>
+      /// A new system of the fixture's customer, the only one with a cloud status (the portal registers and downloads
+      /// for one system at a time); on Dispose it is removed with its app configurations and the other systems get
+      /// their statuses back.
+      /// </summary>
+      internal sealed class LoneCloudSystem : IDisposable
+      {
+         public readonly string SystemID;
+         private readonly ServiceInstanceDataSource mSystems = new ServiceInstanceDataSource();
+         private readonly List<ServiceInstance> mRegistered;
+
+         public LoneCloudSystem(string prefix)
+         {
+            ServiceInstance fixtureSystem = mSystems.Get(ServerFixture.SYSTEM_ID);
+            SystemID = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+            ServiceInstance system = ServiceInstance.CreateServiceInstance(0, fixtureSystem.service_order_id, "CLOUD", SystemID, 0, 0);
+            system.uplink_certificate = fixtureSystem.uplink_certificate;
+            mRegistered = mSystems.Select().Where(s => s.service_instance_status != null).ToList();
+            try
+            {
+               foreach (ServiceInstance other in mRegistered)
+               {
+                  other.service_instance_status = null;
+                  mSystems.Update(other);
+               }
+               mSystems.Insert(system);
+            }
+            catch
+            {
+               Dispose();
+               throw;
+            }
+         }
+
+         public void Dispose()
+         {
+            ServiceInstance stored = mSystems.Get(SystemID);
+            if (stored != null)
+            {
+               InstanceAppConfigurationDataSource configurations = new InstanceAppConfigurationDataSource();
+               foreach (InstanceAppConfiguration configuration in configurations.SelectForSystemId(SystemID).ToList())
+               {
+                  configurations.Delete(configuration);
+               }
+               mSystems.Delete(stored);
+            }
+            foreach (ServiceInstance other in mRegistered)
+            {
+               ServiceInstance current = mSystems.Get(other.cloud_installation_id);
+               current.service_instance_status = other.service_instance_status;
+               mSystems.Update(current);
+            }
+         }
+      }
+
+      /// <summary>
       /// The WELTADOR Cloud stand-in at the server's CloudBaseUrl: the one running there, or one started for the test
       /// (with the customer of the fixture's system) and stopped afterwards.
       /// </summary>
-      private sealed class CloudStandIn : IDisposable
+      internal sealed class CloudStandIn : IDisposable
       {
          public const string ERROR_TITLE = "Cloud Connection Error";
          private readonly HttpClient mHttp = new HttpClient();
