@@ -1,7 +1,6 @@
 // Stand-in for IIS's Microsoft.Web.Administration (application pools): each pool is a view on its
 // element of the ServerManager's XML file.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -23,15 +22,14 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// The application pools of the web server.
     /// </summary>
-    public sealed class ApplicationPoolCollection : IEnumerable<ApplicationPool>
+    public sealed class ApplicationPoolCollection : ElementCollection<ApplicationPool>
     {
         private readonly ServerManager manager;
-        private readonly XElement element;
 
         internal ApplicationPoolCollection(ServerManager manager, XElement element)
+            : base(element, "add", p => new ApplicationPool(manager, p))
         {
             this.manager = manager;
-            this.element = element;
         }
 
         /// <summary>The application pool of that name, or null.</summary>
@@ -57,16 +55,6 @@ namespace Microsoft.Web.Administration
                 new XAttribute("state", ObjectState.Started.ToString()));
             element.Add(pool);
             return new ApplicationPool(manager, pool);
-        }
-
-        public IEnumerator<ApplicationPool> GetEnumerator()
-        {
-            return element.Elements("add").Select(p => new ApplicationPool(manager, p)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for IIS's Microsoft.Web.Administration (a site's configuration): a section is the element of
 // that name under the site's element of the ServerManager's XML file (for example <appSettings> with
 // <add key=".." value=".."/> entries).
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -51,23 +50,11 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// The entries of a configuration section.
     /// </summary>
-    public sealed class ConfigurationElementCollection : IEnumerable<ConfigurationElement>
+    public sealed class ConfigurationElementCollection : ElementCollection<ConfigurationElement>
     {
-        private readonly XElement element;
-
         internal ConfigurationElementCollection(XElement element)
+            : base(element, "add", e => new ConfigurationElement(e))
         {
-            this.element = element;
-        }
-
-        public IEnumerator<ConfigurationElement> GetEnumerator()
-        {
-            return element.Elements("add").Select(e => new ConfigurationElement(e)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 

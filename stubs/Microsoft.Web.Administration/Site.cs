@@ -1,7 +1,6 @@
 // Stand-in for IIS's Microsoft.Web.Administration (sites, applications, virtual directories, bindings):
 // each object is a view on its element of the ServerManager's XML file.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -11,15 +10,14 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// The sites of the web server.
     /// </summary>
-    public sealed class SiteCollection : IEnumerable<Site>
+    public sealed class SiteCollection : ElementCollection<Site>
     {
         private readonly ServerManager manager;
-        private readonly XElement element;
 
         internal SiteCollection(ServerManager manager, XElement element)
+            : base(element, "site", s => new Site(manager, s))
         {
             this.manager = manager;
-            this.element = element;
         }
 
         /// <summary>The site of that name, or null.</summary>
@@ -56,16 +54,6 @@ namespace Microsoft.Web.Administration
                         new XAttribute("bindingInformation", bindingInformation))));
             element.Add(site);
             return new Site(manager, site);
-        }
-
-        public IEnumerator<Site> GetEnumerator()
-        {
-            return element.Elements("site").Select(s => new Site(manager, s)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -127,28 +115,16 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// The applications of a site.
     /// </summary>
-    public sealed class ApplicationCollection : IEnumerable<Application>
+    public sealed class ApplicationCollection : ElementCollection<Application>
     {
-        private readonly XElement site;
-
         internal ApplicationCollection(XElement site)
+            : base(site, "application", a => new Application(a))
         {
-            this.site = site;
         }
 
         public Application this[int index]
         {
             get { return this.ElementAt(index); }
-        }
-
-        public IEnumerator<Application> GetEnumerator()
-        {
-            return site.Elements("application").Select(a => new Application(a)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -179,28 +155,16 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// The virtual directories of an application.
     /// </summary>
-    public sealed class VirtualDirectoryCollection : IEnumerable<VirtualDirectory>
+    public sealed class VirtualDirectoryCollection : ElementCollection<VirtualDirectory>
     {
-        private readonly XElement application;
-
         internal VirtualDirectoryCollection(XElement application)
+            : base(application, "virtualDirectory", v => new VirtualDirectory(v))
         {
-            this.application = application;
         }
 
         public VirtualDirectory this[int index]
         {
             get { return this.ElementAt(index); }
-        }
-
-        public IEnumerator<VirtualDirectory> GetEnumerator()
-        {
-            return application.Elements("virtualDirectory").Select(v => new VirtualDirectory(v)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
@@ -226,13 +190,11 @@ namespace Microsoft.Web.Administration
     /// <summary>
     /// The bindings of a site.
     /// </summary>
-    public sealed class BindingCollection : IEnumerable<Binding>
+    public sealed class BindingCollection : ElementCollection<Binding>
     {
-        private readonly XElement element;
-
         internal BindingCollection(XElement element)
+            : base(element, "binding", b => new Binding(b))
         {
-            this.element = element;
         }
 
         /// <summary>
@@ -245,16 +207,6 @@ namespace Microsoft.Web.Administration
                 new XAttribute("bindingInformation", bindingInformation));
             element.Add(binding);
             return new Binding(binding);
-        }
-
-        public IEnumerator<Binding> GetEnumerator()
-        {
-            return element.Elements("binding").Select(b => new Binding(b)).GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
     }
 
