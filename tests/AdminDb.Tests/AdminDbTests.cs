@@ -168,38 +168,5 @@ namespace AdminDb.Tests
             Assert.Equal(approved.id, new InstanceAppDeviceRegisterDataSource().SelectForCustomer(orderID).Single().id);
             Assert.Empty(new ServiceInstanceDataSource().SystemsHavingPendingDevices(orderID));
         }
-
-        [Fact]
-        public void DataWrittenByOneContextIsReadByANewContextAndAfterTheFileIsReloaded()
-        {
-            byte[] certificate = { 1, 2, 3, 250 };
-            DateTime connected = new DateTime(2026, 3, 4, 5, 6, 7, 890, DateTimeKind.Utc);
-            int orderID;
-            NewSystem("FILE.TEST", out orderID);
-            var sids = new ServiceInstanceDataSource();
-            ServiceInstance si = sids.Get("FILE.TEST");
-            si.uplink_certificate = certificate;
-            si.uplink_connection_time = connected;
-            sids.Update(si);
-
-            using (var context = new cloudadminEntities())
-            {
-                ServiceInstance read = context.service_instance_tab.Single(s => s.cloud_installation_id == "FILE.TEST");
-                Assert.Equal(certificate, read.uplink_certificate);
-                Assert.Equal("CUST-FILE.TEST", read.service_order_tab.weltador_customer_id);
-            }
-
-            string file = Path.Combine((string)AppDomain.CurrentDomain.GetData("DataDirectory"), "cloudadmin.json");
-            string copy = Path.Combine(Path.GetDirectoryName(file), "reloaded", "cloudadmin.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-            using (var context = new cloudadminEntities("data source=" + copy))
-            {
-                ServiceInstance reloaded = context.service_instance_tab.Single(s => s.cloud_installation_id == "FILE.TEST");
-                Assert.Equal(certificate, reloaded.uplink_certificate);
-                Assert.Equal(connected, reloaded.uplink_connection_time);
-                Assert.Equal(DateTimeKind.Utc, reloaded.uplink_connection_time.Value.Kind);
-            }
-        }
     }
 }

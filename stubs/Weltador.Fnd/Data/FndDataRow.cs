@@ -72,14 +72,15 @@ namespace Weltador.Fnd.Data
         }
 
         /// <summary>
-        /// Adds an attribute (or replaces the attribute of that name).
+        /// Adds an attribute (or replaces the attribute of that name); returns the added attribute.
         /// </summary>
-        public void Add(string name, FndAttribute attribute)
+        public FndAttribute Add(string name, FndAttribute attribute)
         {
             if (name == null) throw new ArgumentNullException("name");
             if (attribute == null) throw new ArgumentNullException("attribute");
             if (mColumns.IndexOf(name) < 0) mColumns.Append(name, attribute.ColumnType);
             mValues[name] = attribute;
+            return attribute;
         }
 
         /// <summary>

@@ -122,7 +122,7 @@ namespace Weltador.Cloud.AppBase
                 if (!fieldPair.Second.IgnoreInServerCalls && mModifiedFields.Contains(columnName))
                 {
                     FndAttribute filter = CreateAttributeFromProperty(fieldPair.First);
-                    requestBody.Add(columnName, filter);
+                    filter = requestBody.Add(columnName, filter);
                     filter.Existent = true;
                     if (newRow || (!fieldPair.Second.Key && !fieldPair.Second.ParentKey))
                     {

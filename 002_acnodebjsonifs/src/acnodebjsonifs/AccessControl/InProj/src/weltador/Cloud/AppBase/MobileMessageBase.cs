@@ -204,7 +204,7 @@ namespace Weltador.Cloud.AppBase
                 {
                     String paramName = parameter.Second.ParameterName;
                     FndAttribute filter = CreateAttributeFromProperty(parameter.First);
-                    requestBody.Add(paramName, filter);
+                    filter = requestBody.Add(paramName, filter);
                     filter.SetDirty();
                 }
                 requestBody.RowState = FndDataRowState.Unchanged;
