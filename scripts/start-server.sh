@@ -10,6 +10,9 @@
 #   TAS_ERP_URL       its ERP application server URL (default http://localhost:58080, as the installer)
 #   TAS_CLOUD_URL     the WELTADOR Cloud's URL, setting CloudBaseUrl (default http://127.0.0.1:TAS_PORT + 2, where
 #                     the cloud stand-in stubs/WeltadorCloud is started when nothing answers there)
+#   TAS_AUTHENTICATE_URL  the machine's Authenticate service (the portal's local administrators; default
+#                     http://127.0.0.1:TAS_PORT + 3/Authenticate.svc, where the stand-in stubs/Authenticate is started
+#                     when nothing answers there)
 #   TAS_SKIP_BUILD=1  lay out what is built already
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -19,6 +22,7 @@ fastcgi_port="${TAS_FASTCGI_PORT:-$((port + 1))}"
 system_id="${TAS_SYSTEM_ID:-$(hostname | tr '[:upper:]' '[:lower:]')}"
 erp_url="${TAS_ERP_URL:-http://localhost:58080}"
 cloud_url="${TAS_CLOUD_URL:-http://127.0.0.1:$((port + 2))}"
+authenticate_url="${TAS_AUTHENTICATE_URL:-http://127.0.0.1:$((port + 3))/Authenticate.svc}"
 url="http://127.0.0.1:${port}"
 web="$root/build/web"
 run="$root/build/run"
@@ -38,6 +42,7 @@ if [ "${TAS_SKIP_BUILD:-}" != "1" ]; then
    dotnet build -nologo -v q 014_ServerRole/FirstSystem/Weltador.TouchApps.OnPremise.FirstSystem.csproj
    dotnet build -nologo -v q tests/ExampleApp/ExampleApp.csproj
    dotnet build -nologo -v q stubs/WeltadorCloud/WeltadorCloud.csproj
+   dotnet build -nologo -v q stubs/Authenticate/Authenticate.csproj
 fi
 
 # The web root: markup and config, the web application's assemblies in bin/, the apps in Apps/.
@@ -51,7 +56,8 @@ cp 014_ServerRole/web/Global.asax 014_ServerRole/web/Downlink.svc "$web/"
 find 014_ServerRole/web -maxdepth 1 -type f \( -name '*.aspx' -o -name '*.ascx' -o -name '*.Master' \
    -o -name '*.css' -o -name '*.js' \) -exec cp {} "$web/" \;
 find 014_ServerRole/web -mindepth 1 -maxdepth 1 -type d -exec cp -r {} "$web/" \;
-sed -e "s|@BASE_URL@|$url|g" -e "s|@CLOUD_URL@|$cloud_url|g" 014_ServerRole/web/Web.config > "$web/Web.config"
+sed -e "s|@BASE_URL@|$url|g" -e "s|@CLOUD_URL@|$cloud_url|g" \
+   -e "s|@AUTHENTICATE_URL@|$authenticate_url|g" 014_ServerRole/web/Web.config > "$web/Web.config"
 rm -f "$web/Apps/"*.dll
 cp "$bin/ExampleApp/Debug/ExampleApp.dll" "$web/Apps/"
 
@@ -140,6 +146,11 @@ if ! curl -s -o /dev/null "$cloud_url/"; then
    setsid mono "$bin/WeltadorCloud/Debug/WeltadorCloud.exe" --url "$cloud_url/" --data "$web/App_Data/weltador-cloud.json" \
       --apps "$root/build/cloud-apps" --customer "WELTADOR Customer ID" >> "$log/cloud.out" 2>&1 < /dev/null &
    echo $! > "$run/cloud.pid"
+fi
+# The machine's Authenticate service at the client endpoint's address (local administrators), unless one answers.
+if ! curl -s -o /dev/null "$authenticate_url"; then
+   setsid mono "$bin/Authenticate/Debug/Authenticate.exe" --url "$authenticate_url" >> "$log/authenticate.out" 2>&1 < /dev/null &
+   echo $! > "$run/authenticate.pid"
 fi
 nginx -c "$run/nginx.conf" -p "$run" -g "daemon on;" > "$log/nginx.out" 2>&1 < /dev/null
 

@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Stops the nginx, fastcgi-mono-server4 and WELTADOR Cloud stand-in that scripts/start-server.sh started (their pid files in build/run).
+# Stops the nginx, fastcgi-mono-server4, WELTADOR Cloud and Authenticate stand-ins that scripts/start-server.sh started (their pid files in build/run).
 set -uo pipefail
 cd "$(dirname "$0")/.."
 run="$(pwd)/build/run"
@@ -10,6 +10,10 @@ fi
 if [ -f "$run/cloud.pid" ]; then
    kill "$(cat "$run/cloud.pid")" 2>/dev/null
    rm -f "$run/cloud.pid"
+fi
+if [ -f "$run/authenticate.pid" ]; then
+   kill "$(cat "$run/authenticate.pid")" 2>/dev/null
+   rm -f "$run/authenticate.pid"
 fi
 if [ -f "$run/fastcgi.pid" ]; then
    pid="$(cat "$run/fastcgi.pid")"

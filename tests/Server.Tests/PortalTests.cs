@@ -43,18 +43,23 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       [Fact]
-      public void ALocalAdministratorSignInWithoutTheMachineAccountsIsReportedOnThePage()
+      public void ALocalAdministratorOfTheAuthenticateServiceSignsInAndAWrongPasswordIsRefused()
       {
          using (PortalSession session = new PortalSession(mServer))
          {
             string html = session.PostBack("SignIn.aspx", session.Get("SignIn.aspx"), "LoginButton", new Dictionary<string, string>()
             {
-               { "SystemID", "*" }, { "UserName", "root" }, { "Password", "secret" }, { "LocalAdmin", "on" }
+               { "SystemID", "*" }, { "UserName", ".\\Administrator" }, { "Password", "wrong" }, { "LocalAdmin", "on" }
             });
-
             Assert.EndsWith("/SignIn.aspx", session.Uri.AbsolutePath);
-            Assert.Contains("class=\"failureNotification\">Authentication Failed<", html);
-            Assert.Contains("System.DirectoryServices.AccountManagement", html);
+            Assert.Contains("class=\"failureNotification\">Invalid Credentials!<", html);
+
+            html = session.PostBack("SignIn.aspx", html, "LoginButton", new Dictionary<string, string>()
+            {
+               { "SystemID", "*" }, { "UserName", ".\\Administrator" }, { "Password", "admin" }, { "LocalAdmin", "on" }
+            });
+            Assert.EndsWith("/CustomerPortal.aspx", session.Uri.AbsolutePath);
+            Assert.Contains("Local Admin Mode: Administrator", html);
          }
       }
 
