@@ -13,6 +13,10 @@
 #   TAS_AUTHENTICATE_URL  the machine's Authenticate service (the portal's local administrators; default
 #                     http://127.0.0.1:TAS_PORT + 3/Authenticate.svc, where the stand-in stubs/Authenticate is started
 #                     when nothing answers there)
+#   TAS_CACHE_SECRET  the secret of CacheItem calls, setting CacheSecret (default: a new random one)
+#   TAS_ERP_USER, TAS_ERP_PASSWORD  the system's ERP user, as the installer's customer step takes it (default
+#                     IFSMOBILITY/ifsmobility, a user of the ERP seed): the server registers its downlink URL with the ERP
+#   TAS_UPLOAD_USAGE_LOG=1  upload the usage log to the WELTADOR Cloud (the installer's "Upload Usage Log")
 #   TAS_SKIP_BUILD=1  lay out what is built already
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -23,6 +27,11 @@ system_id="${TAS_SYSTEM_ID:-$(hostname | tr '[:upper:]' '[:lower:]')}"
 erp_url="${TAS_ERP_URL:-http://localhost:58080}"
 cloud_url="${TAS_CLOUD_URL:-http://127.0.0.1:$((port + 2))}"
 authenticate_url="${TAS_AUTHENTICATE_URL:-http://127.0.0.1:$((port + 3))/Authenticate.svc}"
+cache_secret="${TAS_CACHE_SECRET:-$(cat /proc/sys/kernel/random/uuid)}"
+erp_user="${TAS_ERP_USER:-IFSMOBILITY}"
+erp_password="${TAS_ERP_PASSWORD:-ifsmobility}"
+upload_usage_log=false
+if [ "${TAS_UPLOAD_USAGE_LOG:-}" = "1" ]; then upload_usage_log=true; fi
 url="http://127.0.0.1:${port}"
 web="$root/build/web"
 run="$root/build/run"
@@ -31,9 +40,9 @@ bin="$root/build/bin"
 
 bash scripts/stop-server.sh
 
-# The ERP stand-in: PostgreSQL with the seed (loaded when the database or the example app's view is missing).
+# The ERP stand-in: PostgreSQL with the seed (loaded when the database, the example app's view or a user is missing).
 bash scripts/start-postgresql.sh
-if [ "$(runuser -u postgres -- psql -X -tA -d weltador_erp -c "SELECT to_regclass('example_order') IS NOT NULL" 2>/dev/null || true)" != "t" ]; then
+if [ "$(runuser -u postgres -- psql -X -tA -d weltador_erp -c "SELECT to_regclass('example_order') IS NOT NULL AND EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'ifsmobility')" 2>/dev/null || true)" != "t" ]; then
    bash stubs/Weltador.Fnd/load-erp-seed.sh
 fi
 
@@ -57,12 +66,14 @@ find 014_ServerRole/web -maxdepth 1 -type f \( -name '*.aspx' -o -name '*.ascx' 
    -o -name '*.css' -o -name '*.js' \) -exec cp {} "$web/" \;
 find 014_ServerRole/web -mindepth 1 -maxdepth 1 -type d -exec cp -r {} "$web/" \;
 sed -e "s|@BASE_URL@|$url|g" -e "s|@CLOUD_URL@|$cloud_url|g" \
-   -e "s|@AUTHENTICATE_URL@|$authenticate_url|g" 014_ServerRole/web/Web.config > "$web/Web.config"
+   -e "s|@AUTHENTICATE_URL@|$authenticate_url|g" \
+   -e "s|@CACHE_SECRET@|$cache_secret|g" -e "s|@MAIL_DIRECTORY@|$root/build/mail|g" 014_ServerRole/web/Web.config > "$web/Web.config"
 rm -f "$web/Apps/"*.dll
 cp "$bin/ExampleApp/Debug/ExampleApp.dll" "$web/Apps/"
 
 # The first service order and system, as the installer makes them.
-mono "$bin/Weltador.TouchApps.OnPremise.FirstSystem/Debug/Weltador.TouchApps.OnPremise.FirstSystem.exe" "$web/App_Data" "$system_id" "$erp_url"
+mono "$bin/Weltador.TouchApps.OnPremise.FirstSystem/Debug/Weltador.TouchApps.OnPremise.FirstSystem.exe" "$web/App_Data" "$system_id" "$erp_url" \
+   "$erp_user" "$erp_password" "$upload_usage_log"
 
 # fastcgi-mono-server4 serves the web root; nginx passes the requests on. For Downlink.svc nginx
 # - sets the Content-Type application/octet-stream: Mono's WCF then hands the body raw to the Stream

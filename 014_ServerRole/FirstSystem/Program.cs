@@ -14,9 +14,11 @@ namespace Weltador.TouchApps.OnPremise.FirstSystem
     /// Gives a fresh admin database its first service order, system and transaction order, as the installer's
     /// Install step does with its defaults (015 Main.SetDefaultData and Main.LoadData): the TouchApps Server
     /// certificate with its key in the key container WELTADOR_TOUCHAPPS_SERVER, customer "WELTADOR Customer ID",
-    /// installation "PROD", the newest applications version, 10000000 transactions for 42 years; the app versions
-    /// the database knows are enabled for the system.
-    /// Usage: FirstSystem.exe &lt;App_Data folder&gt; &lt;system id&gt; &lt;ERP application server URL&gt;
+    /// installation "PROD", the newest applications version, the ERP user and its password (stored encrypted with the
+    /// certificate), 10000000 transactions for 42 years; the app versions the database knows are enabled for the
+    /// system; with "Upload Usage Log" (true) the usage log's upload row, due as the installer computes it.
+    /// Usage: FirstSystem.exe &lt;App_Data folder&gt; &lt;system id&gt; &lt;ERP application server URL&gt; &lt;ERP user&gt;
+    /// &lt;ERP password&gt; &lt;upload usage log: true|false&gt;
     /// A database that has the system already is left as it is.
     /// </summary>
     public static class Program
@@ -25,13 +27,14 @@ namespace Weltador.TouchApps.OnPremise.FirstSystem
         private const string KEY_CONTAINER_NAME = "WELTADOR_TOUCHAPPS_SERVER";
         private const string CUSTOMER_ID = "WELTADOR Customer ID";
         private const string CUSTOMER_NAME = "Name";
-        private const string WELTADOR_USER = "IFSMOBILITY";
+        private const string USAGE_LOG_ID = "Usage Log";
 
         public static int Main(string[] args)
         {
-            if (args.Length != 3)
+            bool uploadUsageLog;
+            if (args.Length != 6 || !bool.TryParse(args[5], out uploadUsageLog))
             {
-                Console.Error.WriteLine("Usage: Weltador.TouchApps.OnPremise.FirstSystem.exe <App_Data folder> <system id> <ERP application server URL>");
+                Console.Error.WriteLine("Usage: Weltador.TouchApps.OnPremise.FirstSystem.exe <App_Data folder> <system id> <ERP application server URL> <ERP user> <ERP password> <upload usage log: true|false>");
                 return 2;
             }
             Directory.CreateDirectory(args[0]);
@@ -62,7 +65,8 @@ namespace Weltador.TouchApps.OnPremise.FirstSystem
             instance.uplink_certificate = certificate;
             instance.key_container_name = KEY_CONTAINER_NAME;
             instance.application_server_url = args[2];
-            instance.weltador_user = WELTADOR_USER;
+            instance.weltador_user = args[3];
+            instance.weltador_password = String.IsNullOrEmpty(args[4]) ? null : EncryptionUtils.EncryptStringWithTASCert(args[4]);
             instances.Insert(instance);
 
             // The app versions the database knows already come to a new system disabled: enable them, as the
@@ -82,6 +86,17 @@ namespace Weltador.TouchApps.OnPremise.FirstSystem
                 TransactionOrder transactionOrder = TransactionOrder.CreateTransactionOrder(0, order.service_order_id, 10000000, 10000000, now.AddYears(42));
                 transactionOrder.start_date = now;
                 transactions.Insert(transactionOrder);
+            }
+
+            // The installer's "Upload Usage Log": due in whole weeks from a fixed reference date (015 Upload.CreateUsageLog).
+            if (uploadUsageLog && new UploadDataSource().Get(USAGE_LOG_ID) == null)
+            {
+                DateTime completedUtc = DateTime.UtcNow;
+                completedUtc = completedUtc.AddTicks(-(completedUtc.Ticks % (TimeSpan.TicksPerMillisecond * 10)));
+                DateTime reference = new DateTime(2016, 1, 2, 4, 0, 0, DateTimeKind.Local).ToUniversalTime();
+                DateTime dueUtc = reference + TimeSpan.FromDays(Math.Ceiling((completedUtc - reference).TotalDays / 7) * 7);
+                CloudadminDataSource.Context.AddToupload_tab(Upload.CreateUpload(USAGE_LOG_ID, dueUtc, completedUtc));
+                CloudadminDataSource.Context.SaveChanges();
             }
 
             Console.WriteLine("System '{0}' of customer '{1}' created.", systemId, CUSTOMER_ID);

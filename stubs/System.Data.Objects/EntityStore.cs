@@ -96,7 +96,10 @@ namespace System.Data.Objects
                                 throw new UpdateException(string.Format("Cannot insert the value NULL into column '{0}', table '{1}'; column does not allow nulls. INSERT fails.", s.Name, change.EntitySetName));
                         }
                         if (change.Type.IdentityKey == null && set.Find(change.Type.CreateKey(change.EntitySetName, change.Row), change.Type) != null)
-                            throw new UpdateException(string.Format("Violation of PRIMARY KEY constraint in '{0}'. Cannot insert duplicate key {1}.", change.EntitySetName, change.Type.CreateKey(change.EntitySetName, change.Row)));
+                        {
+                            string message = string.Format("Violation of PRIMARY KEY constraint in '{0}'. Cannot insert duplicate key {1}.", change.EntitySetName, change.Type.CreateKey(change.EntitySetName, change.Row));
+                            throw new UpdateException(message, SqlServerError(2627, message));
+                        }
                     }
                     else if (set.Find(change.Key, change.Type) == null)
                     {
@@ -294,6 +297,20 @@ namespace System.Data.Objects
         }
 
         #endregion
+
+        /// <summary>
+        /// The SqlException that SQL Server's provider puts inside an UpdateException (its callers read the error number,
+        /// e.g. 2627 for a duplicate key); Mono's System.Data makes it only through its internal members.
+        /// </summary>
+        private static Exception SqlServerError(int number, string message)
+        {
+            const System.Reflection.BindingFlags Internal = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            object error = Activator.CreateInstance(typeof(SqlClient.SqlError), Internal, null, new object[] { number, (byte)1, (byte)14, "", message, "", 0, null }, null);
+            SqlClient.SqlErrorCollection errors = (SqlClient.SqlErrorCollection)Activator.CreateInstance(typeof(SqlClient.SqlErrorCollection), true);
+            typeof(SqlClient.SqlErrorCollection).GetMethod("Add", Internal).Invoke(errors, new[] { error });
+            return (Exception)typeof(SqlClient.SqlException).GetMethod("CreateException", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static,
+                null, new[] { typeof(SqlClient.SqlErrorCollection), typeof(string) }, null).Invoke(null, new object[] { errors, "" });
+        }
     }
 
     /// <summary>

@@ -53,7 +53,8 @@ CREATE TABLE fnd_user_tab (
 );
 INSERT INTO fnd_user_tab (identity, description, active) VALUES
    ('ALAIN', 'Alain Dufresne', 'TRUE'),
-   ('SARAH', 'Sarah Lindqvist', 'TRUE');
+   ('SARAH', 'Sarah Lindqvist', 'TRUE'),
+   ('IFSMOBILITY', 'Touch Apps Server', 'TRUE');
 
 DROP VIEW IF EXISTS fnd_user CASCADE;
 CREATE VIEW fnd_user AS

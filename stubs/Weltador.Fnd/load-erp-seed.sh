@@ -1,6 +1,6 @@
 #!/bin/bash
 # Stand-in for the Weltador.Fnd ERP access provider: (re)creates the ERP database weltador_erp on the
-# local PostgreSQL, with the ERP users as login roles (ALAIN/alain, SARAH/sarah, members of erp_users),
+# local PostgreSQL, with the ERP users as login roles (ALAIN/alain, SARAH/sarah and the Touch Apps Server's IFSMOBILITY/ifsmobility, members of erp_users),
 # and loads erp-seed.sql beside this script. Run as root.
 set -euo pipefail
 
@@ -29,11 +29,15 @@ BEGIN
    IF NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'sarah') THEN
       CREATE ROLE sarah LOGIN;
    END IF;
+   IF NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'ifsmobility') THEN
+      CREATE ROLE ifsmobility LOGIN;
+   END IF;
 END
 $$;
 ALTER ROLE alain LOGIN PASSWORD 'alain';
 ALTER ROLE sarah LOGIN PASSWORD 'sarah';
-GRANT erp_users TO alain, sarah;
+ALTER ROLE ifsmobility LOGIN PASSWORD 'ifsmobility';
+GRANT erp_users TO alain, sarah, ifsmobility;
 DROP DATABASE IF EXISTS weltador_erp WITH (FORCE);
 CREATE DATABASE weltador_erp;
 SQL

@@ -4,6 +4,7 @@ using System.Text;
 using Weltador.Cloud.ObjectModel;
 
 [assembly: AppVersion(Name = "ExampleApp", Major = 1, Minor = 0, Revision = 0)]
+[assembly: AppSettings(DeviceRegisterEnabled = true, SupportsMandatoryTwoFactorAuthentication = true)]
 
 namespace ExampleApp
 {
@@ -13,6 +14,7 @@ namespace ExampleApp
     /// description of the order given by the query parameter OrderNo as text. Each call is logged.
     /// </summary>
     [View("EXAMPLE_ORDER")]
+    [SecurityObject("EXAMPLE_ORDER", SecurityObjectType.View, true)]
     public class ExampleOrder : Resource
     {
         private const string PACKAGE = "Example_Order_API";

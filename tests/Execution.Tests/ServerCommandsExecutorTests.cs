@@ -77,9 +77,9 @@ namespace Weltador.Cloud.Scripting.Execution.Tests
 
          Execute("ALAIN", "erp://select", select);
 
-         Assert.Equal(2, select.ResultSet.RowCount);
+         Assert.Equal(3, select.ResultSet.RowCount);
          Assert.Equal("ALAIN", select.ResultSet[0, "IDENTITY"]);
-         Assert.Equal("Sarah Lindqvist", select.ResultSet[1, "DESCRIPTION"]);
+         Assert.Equal("Sarah Lindqvist", select.ResultSet[2, "DESCRIPTION"]);
       }
 
       [Fact]

@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Weltador.Cloud.Downlink.Interface;
+using Weltador.Cloud.ObjectModel.Exceptions;
 using Xunit;
 using HttpMethod = System.Net.Http.HttpMethod;
 
@@ -17,6 +18,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
    {
       private const string PAGE = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
       private const string APP_BOX = "ExampleApp1.0.0";
+      private const string DETAIL = "AppConfigDetail.aspx?app_name=ExampleApp&version=1.0.0&system_id=" + ServerFixture.SYSTEM_ID;
 
       private readonly ServerFixture mServer;
 
@@ -26,8 +28,9 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       [Fact]
-      public void AnAppVersionIsDisabledAfterConfirmationAndEnabledAgain()
+      public void AnAppVersionIsDisabledAfterConfirmationAndEnabledAgainOnceItsMetaDataIsDeployed()
       {
+         DeployDownloadTests.Psql("postgres", "DELETE FROM mobile_application_version_tab WHERE app_name = 'ExampleApp'");
          using (PortalSession session = PortalSession.SignIn(mServer))
          {
             string html = session.PostBack(PAGE, session.Get(PAGE), APP_BOX, new Dictionary<string, string>() { { APP_BOX, null } });
@@ -38,18 +41,37 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
             Assert.False(AppBoxChecked(html));
 
             html = session.PostBack(PAGE, html, APP_BOX, new Dictionary<string, string>() { { APP_BOX, "on" } });
+            Assert.EndsWith("/MetaValidation.aspx", session.Uri.AbsolutePath);
+            Assert.Contains("Meta Data must be deployed.", html);
+
+            html = session.PostBack(PAGE, DeployMeta(session), APP_BOX, new Dictionary<string, string>() { { APP_BOX, "on" } });
             Assert.True(AppBoxChecked(html));
          }
       }
 
       [Fact]
-      public void MandatoryTwoFactorCannotBeSetForAnAppThatDoesNotSupportIt()
+      public void MandatoryTwoFactorOfAnAppRefusesASessionOfOneFactor()
       {
          using (PortalSession session = PortalSession.SignIn(mServer))
          {
+            SaveConfiguration(session, "example-app-hub"); // the flag applies to a saved configuration
             string html = session.Get(PAGE);
+            string box = Regex.Match(html, "option=\"mandatory_tfa\"><input id=\"[^\"]*\" type=\"checkbox\" name=\"([^\"]*)\"").Groups[1].Value;
+            session.PostBack(PAGE, html, box, new Dictionary<string, string>() { { box, "on" } });
+            try
+            {
+               HttpRequestMessage request = mServer.Request(HttpMethod.Post, "resource/ExampleApp.ExampleOrder?pageSize=1&page=0", mServer.Connect("SARAH", "sarah").SessionID);
+               request.Content = new StringContent("{}");
+               HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
 
-            Assert.Matches("option=\"mandatory_tfa\"><input [^>]*disabled=\"disabled\"", html);
+               Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+               Assert.StartsWith(CloudAuthorizationException.ErrorType.TwoFactorAuthenticationRequired + ":",
+                  string.Join("", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader)));
+            }
+            finally
+            {
+               session.PostBack(PAGE, session.Get(PAGE), box, new Dictionary<string, string>() { { box, null } });
+            }
          }
       }
 
@@ -119,16 +141,25 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       [Fact]
-      public void TheConfigurationPageOfAnAppGoesBackToTheAppConfiguration()
+      public void TheConfigurationOfAnAppIsSavedAndBackGoesToTheAppConfiguration()
       {
          using (PortalSession session = PortalSession.SignIn(mServer))
          {
-            string page = "AppConfigDetail.aspx?app_name=ExampleApp&version=1.0.0&system_id=" + ServerFixture.SYSTEM_ID;
-            string html = session.Get(page);
+            string html = session.Get(DETAIL);
             Assert.Contains("Configure ExampleApp 1.0.0", html);
+            try
+            {
+               SaveConfiguration(session, "server-tests-hub");
 
-            session.PostBack(page, html, "btnBack");
+               html = session.Get(DETAIL);
+               Assert.Contains("<td>Notification hub path</td><td><input type=\"text\" value=\"server-tests-hub\"", html);
+            }
+            finally
+            {
+               SaveConfiguration(session, "example-app-hub");
+            }
 
+            session.PostBack(DETAIL, session.Get(DETAIL), "btnBack");
             Assert.Equal("/" + PAGE, session.Uri.PathAndQuery);
          }
       }
@@ -165,6 +196,22 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
             Assert.EndsWith("/CustomerPortal.aspx", session.Uri.AbsolutePath);
          }
+      }
+
+      /// <summary>Saves the example app's configuration on AppConfigDetail with the notification hub path.</summary>
+      private static void SaveConfiguration(PortalSession session, string hubPath)
+      {
+         string html = session.Get(DETAIL);
+         string box = Regex.Match(html, "<td>Notification hub path</td><td><input type=\"text\" value=\"[^\"]*\" name=\"([^\"]*)\"").Groups[1].Value;
+         session.PostBack(DETAIL, html, "btnSave", new Dictionary<string, string>() { { box, hubPath } });
+      }
+
+      /// <summary>Clicks the example app's "Deploy Meta" on AppConfig and returns the page it answers with.</summary>
+      internal static string DeployMeta(PortalSession session)
+      {
+         string html = session.Get(PAGE);
+         string link = Regex.Match(html, "app_name=\"ExampleApp\" version=\"1.0.0\" command=\"deployMeta\" href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;").Groups[1].Value;
+         return session.PostBack(PAGE, html, link);
       }
 
       private static bool AppBoxChecked(string html)

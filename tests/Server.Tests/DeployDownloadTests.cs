@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using ExampleApp;
-using Weltador.Cloud.BaseResources;
-using Weltador.Cloud.Downlink.Interface;
-using Weltador.Cloud.ObjectModel;
 using Xunit;
 
 namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
@@ -27,16 +24,13 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       [Fact]
       public void DeployMetaTellsTheErpTheAppVersionsMetadata()
       {
-         // what AppConfig's "Deploy Meta" puts through the signed-in user's connection (the page offers it for apps
-         // with the AppSettings attribute only; the example app has none)
          Psql("postgres", "DELETE FROM mobile_application_version_tab WHERE app_name = 'ExampleApp'");
-         CloudConnection connection = mServer.Connect("ALAIN", "alain");
-         MetaDataDeployment deployment = new MetaDataDeployment() { AppName = "ExampleApp", AppVersion = "1.0.0", SystemId = ServerFixture.SYSTEM_ID, AppSecret = "FNDMOB", CreateAppEvents = true };
-         Assert.False(connection.GetOne(deployment).Deployed);
+         using (PortalSession session = PortalSession.SignIn(mServer))
+         {
+            string html = AppConfigTests.DeployMeta(session);
 
-         connection.Put(deployment);
-
-         Assert.True(connection.GetOne(deployment).Deployed);
+            Assert.Contains("ShowMessage(this, 'Deploy Meta','Deployment completed successfully.');", html);
+         }
          Assert.Equal("t", Psql("alain", "SELECT managemobileapplication.isappmetadeployed('ExampleApp', '" + typeof(ExampleOrder).Assembly.GetName().Version + "')"));
       }
 
@@ -74,7 +68,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       /// <summary>Runs a query on the ERP's database as the PostgreSQL user (alain, or postgres as administrator) and returns its answer.</summary>
-      private static string Psql(string user, string query)
+      internal static string Psql(string user, string query)
       {
          ProcessStartInfo start = user == "postgres"
             ? new ProcessStartInfo("runuser", "-u postgres -- psql -X -q -tA -d weltador_erp -c \"" + query + "\"")
@@ -91,19 +85,5 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
             return output.Trim();
          }
       }
-   }
-}
-
-namespace Weltador.Cloud.BaseResources
-{
-   /// <summary>The client's side of the server's MetaDataDeployment resource (013 BaseResources): an app version's metadata in the ERP.</summary>
-   public class MetaDataDeployment : Resource
-   {
-      public string AppName { get; set; }
-      public string AppVersion { get; set; }
-      public string SystemId { get; set; }
-      public string AppSecret { get; set; }
-      public bool CreateAppEvents { get; set; }
-      public bool Deployed { get; set; }
    }
 }

@@ -4,12 +4,17 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
+using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using ExampleApp;
 using Weltador.Cloud.AdminDb;
+using Weltador.Cloud.Downlink.Interface;
+using Weltador.Cloud.ObjectModel.Exceptions;
 using Xunit;
+using HttpMethod = System.Net.Http.HttpMethod;
 
 namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 {
@@ -29,7 +34,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       [Fact]
-      public void DeviceApprovalRejectsOneDeviceAndApproveAllApprovesThePendingOnes()
+      public void DeviceApprovalRejectsOneDeviceThatIsThenRefusedWithAMailAndApproveAllApprovesThePendingOnes()
       {
          ServiceInstanceDataSource systems = new ServiceInstanceDataSource();
          ServiceInstance system = systems.Get(ServerFixture.SYSTEM_ID);
@@ -37,37 +42,50 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
          InstanceAppDeviceRegister first = Pending(system, "first-" + tag), second = Pending(system, "second-" + tag);
          string page = "DeviceApproval.aspx?systemID=" + ServerFixture.SYSTEM_ID;
-         try
+         string appConfig = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
+         using (PortalSession session = PortalSession.SignIn(mServer))
          {
-            system.device_approval = DeviceApprovalUsage.AppBased.ToString();
-            systems.Update(system);
-            register.Insert(first);
-            register.Insert(second);
-
-            using (PortalSession session = PortalSession.SignIn(mServer))
+            try
             {
-               string html = session.Get(page);
+               // AppConfig: device approval for the system, and approval required for the example app
+               string html = session.PostBack(appConfig, session.Get(appConfig), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", "on" } });
+               ApprovalRequired(session, true);
+               register.Insert(first);
+               register.Insert(second);
+
+               html = session.Get(page);
                string reject = Regex.Match(html, "<td>" + first.device_id + "</td>.*?&#39;(REJECT\\$\\d+)&#39;", RegexOptions.Singleline).Groups[1].Value;
                html = session.PostBack(page, html, "GridViewDeviceRegister", null, reject);
                session.PostBack(page, html, "approveButton");
-            }
 
-            Assert.Equal(DeviceApprovalStatus.Rejected.ToString(), Status(first));
-            Assert.Equal(DeviceApprovalStatus.Approved.ToString(), Status(second));
-         }
-         finally
-         {
-            foreach (InstanceAppDeviceRegister device in new[] { first, second })
-            {
-               InstanceAppDeviceRegister stored = register.Get(system.service_instance_id, device.app_name, device.device_id, device.user_id);
-               if (stored != null)
-               {
-                  register.Delete(stored);
-               }
+               Assert.Equal(DeviceApprovalStatus.Rejected.ToString(), Status(first));
+               Assert.Equal(DeviceApprovalStatus.Approved.ToString(), Status(second));
+
+               // the rejected device signs in: refused, and the rejection mail is written to the pickup folder
+               HttpRequestMessage signIn = mServer.Request(HttpMethod.Post, "resource/Weltador.Cloud.BaseResources.AuthenticationDummy?pageSize=10&page=0",
+                  "authenticate:" + ServerFixture.SYSTEM_ID + "^SARAH^" + mServer.EncryptPassword("sarah"));
+               signIn.Headers.Remove(WELTADORCloudHttpHeaderFields.AppInfoHeader);
+               signIn.Headers.Add(WELTADORCloudHttpHeaderFields.AppInfoHeader, "ExampleApp^" + first.device_id + "^Android^13^1.0.0");
+               HttpResponseMessage response = mServer.Http.SendAsync(signIn).Result;
+
+               Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+               Assert.StartsWith(CloudAuthorizationException.ErrorType.DeviceRejected + ":", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+               Assert.Contains(Directory.GetFiles(Path.Combine(mServer.Root, "build", "mail"), "*.eml"), mail => Encoding.UTF8.GetString(Convert.FromBase64String(
+                  Regex.Match(File.ReadAllText(mail), "text/html.*?base64\\s+([A-Za-z0-9+/=\\s]+)", RegexOptions.Singleline).Groups[1].Value)).Contains(first.device_id));
             }
-            system = systems.Get(ServerFixture.SYSTEM_ID);
-            system.device_approval = null;
-            systems.Update(system);
+            finally
+            {
+               foreach (InstanceAppDeviceRegister device in new[] { first, second })
+               {
+                  InstanceAppDeviceRegister stored = register.Get(system.service_instance_id, device.app_name, device.device_id, device.user_id);
+                  if (stored != null)
+                  {
+                     register.Delete(stored);
+                  }
+               }
+               ApprovalRequired(session, false);
+               session.PostBack(appConfig, session.Get(appConfig), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", null } });
+            }
          }
       }
 
@@ -129,6 +147,19 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       {
          return InstanceAppDeviceRegister.CreateInstanceAppDeviceRegister(0, system.service_instance_id, "ExampleApp", "SARAH", deviceID,
             DeviceApprovalStatus.PendingApproval.ToString(), CloudadminDataSource.NowUtc, "System", "Android", "OS: Android - 13. Client Version: 1.0.0.");
+      }
+
+      /// <summary>Sets AppConfig's "Approval Required" of the example app (a link that turns it over).</summary>
+      private static void ApprovalRequired(PortalSession session, bool required)
+      {
+         string page = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
+         string html = session.Get(page);
+         Match row = Regex.Match(html, "class=\"(checkBoxButton|checkBoxButtonClicked)\" href=\"javascript:__doPostBack\\(&#39;[^&]*GridViewInstanceAppApprovalConfiguration&#39;,&#39;(CHECK\\$\\d+)&#39;\\)\"[^<]*</a></td><td>ExampleApp<");
+         Assert.True(row.Success, "AppConfig lists no device approval row of ExampleApp.");
+         if ((row.Groups[1].Value == "checkBoxButton") != required)
+         {
+            session.PostBack(page, html, "GridViewInstanceAppApprovalConfiguration", null, row.Groups[2].Value);
+         }
       }
 
       private static string Status(InstanceAppDeviceRegister device)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using ExampleApp;
+using Newtonsoft.Json.Linq;
 using Weltador.Cloud.AdminDb;
 using Weltador.Cloud.Downlink.Interface;
 using Weltador.Cloud.ObjectModel.Exceptions;
@@ -137,6 +138,52 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          Assert.Equal("*", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
          Assert.Equal("PUT, POST, DELETE, OPTIONS", response.Headers.GetValues("Access-Control-Allow-Methods").Single());
          Assert.Equal("x-weltadorcloud-authorization", response.Headers.GetValues("Access-Control-Allow-Headers").Single());
+      }
+
+      [Fact]
+      public void CacheItemAnswersOnlyACallWithTheCacheSecret()
+      {
+         foreach (string secret in new[] { ServerFixture.CACHE_SECRET, "wrong" })
+         {
+            HttpRequestMessage request = mServer.Request(HttpMethod.Post, "resource/Weltador.Cloud.BaseResources.CacheItem?pageSize=10&page=0", null);
+            request.Content = new StringContent("{\"Region\":\"server-tests\",\"Secret\":\"" + secret + "\"}");
+
+            HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
+
+            if (secret == ServerFixture.CACHE_SECRET)
+            {
+               Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            }
+            else
+            {
+               Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+               Assert.StartsWith(CloudAuthorizationException.ErrorType.Authentication + ":",
+                  response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+            }
+         }
+      }
+
+      [Fact]
+      public void ThePushNotificationOfTheErpWithItsAuthenticatorTokenReachesADeviceRegisteredForPush()
+      {
+         // the first sign-in registers the server's downlink URL and a token with the ERP (OnPremiseUplink, as IFSMOBILITY)
+         string session = mServer.Connect("SARAH", "sarah").SessionID;
+         HttpRequestMessage register = mServer.Request(HttpMethod.Put, "resource/Weltador.Cloud.BaseResources.PushRegistry", session);
+         register.Content = new StringContent("{\"DeviceId\":\"server-tests-device\",\"PnsHandle\":\"gcm-handle-of-server-tests-device\"}");
+         string tag = JArray.Parse(mServer.Http.SendAsync(register).Result.Content.ReadAsStringAsync().Result)[0]["Tag"].ToString();
+         string token = "";
+         for (int i = 0; i < 20 && token.Length == 0; i++)
+         {
+            System.Threading.Thread.Sleep(i == 0 ? 0 : 500);
+            token = DeployDownloadTests.Psql("postgres", "SELECT token FROM uplink_registration_tab WHERE system_id = '" + ServerFixture.SYSTEM_ID + "'");
+         }
+
+         HttpRequestMessage push = mServer.Request(HttpMethod.Put, "resource/Weltador.Cloud.BaseResources.PushNotification", "authenticator-token:" + ServerFixture.SYSTEM_ID + "^" + token);
+         push.Content = new StringContent("{\"Content\":{\"Alert\":\"Order 4711 assigned\"},\"AppName\":\"ExampleApp\",\"Version\":\"1.0\",\"TargetOs\":\"Android\",\"Tag\":\"" + tag + "\"}");
+         HttpResponseMessage response = mServer.Http.SendAsync(push).Result;
+
+         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+         Assert.Equal(1, (int)JArray.Parse(response.Content.ReadAsStringAsync().Result)[0]["Success"]);
       }
 
       [Fact]

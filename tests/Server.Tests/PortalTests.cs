@@ -124,9 +124,13 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       public void ThePendingDeviceAlertNamesTheSystemsWithDevicesToApprove()
       {
          InstanceAppDeviceRegisterDataSource devices = new InstanceAppDeviceRegisterDataSource();
-         InstanceAppDeviceRegister pending = InstanceAppDeviceRegister.CreateInstanceAppDeviceRegister(0, new ServiceInstanceDataSource().Get(ServerFixture.SYSTEM_ID).service_instance_id,
+         ServiceInstanceDataSource systems = new ServiceInstanceDataSource();
+         ServiceInstance system = systems.Get(ServerFixture.SYSTEM_ID);
+         InstanceAppDeviceRegister pending = InstanceAppDeviceRegister.CreateInstanceAppDeviceRegister(0, system.service_instance_id,
             "ExampleApp", "PORTAL", "portal-device", DeviceApprovalStatus.PendingApproval.ToString(), CloudadminDataSource.NowUtc, "SYSTEM", "Android", "OS: Android - 13.");
          devices.Insert(pending);
+         system.device_approval = DeviceApprovalUsage.AppBased.ToString(); // the alert is for systems that use device approval
+         systems.Update(system);
          try
          {
             using (PortalSession session = PortalSession.SignIn(mServer))
@@ -140,6 +144,9 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          finally
          {
             devices.Delete(pending);
+            system = systems.Get(ServerFixture.SYSTEM_ID);
+            system.device_approval = null;
+            systems.Update(system);
          }
       }
 

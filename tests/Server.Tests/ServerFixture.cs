@@ -19,6 +19,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
    {
       public const string SYSTEM_ID = "servertests";
       public const string PORT = "18580";
+      public const string CACHE_SECRET = "server-tests-cache-secret";
 
       public ServerFixture()
       {
@@ -98,6 +99,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          start.EnvironmentVariables["TAS_PORT"] = PORT;
          start.EnvironmentVariables["TAS_SYSTEM_ID"] = SYSTEM_ID;
          start.EnvironmentVariables["TAS_SKIP_BUILD"] = "1";
+         start.EnvironmentVariables["TAS_CACHE_SECRET"] = CACHE_SECRET;
          using (Process process = Process.Start(start))
          {
             System.Threading.Tasks.Task<string> error = process.StandardError.ReadToEndAsync();
