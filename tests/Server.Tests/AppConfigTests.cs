@@ -165,6 +165,21 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       [Fact]
+      public void TheRoleScriptOfAnAppGrantsItsSecurityObjects()
+      {
+         using (PortalSession session = PortalSession.SignIn(mServer))
+         {
+            string html = session.Get(PAGE);
+            string link = Regex.Match(html, "command=\"generateRoleScript\" href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;").Groups[1].Value;
+
+            string script = session.PostBack(PAGE, html, link);
+
+            Assert.Contains("role_ VARCHAR2(30) := 'TOUCHAPP_EXAMPLEAPP';", script);
+            Assert.Contains("Security_SYS.Grant_View('EXAMPLE_ORDER', role_);", script);
+         }
+      }
+
+      [Fact]
       public void TheSecurityInfoOfAnAppListsItsObjectGroups()
       {
          using (PortalSession session = PortalSession.SignIn(mServer))
