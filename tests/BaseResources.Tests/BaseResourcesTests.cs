@@ -39,7 +39,7 @@ namespace Weltador.Cloud.BaseResources.Tests
          ProductionStorageUtil.SaveServiceInstance(system);
          ServiceInstanceID = system.service_instance_id;
 
-         string app = typeof(ExampleAppConfiguration).Assembly.Location;
+         string app = typeof(ExampleApp.ExampleAppConfiguration).Assembly.Location;
          File.Copy(app, Path.Combine(mFolder, "Apps", Path.GetFileName(app)));
          AppManager.ResourceLocation = Path.Combine(mFolder, "Apps");
          AppManager.Initialise();
@@ -70,6 +70,7 @@ namespace Weltador.Cloud.BaseResources.Tests
    public class BaseResourcesTests : IClassFixture<ServerFixture>
    {
       private const string USER = "SARAH";
+      private const string APP_NAME = "ExampleApp";
       private readonly ServerFixture mServer;
 
       public BaseResourcesTests(ServerFixture server)
@@ -79,7 +80,7 @@ namespace Weltador.Cloud.BaseResources.Tests
 
       private static ClientInfo Client(string device)
       {
-         return new ClientInfo() { AppName = ExampleAppConfiguration.AppName, AppVersion = "1.0", ProtocolVersion = "1.0", OS = "Android", OSversion = "14", ApplicationId = device };
+         return new ClientInfo() { AppName = APP_NAME, AppVersion = "1.0", ProtocolVersion = "1.0", OS = "Android", OSversion = "14", ApplicationId = device };
       }
 
       [Fact]
@@ -96,7 +97,7 @@ namespace Weltador.Cloud.BaseResources.Tests
 
          PushNotification notification = mServer.Resource<PushNotification>(Client(null), USER, server);
          notification.Content = new PushContent() { Alert = "Work order 4711 assigned", Badge = 1 };
-         notification.AppName = ExampleAppConfiguration.AppName;
+         notification.AppName = APP_NAME;
          notification.Version = "1.0";
          notification.TargetOs = "Android";
          notification.Tag = registry.Tag;
@@ -104,7 +105,7 @@ namespace Weltador.Cloud.BaseResources.Tests
 
          Assert.Equal(1, notification.Success);
          Assert.Equal(0, notification.Failure);
-         Assert.Equal("base-resources-hub", notification.NotificationHubPath);
+         Assert.Equal("example-app-hub", notification.NotificationHubPath);
       }
 
       /// <summary>The code an authenticator app shows now for a Base32 secret (RFC 6238: HMAC-SHA1, 30 s, 6 digits).</summary>
@@ -141,7 +142,7 @@ namespace Weltador.Cloud.BaseResources.Tests
             return tfa.Secret;
          };
          // the server checks the code for the app the user signs in with (ClientInfo.AppName)
-         Func<string, bool> signIn = code => ProductionStorageUtil.AuthenticateCode(mServer.ServiceInstanceID, ExampleAppConfiguration.AppName, USER, "device-2", "4711" + code);
+         Func<string, bool> signIn = code => ProductionStorageUtil.AuthenticateCode(mServer.ServiceInstanceID, APP_NAME, USER, "device-2", "4711" + code);
 
          string first = register();
          Assert.True(signIn(AuthenticatorApp(first)));
