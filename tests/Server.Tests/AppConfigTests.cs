@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -16,7 +17,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
    [Collection("Server")]
    public class AppConfigTests
    {
-      private const string PAGE = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
+      internal const string PAGE = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
       private const string APP_BOX = "ExampleApp1.0.0";
       private const string DETAIL = "AppConfigDetail.aspx?app_name=ExampleApp&version=1.0.0&system_id=" + ServerFixture.SYSTEM_ID;
 
@@ -66,7 +67,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
                Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
                Assert.StartsWith(CloudAuthorizationException.ErrorType.TwoFactorAuthenticationRequired + ":",
-                  string.Join("", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader)));
+                  response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
             }
             finally
             {

@@ -42,18 +42,17 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
          InstanceAppDeviceRegister first = Pending(system, "first-" + tag), second = Pending(system, "second-" + tag);
          string page = "DeviceApproval.aspx?systemID=" + ServerFixture.SYSTEM_ID;
-         string appConfig = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
          using (PortalSession session = PortalSession.SignIn(mServer))
          {
             try
             {
                // AppConfig: device approval for the system, and approval required for the example app
-               string html = session.PostBack(appConfig, session.Get(appConfig), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", "on" } });
+               session.PostBack(AppConfigTests.PAGE, session.Get(AppConfigTests.PAGE), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", "on" } });
                ApprovalRequired(session, true);
                register.Insert(first);
                register.Insert(second);
 
-               html = session.Get(page);
+               string html = session.Get(page);
                string reject = Regex.Match(html, "<td>" + first.device_id + "</td>.*?&#39;(REJECT\\$\\d+)&#39;", RegexOptions.Singleline).Groups[1].Value;
                html = session.PostBack(page, html, "GridViewDeviceRegister", null, reject);
                session.PostBack(page, html, "approveButton");
@@ -84,7 +83,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                   }
                }
                ApprovalRequired(session, false);
-               session.PostBack(appConfig, session.Get(appConfig), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", null } });
+               session.PostBack(AppConfigTests.PAGE, session.Get(AppConfigTests.PAGE), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", null } });
             }
          }
       }
@@ -152,13 +151,12 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       /// <summary>Sets AppConfig's "Approval Required" of the example app (a link that turns it over).</summary>
       private static void ApprovalRequired(PortalSession session, bool required)
       {
-         string page = "AppConfig.aspx?system_id=" + ServerFixture.SYSTEM_ID;
-         string html = session.Get(page);
+         string html = session.Get(AppConfigTests.PAGE);
          Match row = Regex.Match(html, "class=\"(checkBoxButton|checkBoxButtonClicked)\" href=\"javascript:__doPostBack\\(&#39;[^&]*GridViewInstanceAppApprovalConfiguration&#39;,&#39;(CHECK\\$\\d+)&#39;\\)\"[^<]*</a></td><td>ExampleApp<");
          Assert.True(row.Success, "AppConfig lists no device approval row of ExampleApp.");
          if ((row.Groups[1].Value == "checkBoxButton") != required)
          {
-            session.PostBack(page, html, "GridViewInstanceAppApprovalConfiguration", null, row.Groups[2].Value);
+            session.PostBack(AppConfigTests.PAGE, html, "GridViewInstanceAppApprovalConfiguration", null, row.Groups[2].Value);
          }
       }
 

@@ -143,24 +143,18 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       [Fact]
       public void CacheItemAnswersOnlyACallWithTheCacheSecret()
       {
-         foreach (string secret in new[] { ServerFixture.CACHE_SECRET, "wrong" })
+         Func<string, HttpResponseMessage> cacheItem = secret =>
          {
             HttpRequestMessage request = mServer.Request(HttpMethod.Post, "resource/Weltador.Cloud.BaseResources.CacheItem?pageSize=10&page=0", null);
             request.Content = new StringContent("{\"Region\":\"server-tests\",\"Secret\":\"" + secret + "\"}");
+            return mServer.Http.SendAsync(request).Result;
+         };
 
-            HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
-
-            if (secret == ServerFixture.CACHE_SECRET)
-            {
-               Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            }
-            else
-            {
-               Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-               Assert.StartsWith(CloudAuthorizationException.ErrorType.Authentication + ":",
-                  response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
-            }
-         }
+         Assert.Equal(HttpStatusCode.OK, cacheItem(ServerFixture.CACHE_SECRET).StatusCode);
+         HttpResponseMessage refused = cacheItem("wrong");
+         Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+         Assert.StartsWith(CloudAuthorizationException.ErrorType.Authentication + ":",
+            refused.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
       }
 
       [Fact]
