@@ -38,7 +38,11 @@ namespace Weltador.Cloud.Production
             insAppDeviceRegister = new InstanceAppDeviceRegister { service_instance_id = serviceInstance.service_instance_id, app_name = clientInfo.AppName, device_id = clientInfo.ApplicationId, user_id = userID, created = CloudadminDataSource.NowUtc, created_by = SystemUser, status = DeviceApprovalStatus.PendingApproval.ToString(), client_platform = clientInfo.OS, client_information = string.Format("OS: {0} - {1}. Client Version: {2}." , clientInfo.OS , clientInfo.OSversion ,clientInfo.AppVersion) };
             ProductionStorageUtil.SaveInstanceAppDeviceRegister(insAppDeviceRegister);
             if (mailSend)
+            {
+               SendRegistrationMail(systemID);
+               insAppDeviceRegister.registration_mail_sent = CloudadminDataSource.NowUtc;
                ProductionStorageUtil.SaveInstanceAppDeviceRegister(insAppDeviceRegister);
+            }
             throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.AppPendingApproval, Resources.APP_DEVICE_REGISTRATION_REQUEST_SENT);
          }
 
@@ -58,7 +62,11 @@ namespace Weltador.Cloud.Production
       private static void PendingApprovalResponse(InstanceAppDeviceRegister instanceAppDeviceRegister, string systemID)
       {
          if (ProductionStorageUtil.SendDeviceRegistrationMail(instanceAppDeviceRegister.service_instance_id))
+         {
+            SendRegistrationMail(systemID);
+            instanceAppDeviceRegister.registration_mail_sent = CloudadminDataSource.NowUtc;
             ProductionStorageUtil.SaveInstanceAppDeviceRegister(instanceAppDeviceRegister);
+         }
          throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.AppPendingApprovalMailSent, Resources.APP_DEVICE_PENDING_APPROVAL);
       }
 

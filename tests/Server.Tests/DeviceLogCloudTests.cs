@@ -34,8 +34,9 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
       }
 
       [Fact]
-      public void DeviceApprovalRejectsOneDeviceThatIsThenRefusedWithAMailAndApproveAllApprovesThePendingOnes()
+      public void ANewDeviceIsPendingWithAMailToTheAdministratorAndDeviceApprovalRejectsOneThatIsThenRefusedWithAMailAndApprovesThePendingOnes()
       {
+         DateTime since = DateTime.UtcNow;
          ServiceInstanceDataSource systems = new ServiceInstanceDataSource();
          ServiceInstance system = systems.Get(ServerFixture.SYSTEM_ID);
          InstanceAppDeviceRegisterDataSource register = new InstanceAppDeviceRegisterDataSource();
@@ -50,7 +51,10 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                session.PostBack(AppConfigTests.PAGE, session.Get(AppConfigTests.PAGE), "DeviceApprovalCheckBox", new Dictionary<string, string>() { { "DeviceApprovalCheckBox", "on" } });
                ApprovalRequired(session, true);
                register.Insert(first);
-               register.Insert(second);
+
+               // a new device signs in: refused as pending, and the pending-approval mail naming the system is written to the pickup folder
+               SignInRefused(second.device_id, CloudAuthorizationException.ErrorType.AppPendingApproval);
+               Assert.Contains(Mails(since), mail => mail.Contains("for the system <b>" + ServerFixture.SYSTEM_ID + "</b> is pending approval"));
 
                string html = session.Get(page);
                string reject = Regex.Match(html, "<td>" + first.device_id + "</td>.*?&#39;(REJECT\\$\\d+)&#39;", RegexOptions.Singleline).Groups[1].Value;
@@ -61,16 +65,8 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                Assert.Equal(DeviceApprovalStatus.Approved.ToString(), Status(second));
 
                // the rejected device signs in: refused, and the rejection mail is written to the pickup folder
-               HttpRequestMessage signIn = mServer.Request(HttpMethod.Post, "resource/Weltador.Cloud.BaseResources.AuthenticationDummy?pageSize=10&page=0",
-                  "authenticate:" + ServerFixture.SYSTEM_ID + "^SARAH^" + mServer.EncryptPassword("sarah"));
-               signIn.Headers.Remove(WELTADORCloudHttpHeaderFields.AppInfoHeader);
-               signIn.Headers.Add(WELTADORCloudHttpHeaderFields.AppInfoHeader, "ExampleApp^" + first.device_id + "^Android^13^1.0.0");
-               HttpResponseMessage response = mServer.Http.SendAsync(signIn).Result;
-
-               Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-               Assert.StartsWith(CloudAuthorizationException.ErrorType.DeviceRejected + ":", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
-               Assert.Contains(Directory.GetFiles(Path.Combine(mServer.Root, "build", "mail"), "*.eml"), mail => Encoding.UTF8.GetString(Convert.FromBase64String(
-                  Regex.Match(File.ReadAllText(mail), "text/html.*?base64\\s+([A-Za-z0-9+/=\\s]+)", RegexOptions.Singleline).Groups[1].Value)).Contains(first.device_id));
+               SignInRefused(first.device_id, CloudAuthorizationException.ErrorType.DeviceRejected);
+               Assert.Contains(Mails(since), mail => mail.Contains(first.device_id));
             }
             finally
             {
@@ -158,6 +154,26 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          {
             session.PostBack(AppConfigTests.PAGE, html, "GridViewInstanceAppApprovalConfiguration", null, row.Groups[2].Value);
          }
+      }
+
+      /// <summary>Signs SARAH in to the example app from the device, and asserts that the server refuses it with the error.</summary>
+      private void SignInRefused(string deviceID, CloudAuthorizationException.ErrorType error)
+      {
+         HttpRequestMessage signIn = mServer.Request(HttpMethod.Post, "resource/Weltador.Cloud.BaseResources.AuthenticationDummy?pageSize=10&page=0",
+            "authenticate:" + ServerFixture.SYSTEM_ID + "^SARAH^" + mServer.EncryptPassword("sarah"));
+         signIn.Headers.Remove(WELTADORCloudHttpHeaderFields.AppInfoHeader);
+         signIn.Headers.Add(WELTADORCloudHttpHeaderFields.AppInfoHeader, "ExampleApp^" + deviceID + "^Android^13^1.0.0");
+         HttpResponseMessage response = mServer.Http.SendAsync(signIn).Result;
+
+         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+         Assert.StartsWith(error + ":", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+      }
+
+      /// <summary>The HTML bodies of the mails written to the pickup folder since the time.</summary>
+      private IEnumerable<string> Mails(DateTime since)
+      {
+         return Directory.GetFiles(Path.Combine(mServer.Root, "build", "mail"), "*.eml").Where(mail => File.GetLastWriteTimeUtc(mail) >= since).Select(mail => Encoding.UTF8.GetString(
+            Convert.FromBase64String(Regex.Match(File.ReadAllText(mail), "text/html.*?base64\\s+([A-Za-z0-9+/=\\s]+)", RegexOptions.Singleline).Groups[1].Value)));
       }
 
       private static string Status(InstanceAppDeviceRegister device)
