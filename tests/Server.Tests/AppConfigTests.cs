@@ -65,9 +65,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                request.Content = new StringContent("{}");
                HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
 
-               Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-               Assert.StartsWith(CloudAuthorizationException.ErrorType.TwoFactorAuthenticationRequired + ":",
-                  response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+               ServerFixture.AssertRefused(response, CloudAuthorizationException.ErrorType.TwoFactorAuthenticationRequired);
             }
             finally
             {

@@ -165,8 +165,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          signIn.Headers.Add(WELTADORCloudHttpHeaderFields.AppInfoHeader, "ExampleApp^" + deviceID + "^Android^13^1.0.0");
          HttpResponseMessage response = mServer.Http.SendAsync(signIn).Result;
 
-         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-         Assert.StartsWith(error + ":", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+         ServerFixture.AssertRefused(response, error);
       }
 
       /// <summary>The HTML bodies of the mails written to the pickup folder since the time.</summary>

@@ -50,9 +50,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
          HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
 
-         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-         Assert.StartsWith(CloudAuthorizationException.ErrorType.ERROR_UPLINK_AUTHENTICATION + ":",
-            response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+         ServerFixture.AssertRefused(response, CloudAuthorizationException.ErrorType.ERROR_UPLINK_AUTHENTICATION);
       }
 
       [Fact]
@@ -63,9 +61,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
          HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
 
-         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-         Assert.StartsWith(CloudAuthorizationException.ErrorType.Unauthorized + ":",
-            response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+         ServerFixture.AssertRefused(response, CloudAuthorizationException.ErrorType.Unauthorized);
       }
 
       [Fact]
@@ -75,9 +71,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
          HttpResponseMessage response = mServer.Http.SendAsync(request).Result;
 
-         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-         Assert.StartsWith(CloudAuthorizationException.ErrorType.SESSION_NOT_FOUND + ":",
-            response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+         ServerFixture.AssertRefused(response, CloudAuthorizationException.ErrorType.SESSION_NOT_FOUND);
       }
 
       [Fact]
@@ -152,9 +146,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
          Assert.Equal(HttpStatusCode.OK, cacheItem(ServerFixture.CACHE_SECRET).StatusCode);
          HttpResponseMessage refused = cacheItem("wrong");
-         Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
-         Assert.StartsWith(CloudAuthorizationException.ErrorType.Authentication + ":",
-            refused.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
+         ServerFixture.AssertRefused(refused, CloudAuthorizationException.ErrorType.Authentication);
       }
 
       [Fact]

@@ -1,12 +1,15 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Weltador.Cloud.Downlink.Interface;
 using Weltador.Cloud.ObjectModel;
+using Weltador.Cloud.ObjectModel.Exceptions;
 using Xunit;
 
 namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
@@ -80,6 +83,13 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          byte[] certificate = Convert.FromBase64String(Newtonsoft.Json.Linq.JArray.Parse(json)[0]["Certificate"].ToString());
          RSACryptoServiceProvider key = (RSACryptoServiceProvider)new X509Certificate2(certificate).PublicKey.Key;
          return Convert.ToBase64String(key.Encrypt(Encoding.UTF8.GetBytes(password), true));
+      }
+
+      /// <summary>Asserts that the server refused the call as unauthorized, naming the error in its authorization error header.</summary>
+      public static void AssertRefused(HttpResponseMessage response, CloudAuthorizationException.ErrorType error)
+      {
+         Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
+         Assert.StartsWith(error + ":", response.Headers.GetValues(WELTADORCloudHttpHeaderFields.CloudAuthorizationErrorHeader).Single());
       }
 
       public void Dispose()
