@@ -97,7 +97,6 @@ namespace Weltador.Cloud.AdminDb
         /// <param name="instance"></param>
         public void Update(Vendor instance)
         {
-            using (mContext = new cloudadminEntities())
             {
                 mContext.vendor_tab.Attach(instance);
                 mContext.ObjectStateManager.ChangeObjectState(instance, System.Data.EntityState.Modified);
