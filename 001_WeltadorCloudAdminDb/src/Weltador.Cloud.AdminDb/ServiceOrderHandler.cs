@@ -138,6 +138,8 @@ namespace Weltador.Cloud.AdminDb
         public static TransactionLog GetLastTransaction(string systemID, string applicationName, string userID, string applicationTransactionId = null)
         {
             ServiceInstance serviceInstance = ServiceOrderHandler.GetServiceInstance(systemID);
+            if (serviceInstance == null)
+                return null;
             using (cloudadminEntities cloudadminDb = new cloudadminEntities())
             {
                 ObjectSet<TransactionLog> transactionLog = cloudadminDb.transaction_log_tab;
