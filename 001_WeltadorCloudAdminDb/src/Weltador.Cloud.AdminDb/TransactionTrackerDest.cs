@@ -28,8 +28,10 @@ namespace Weltador.Cloud.AdminDb
             {
                 ds.Insert(log);
             }
-            catch (SqlException)
+            catch (Exception ex)
             {
+                if (!(ex.GetBaseException() is SqlException))
+                    throw;
                 // Absorb any database errors (i.e. service not available)
                 return;
             }
