@@ -35,6 +35,8 @@ namespace Weltador.Cloud.AdminDb
          else
             serviceOrderList = sods.SelectForUser(userID);
          customers.AddRange(serviceOrderList.OrderBy(c => c.weltador_customer_name).Select(x => x.weltador_customer_id).ToList());
+         if (customers.Count == 0)
+            return Enumerable.Empty<SystemLogView>();
 
          return Select(category, source, customers, fromDate, toDate);
       }
