@@ -80,7 +80,7 @@ namespace Weltador.Cloud.AdminDb
                         join tl in Context.transaction_log on so.owning_weltador_customer_id equals tl.weltador_customer_id
                         where (tl.vendor_id == vendorID || tl.client_vendor_id == vendorID)
                         select so;
-            return query.ToList();
+            return query.Distinct().ToList();
 
         }
 
