@@ -85,7 +85,8 @@ namespace Weltador.Cloud.AdminDb
            foreach (var appVersion in apps)
            {
                string[] version2 = appVersion.version.Split('.');
-               return isLatestVersion(versionToUpdate, version2, 0);
+               if (!isLatestVersion(versionToUpdate, version2, 0))
+                   return false;
            }
            return true;
        }
@@ -97,6 +98,8 @@ namespace Weltador.Cloud.AdminDb
 
        private bool isLatestVersion(string[] version1, string[] version2, int count)
        {
+           if (count >= version1.Length || count >= version2.Length)
+               return version1.Length >= version2.Length;
            if (Convert.ToInt32(version1[count]) > Convert.ToInt32(version2[count]))
                return true;
            else if (Convert.ToInt32(version1[count]) < Convert.ToInt32(version2[count]))
