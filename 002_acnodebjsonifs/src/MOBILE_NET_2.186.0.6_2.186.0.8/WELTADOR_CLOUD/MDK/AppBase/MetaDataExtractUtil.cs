@@ -235,7 +235,7 @@ namespace Weltador.Cloud.AppBase
                         entityAttribute.DefaultSchedule = string.Format("DAILY AT 04:00");
 
                      AddMobileSyncRule(appVersionInfo, appNameToPublish, appVersionToPublish, luName, entityAttribute.HandlerName, "",
-                        "", entityAttribute.SystemEntity ? "System" : "Application", entityAttribute.DeliveryMethod.ToString(), entityAttribute.OwnershipQuery,
+                        "", entityAttribute.SystemEntity ? "System" : "Application", entityAttribute.DeliveryMethod.ToString(), GetOwnershipQuery(entityInstance, entityAttribute.OwnershipQuery),
                         defaultFreq, entityAttribute.DefaultSchedule, liinkedDetails ? 3 : existConn ? 2 : 1,
                         entityAttribute.PushGuardFunction, entityAttribute.SynchronizationGroup, entityAttribute.PushNotifyOnCreate,
                         entityAttribute.PushNotifyOnModify, entityAttribute.PushNotifyOnRemove, entityAttribute.PushNotifyHook);
