@@ -416,8 +416,8 @@ namespace Weltador.Cloud.AppBase
                                 {
                                     if (tableColumnName != null)
                                     {
-                                        DicViewColumn tblColRef = (DicViewColumn)serverViewColList[tableColumnName.ToUpper()];
-                                        if (tblColRef.luType != null && !tblColRef.luType.Equals("Enumeration"))
+                                        DicViewColumn tblColRef;
+                                        if (serverViewColList.TryGetValue(tableColumnName.ToUpper(), out tblColRef) && tblColRef.luType != null && !tblColRef.luType.Equals("Enumeration"))
                                         {
                                             enuFlag = true;
                                         }
@@ -561,7 +561,7 @@ namespace Weltador.Cloud.AppBase
             }
 
             string deliveryMethod = (string)syncRule.GetValue("DELIVERY_METHOD");
-            if ("PushAndBatch".Equals(deliveryMethod))
+            if (entityDef != null && "PushAndBatch".Equals(deliveryMethod))
             {
                 string tableName = (String)entityDef.GetValue("TABLE_NAME");
                 if (tableName == null || (tableName != null && tableName.Length <= 0))
