@@ -144,7 +144,7 @@ namespace Weltador.Cloud.Base
             if (AppName == null)
             {
                 if (f.AppName != null)
-                    return 1;
+                    return -1;
                 else
                     return 0;
             }
