@@ -231,7 +231,7 @@ namespace Weltador.Cloud.Base
 						// Means that the service was started with bad configuration in DB.
 						// Still want the service to continue, but perhaps with another configuration.
 						Trace.TraceError("AddOrUpdateConfiguration:" + ex.Message);
-						temp = null;
+						return;
 					}
 				}
 			}
@@ -327,7 +327,7 @@ namespace Weltador.Cloud.Base
 
 				foreach (SecurityObjectAttribute soa in soas)
 				{
-					if (!SecurityObjectExists(app.SecurityObjectAttributes, soa))
+					if (app != null && !SecurityObjectExists(app.SecurityObjectAttributes, soa))
 					{
 						app.SecurityObjectAttributes.Add(soa);
 					}
