@@ -108,6 +108,7 @@ namespace Weltador.Cloud.BaseResources
 
         public override ResourceList Delete()
         {
+            ValidateSecret();
             RoleEnvironment.RequestRecycle();
             return new ResourceList() { this };
         }
