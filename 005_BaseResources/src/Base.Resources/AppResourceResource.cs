@@ -97,7 +97,7 @@ namespace Weltador.Cloud.BaseResources
                 return null;
             }
 
-            FileEntry feSatellite = AppManager.GetAppManager().GetSatelliteFileList().FirstOrDefault();
+            FileEntry feSatellite = AppManager.GetAppManager().GetSatelliteFileList().FirstOrDefault(x => x.AssemblyName == AssemblyName && x.AssemblyVersion == AssemblyVersion && x.Culture == Culture);
 
             if (feSatellite == null)
             {
