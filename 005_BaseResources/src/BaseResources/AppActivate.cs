@@ -49,6 +49,7 @@ namespace Weltador.Cloud.BaseResources
          if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
             throw new Weltador.Cloud.ObjectModel.Exceptions.CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.ValidationError, "App Secret must be specified");
          bool active = Weltador.Cloud.AppBase.MobileApplicationUtil.GetInstance(this).IsAppActive(AppName, AppVersion);
+         Active = active;
          var rl = new ResourceList();
          rl.Add(this);
          return rl;
