@@ -55,7 +55,7 @@ namespace Weltador.Cloud.BaseResources
             if (!String.IsNullOrEmpty(CustomerID))
             {
                ServiceOrder order = ServiceOrderHandler.GetOrder(CustomerID);
-               if (order == null || order.weltador_customer_id != CustomerID)
+               if (order == null || order.service_order_id != instance.service_order_id)
                {
                   Status = CloudAdminUtil.ServiceInstanceStatus.SystemForOtherCustomer;
                   string error = String.Format(Resources.ERROR_SYSTEM_FOR_OTHER_CUSTOMER, SystemID);
