@@ -140,7 +140,7 @@ namespace Weltador.Cloud.Downlink.Tests
       [InlineData("app", HttpStatusCode.NotFound, "X-WELTADORCloud-AppError", "AppNotFound:No app TestApp", typeof(CloudAppException))]
       [InlineData("resource", HttpStatusCode.InternalServerError, "X-WELTADORCloud-ResourceError", "NoResource:No push client", typeof(CloudResourceException))]
       [InlineData("security", HttpStatusCode.Unauthorized, "X-WELTADORCloud-AuthorizationError", "ApplicationNotAvailable:No grant", typeof(CloudAuthorizationException))]
-      [InlineData("internal", HttpStatusCode.InternalServerError, "X-WELTADORCloud-CloudError", "ERROR_CLOUD_UNKNOWN_EXCEPTION:Broken ", typeof(CloudInternalServerException))]
+      [InlineData("internal", HttpStatusCode.InternalServerError, "X-WELTADORCloud-CloudError", "ERROR_CLOUD_UNKNOWN_EXCEPTION:Broken", typeof(CloudInternalServerException))]
       public void EachExceptionKindTravelsAsHeaderAndStatusAndComesBackAsTheSameErrorType(string kind, HttpStatusCode status, string header, string value, Type clientType)
       {
          using (DownlinkService service = new DownlinkService())
@@ -152,7 +152,7 @@ namespace Weltador.Cloud.Downlink.Tests
             request.Timeout = 10000;
             HttpWebResponse response = (HttpWebResponse)Assert.Throws<WebException>(() => request.GetResponse()).Response;
             Assert.Equal(status, response.StatusCode);
-            Assert.StartsWith(value, response.Headers[header]);
+            Assert.Equal(value, response.Headers[header]);
             Assert.Equal(kind == "security" ? "42" : null, response.Headers["X-WELTADORCloud-MessageId"]);
 
             service.Failures.Enqueue(Failure(kind));

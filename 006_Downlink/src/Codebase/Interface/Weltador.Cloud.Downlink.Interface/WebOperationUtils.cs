@@ -116,7 +116,8 @@ namespace Weltador.Cloud.Downlink.Interface
                 return AddCloudAuthorizationErrorHeader(new CloudAuthorizationException(CloudAuthorizationException.ErrorType.ApplicationNotAvailable, e.Message));
             }
 
-            return AddCloudInternalServerErrorHeader(new CloudInternalServerException(FormatExceptionMessage(e)));
+            Trace.TraceError(FormatExceptionMessage(e));
+            return AddCloudInternalServerErrorHeader(new CloudInternalServerException(e.Message));
         }
 
         private static void ExtractAndAddMessageIdHeader(Exception e)
