@@ -194,7 +194,7 @@ namespace Weltador.Cloud.Downlink.Interface
 		/// </returns>
 		public HttpWebResponse ExecuteRequest()
 		{
-		    return (HttpWebResponse) GetWebRequest(mCall.ToByteArray(), RequestFlag.QueryParameters).GetResponse();
+		    return (HttpWebResponse) GetWebRequest(String.Equals(mMethod, "GET", StringComparison.OrdinalIgnoreCase) ? null : mCall.ToByteArray(), RequestFlag.QueryParameters).GetResponse();
 		}
 
 	    private HttpWebRequest GetWebRequest(byte[] body, RequestFlag flags)
