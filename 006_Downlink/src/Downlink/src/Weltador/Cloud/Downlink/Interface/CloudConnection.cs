@@ -178,7 +178,7 @@ namespace Weltador.Cloud.Downlink.Interface
 				{
 					throw new InvalidOperationException(Properties.Resources.ERROR_ITAS_CERTIFICATE);
 				}
-				string pkContainer = (itasCert.PrivateKey as ICspAsymmetricAlgorithm).CspKeyContainerInfo.KeyContainerName;
+				string pkContainer = (itasCert.PrivateKey as ICspAsymmetricAlgorithm)?.CspKeyContainerInfo.KeyContainerName;
 				if (string.IsNullOrEmpty(pkContainer) && !itasCert.HasPrivateKey) // Mono names no container for a store certificate's key
 				{
 					throw new InvalidOperationException(Properties.Resources.ERROR_ITAS_CERTIFICATE);
@@ -198,6 +198,8 @@ namespace Weltador.Cloud.Downlink.Interface
 				if (String.IsNullOrEmpty (authenticationToken))
 				{
                     certificate = GetSystemCertificate (systemID);
+					if (certificate == null)
+						throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.InvalidCertificate, Properties.Resources.ERROR_ITAS_CERTIFICATE);
 					authenticationToken = CreateAuthenticationToken (certificate, systemID, user, password);
 				}
 				sessionID = QueryAuthenticationAndGetSession (authenticationToken);
