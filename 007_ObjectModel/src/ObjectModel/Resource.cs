@@ -203,15 +203,12 @@ namespace Weltador.Cloud.ObjectModel
         public Resource()
         {
             DynamicFields = new Dictionary<string, object>();
-            if (!metaDataCache.TryGetValue(this.GetType(), out metaData))
+            lock (metaDataCache)
             {
-                lock (metaDataCache)
+                if (!metaDataCache.TryGetValue(this.GetType(), out metaData))
                 {
-                    if (!metaDataCache.TryGetValue(this.GetType(), out metaData))
-                    {
-                        metaData = new MetaData();
-                        metaDataCache.Add(this.GetType(), metaData);
-                    }
+                    metaData = new MetaData();
+                    metaDataCache.Add(this.GetType(), metaData);
                 }
                 if (metaData.reflectedFieldCache == null)
                 {
