@@ -52,7 +52,7 @@ namespace Weltador.Cloud.ObjectModel
 
       public void GetValue(string name, out string value)
       {
-         int pos = mAttr.IndexOf(name + FieldSeperator);
+         int pos = FindAttribute(name);
          if (pos < 0)
          {
             value = null;
@@ -104,7 +104,7 @@ namespace Weltador.Cloud.ObjectModel
 
       public void SetValue(string name, string value)
       {
-         int pos = mAttr.IndexOf(name + FieldSeperator);
+         int pos = FindAttribute(name);
          if (pos < 0)
          {
             AddAttribute(name, value);
@@ -133,6 +133,15 @@ namespace Weltador.Cloud.ObjectModel
       public void SetValue(string name, Int32 value)
       {
          SetValue(name, ToCheckedString(value));
+      }
+
+      private int FindAttribute(string name)
+      {
+         string key = name + FieldSeperator;
+         if (mAttr.StartsWith(key, StringComparison.Ordinal))
+            return 0;
+         int pos = mAttr.IndexOf(RecordSeperator + key, StringComparison.Ordinal);
+         return (pos < 0) ? -1 : pos + 1;
       }
 
       private string ToCheckedString(object obj)
