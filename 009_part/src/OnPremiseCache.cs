@@ -72,6 +72,7 @@ namespace Weltador.Cloud.Production.Cache
             MemoryCache cache;
             if (mCache.TryRemove(region, out cache))
             {
+                cache.Dispose();
                 return true;
             }
             return false; // Fail
