@@ -122,7 +122,7 @@ namespace Weltador.Cloud.Production.Cache
 
         public bool Remove(string key, string region)
         {
-            return (bool)SafeCallFunction(() => { return Cache.Remove(key, region); });
+            return SafeCallFunction(() => { return Cache.Remove(key, region); }) as bool? ?? false;
         }
 
         public bool RemoveAll<T>()
@@ -135,7 +135,7 @@ namespace Weltador.Cloud.Production.Cache
         }
         public List<T> GetAll<T>()
         {
-            var objects = GetObjectsInRegion(GetRegion<T>());
+            var objects = GetObjectsInRegion(GetRegion<T>()) ?? Enumerable.Empty<KeyValuePair<string, object>>();
             List<T> result = new List<T>(objects.Count());
             foreach (var item in objects)
             {
