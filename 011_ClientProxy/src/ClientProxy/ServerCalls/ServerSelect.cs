@@ -22,7 +22,7 @@ namespace Weltador.Cloud.Scripting
          set
          {
             string sql = Regex.Replace(value, @"^[ \t]*--[^\n]*\n", string.Empty, RegexOptions.Multiline);
-            mStatement = Regex.Replace(sql, @"select[ \t]*", "select ", RegexOptions.IgnoreCase).Replace(Environment.NewLine, " ").Replace('\n', ' ');
+            mStatement = Regex.Replace(sql, @"\bselect\b[ \t]*", "select ", RegexOptions.IgnoreCase).Replace(Environment.NewLine, " ").Replace('\n', ' ');
          }
       }
 
