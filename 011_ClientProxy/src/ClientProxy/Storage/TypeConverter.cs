@@ -125,7 +125,7 @@ namespace Weltador.Cloud.Scripting
 
          if(toType == typeof(int) && str != null)
          {
-            if (str == "NaN")
+            if (str == "NaN" || str.Length == 0)
                 return int.MinValue;
             else
                 result = int.Parse(str, CultureInfo.InvariantCulture);
@@ -139,7 +139,7 @@ namespace Weltador.Cloud.Scripting
          }
          else if(toType == typeof(long) && str != null)
          {
-            if (str == "NaN")
+            if (str == "NaN" || str.Length == 0)
                 return Int64.MinValue;
             else
                 result = long.Parse(str, CultureInfo.InvariantCulture);
@@ -155,9 +155,9 @@ namespace Weltador.Cloud.Scripting
          {
             result = double.Parse(str, CultureInfo.InvariantCulture);
          }
-         else if(toType == typeof(DateTime) && !String.IsNullOrEmpty(str))
+         else if(toType == typeof(DateTime) && str != null)
          {
-            result = DateTime.Parse(str, CultureInfo.InvariantCulture);
+            result = (str.Length == 0) ? DateTime.MinValue : DateTime.Parse(str, CultureInfo.InvariantCulture);
          }
          else if(toType == typeof(byte[]) && str != null)
          {
