@@ -60,9 +60,11 @@ namespace Weltador.Cloud.Scripting
         {
             get
             {
-                return (mCustomerUplinkVersionMajor >= 4 &&
-                        mCustomerUplinkVersionMinor >= 7 &&
-                        mCustomerUplinkVersionBuild >= 4583);
+                return (mCustomerUplinkVersionMajor > 4 ||
+                        (mCustomerUplinkVersionMajor == 4 &&
+                         (mCustomerUplinkVersionMinor > 7 ||
+                          (mCustomerUplinkVersionMinor == 7 &&
+                           mCustomerUplinkVersionBuild >= 4583))));
             }
         }
         
