@@ -256,6 +256,8 @@ namespace Weltador.Cloud.Scripting
         {
             mIsFunction = true;
             mReturnType = returnType;
+            if (StorageBase.IsValidStorageType(returnType))
+                mReturnValue = new ServerStorage(returnType);
             SetCall(functionName, arguments);
         }
         
