@@ -76,8 +76,8 @@ namespace Weltador.Cloud.Scripting
       public bool UseDataRowTerminator
       {
           get {
-              return (mCustomerUplinkVersionMajor >= 4 && mCustomerUplinkVersionMinor >= 7 &&
-                      mCustomerUplinkVersionBuild >= 4583);
+              return (mCustomerUplinkVersionMajor > 4 || (mCustomerUplinkVersionMajor == 4 && (mCustomerUplinkVersionMinor > 7 ||
+                      (mCustomerUplinkVersionMinor == 7 && mCustomerUplinkVersionBuild >= 4583))));
           }
       }
 
@@ -129,7 +129,7 @@ namespace Weltador.Cloud.Scripting
                   // name
                   mValue = mScript[mPos].ToString();
                   mPos++;
-                  while (Char.IsLetterOrDigit(mScript[mPos]) || (mScript[mPos] == '_'))
+                  while (mPos < mScript.Length && (Char.IsLetterOrDigit(mScript[mPos]) || (mScript[mPos] == '_')))
                   {
                      mValue += mScript[mPos].ToString();
                      mPos++;
@@ -241,19 +241,19 @@ namespace Weltador.Cloud.Scripting
                {
                   mValue = mScript[mPos].ToString();
                   mPos++;
-                  while (Char.IsNumber( mScript[mPos] ))
+                  while (mPos < mScript.Length && Char.IsNumber( mScript[mPos] ))
                   {
                      mValue += mScript[mPos].ToString();
                      mPos++;
                   }
-                  if (mScript[mPos] == '.')
+                  if (mPos < mScript.Length && mScript[mPos] == '.')
                   {
                      // its a real number
                      mValue += mScript[mPos].ToString();
                      mPos++;
-                     if (Char.IsNumber( mScript[mPos] ))
+                     if (mPos < mScript.Length && Char.IsNumber( mScript[mPos] ))
                      {
-                        while (Char.IsNumber( mScript[mPos] ))
+                        while (mPos < mScript.Length && Char.IsNumber( mScript[mPos] ))
                         {
                            mValue += mScript[mPos].ToString();
                            mPos++;
