@@ -122,8 +122,8 @@ namespace Weltador.Cloud.Scripting
       {
           get
           {
-              return (mCustomerUplinkVersionMajor >= 4 && mCustomerUplinkVersionMinor >= 7 &&
-                      mCustomerUplinkVersionBuild >= 4583);
+              return (mCustomerUplinkVersionMajor > 4 || (mCustomerUplinkVersionMajor == 4 && (mCustomerUplinkVersionMinor > 7 ||
+                      (mCustomerUplinkVersionMinor == 7 && mCustomerUplinkVersionBuild >= 4583))));
           }
       }
 
@@ -221,7 +221,7 @@ namespace Weltador.Cloud.Scripting
                {
                   mToken.Append(mScriptChunk[mPos]);
                   MoveForward();
-                  while ((CanRead() && Char.IsLetterOrDigit(mScriptChunk[mPos])) || (mScriptChunk[mPos] == '_'))
+                  while (CanRead() && (Char.IsLetterOrDigit(mScriptChunk[mPos]) || (mScriptChunk[mPos] == '_')))
                   {
                      mToken.Append(mScriptChunk[mPos]);
                      MoveForward();
@@ -350,18 +350,18 @@ namespace Weltador.Cloud.Scripting
                {
                   mValue.Append(mScriptChunk[mPos]);
                   MoveForward();
-                  while (Char.IsNumber(mScriptChunk[mPos]))
+                  while (CanRead() && Char.IsNumber(mScriptChunk[mPos]))
                   {
                      mValue.Append(mScriptChunk[mPos]);
                      MoveForward();
                   }
-                  if (mScriptChunk[mPos] == '.')
+                  if (CanRead() && mScriptChunk[mPos] == '.')
                   {
                      mValue.Append(mScriptChunk[mPos]);
                      MoveForward();
-                     if (Char.IsNumber(mScriptChunk[mPos]))
+                     if (CanRead() && Char.IsNumber(mScriptChunk[mPos]))
                      {
-                        while (Char.IsNumber(mScriptChunk[mPos]))
+                        while (CanRead() && Char.IsNumber(mScriptChunk[mPos]))
                         {
                            mValue.Append(mScriptChunk[mPos]);
                            MoveForward();
@@ -395,8 +395,13 @@ namespace Weltador.Cloud.Scripting
          if (endSnippet > mScriptChunk.Length)
          {
             String res = mScriptChunk.Substring(startSnippet, mScriptChunk.Length - startSnippet);
-            if (GetNextChunk())
-               res = res + GetSnippet(snippetSize - res.Length);
+            String currentChunk = mScriptChunk;
+            int currentPos = mPos;
+            bool more = GetNextChunk();
+            mScriptChunk = currentChunk + mScriptChunk;
+            mPos = currentPos;
+            if (more)
+               return GetSnippet(snippetSize);
             return res;
          }
 
