@@ -84,7 +84,7 @@ namespace Weltador.Cloud.BaseResources
                 throw new CloudAppException(CloudAppException.ErrorType.APPLICATION_ERROR, "App Secret must be specified");
             }
 
-            MobileApplicationUtil.GetInstance(this).IsAppActive(AppName, AppVersion);                    
+            Active = MobileApplicationUtil.GetInstance(this).IsAppActive(AppName, AppVersion);
 
             ResourceList results = new ResourceList();
             results.Add(this);
