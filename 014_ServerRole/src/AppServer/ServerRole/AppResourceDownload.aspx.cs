@@ -52,7 +52,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             cbAll.AutoPostBack = true;
             CheckBox cb = new CheckBox();
             
-            if (this.rbLatest.Checked)
+            if (this.rbLatest.Checked && availableApps != null)
             {
                 availableApps = GetLatestMajorVersions(availableApps);
             }
@@ -146,7 +146,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             foreach (AppVersion appVersion in sortedList)
             {
                 List<AppVersion> versions = apps.Where(version => version.AppName == appVersion.AppName).ToList();
-                versions = versions.OrderByDescending(b => b.Version).GroupBy(b => b.Version[0]).Select(g => g.FirstOrDefault()).ToList(); ;
+                versions = versions.OrderByDescending(b => b.Version).GroupBy(b => b.Version.Split('.')[0]).Select(g => g.FirstOrDefault()).ToList(); ;
                 returnedVersions.AddRange(versions);
             }
             return returnedVersions;
