@@ -108,10 +108,22 @@ namespace Weltador.Cloud.SharedWebItems
         protected void PopulateUsageLog(String system_id, string from, string to)
         {
             DateTime f = DateTime.MinValue;
-            if (from != null && from.Length > 0) f = DateTime.Parse(from);
+            if (from != null && from.Length > 0 && !DateTime.TryParse(from, out f))
+            {
+                LabelMessage.Text = "Invalid From date.";
+                return;
+            }
 
             DateTime t = DateTime.MaxValue;
-            if (to != null && to.Length > 0) t = DateTime.Parse(to).AddDays(1);
+            if (to != null && to.Length > 0)
+            {
+                if (!DateTime.TryParse(to, out t))
+                {
+                    LabelMessage.Text = "Invalid To date.";
+                    return;
+                }
+                t = t.AddDays(1);
+            }
 
             if (string.IsNullOrEmpty(system_id))
             {
