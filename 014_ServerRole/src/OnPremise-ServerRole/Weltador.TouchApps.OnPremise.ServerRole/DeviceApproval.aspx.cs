@@ -52,9 +52,35 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                 titleDeviceRegister.InnerHtml = "<h3>App Device Register for " + systemID + "</h3>";
             }
 
-            GridViewDeviceRegister.DataSource = InstanceAppDeviceRegister.Select();
+            GridViewDeviceRegister.DataSource = ApplySavedSort(InstanceAppDeviceRegister.Select().Cast<InstanceAppDeviceRegister>());
             GridViewDeviceRegister.DataBind();
 
+        }
+
+        private List<InstanceAppDeviceRegister> ApplySavedSort(IEnumerable<InstanceAppDeviceRegister> register)
+        {
+            string sortExpression = ViewState["SortExpression"] as string;
+            string sortDirection = ViewState["SortDirection"] as string;
+            Func<InstanceAppDeviceRegister, object> key;
+            switch (sortExpression)
+            {
+                case "user_id": key = d => d.user_id; break;
+                case "device_id": key = d => d.device_id; break;
+                case "app_name": key = d => d.app_name; break;
+                case "client_information": key = d => d.client_information; break;
+                case "created": key = d => d.created; break;
+                case "status": key = d => d.status; break;
+                default: return register.ToList();
+            }
+            if (sortDirection == "DESC")
+            {
+                return register.OrderBy(key).ToList();
+            }
+            if (sortDirection == "ASC")
+            {
+                return register.OrderByDescending(key).ToList();
+            }
+            return register.ToList();
         }
 
 
@@ -208,7 +234,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
             string sortExpression = e.SortExpression;
 
-            IEnumerable<InstanceAppDeviceRegister> Register = GridViewDeviceRegister.DataSource as IEnumerable<InstanceAppDeviceRegister>;
+            IEnumerable<InstanceAppDeviceRegister> Register = InstanceAppDeviceRegister.Select().Cast<InstanceAppDeviceRegister>();
 
             if (sortExpression.Equals(userId))
             {
