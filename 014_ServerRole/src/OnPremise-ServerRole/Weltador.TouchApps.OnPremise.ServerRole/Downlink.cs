@@ -137,7 +137,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             }
             if (expectedToken != token)
             {
-                Trace(string.Format("Authentication expected token '{0}'", expectedToken));
+                Trace("Authentication token mismatch.");
                 throw new CloudAuthorizationException(CloudAuthorizationException.ErrorType.InvalidToken, string.Format(Resources.ERROR_AUTHENTICATOR_TOKEN_INVALID, token));
             }
             this.mInstance = instance;
