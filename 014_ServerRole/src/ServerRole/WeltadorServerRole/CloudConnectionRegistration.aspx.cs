@@ -20,9 +20,14 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
         protected Button ButtonRegister;
         protected Button ButtonUnregister;
 
-        [WebMethod(EnableSession = false)]
+        [WebMethod(EnableSession = true)]
         public static string Unregister()
         {
+            System.Web.SessionState.HttpSessionState session = System.Web.HttpContext.Current.Session;
+            if (session == null || session["SessionID"] == null)
+            {
+                throw new UnauthorizedAccessException();
+            }
             string systemID = AppResourceDownloader.CloudConnectionSystemID;
             ServiceInstance serviceInstance = AppResourceDownloader.CloudConnectionSystem;
             serviceInstance.service_instance_status = null;
