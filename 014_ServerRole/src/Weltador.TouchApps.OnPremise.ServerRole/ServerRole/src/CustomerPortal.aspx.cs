@@ -88,6 +88,11 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 					succMinorIAC.enabled = false;	// Will be deleted from WELTADOR Cloud in SynchronizeDownlink
 					iacDataSource.Update(succMinorIAC);
 				}
+				else
+				{
+					theIAC.enabled = true;
+					iacDataSource.Update(theIAC);
+				}
 
 				// NOTE: Enabling an app only has impact on truly enabled app, hence SynchronizeDownlink() is not required here.
 				AppManager.UpdateLastUpdateMeta();
