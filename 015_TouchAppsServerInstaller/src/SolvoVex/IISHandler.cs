@@ -329,7 +329,9 @@ namespace TouchAppsServerInstaller
         {
             var site_path = System.IO.Path.Combine(IISRootPath, siteName ?? DEFAULT_SITE_NAME);
 
-            var ipBinding = string.Format(@"*:{0}:{1}", port ?? DEFAULT_SITE_PORT, localhost ? "localhost" : "*");
+            var ipBinding = string.Format(@"*:{0}:{1}", port ?? DEFAULT_SITE_PORT, localhost ? "localhost" : "");
+
+            protocol = protocol ?? DEFAULT_PROTOCOL;
 
             var myExistingWebsite = GetSite(siteName);
 
