@@ -145,6 +145,7 @@ namespace TouchAppsServerInstaller
       /// </summary>
       public void CreateDatabase(string databaseName = null)
       {
+         databaseName = databaseName ?? DEFAULT_DATABASE_NAME;
          if (server.Databases[databaseName] == null)
          {
             Database db = new Database(server, databaseName);
@@ -157,7 +158,7 @@ namespace TouchAppsServerInstaller
       /// </summary>
       public void UpgradeDatabase(string databaseName = null)
       {
-         server.Databases[databaseName].ExecuteNonQuery(Resources.CloudAdminUpgrade);
+         server.Databases[databaseName ?? DEFAULT_DATABASE_NAME].ExecuteNonQuery(Resources.CloudAdminUpgrade);
       }
 
       /// <summary>
