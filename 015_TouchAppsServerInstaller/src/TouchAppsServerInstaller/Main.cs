@@ -571,7 +571,7 @@ namespace TouchAppsServerInstaller
             URL = URL.ToLowerInvariant().Trim();
 
             int portStart = URL.LastIndexOf(':');
-            protocol = URL.Substring(0, URL.IndexOf(':'));
+            protocol = URL.IndexOf(':') < 0 ? "http" : URL.Substring(0, URL.IndexOf(':'));
 
             // If endpoint is http: or https: then we don't have a port
             if (portStart < 6)
@@ -1138,7 +1138,7 @@ namespace TouchAppsServerInstaller
             try
             {
                 this.Cursor = Cursors.WaitCursor;
-                if (radioButtonDeployIntegrated.Checked && dbh.Connect(out error, RuntimeUserName, RuntimePassword, SqlServerInstance))
+                if (dbh.Connect(out error, RuntimeUserName, RuntimePassword, SqlServerInstance))
                 {
                     SetStatus("Runtime User Connection validated.", Color.Green);
                 }
