@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Security;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -116,17 +117,17 @@ namespace TouchAppsServerInstaller
 
             writer.WriteLine(Properties.Resources.XML_HEADER);
             writer.WriteLine("<parameters>");
-            writer.WriteLine(String.Format("<setParameter name=\"{0}\" value=\"{1}\" />", APPLICATION_NAME, ApplicationName));
+            writer.WriteLine(String.Format("<setParameter name=\"{0}\" value=\"{1}\" />", APPLICATION_NAME, SecurityElement.Escape(ApplicationName)));
 
             if (IntegratedSecurity)
             {
                writer.WriteLine(String.Format("<setParameter name=\"{0}\" value=\"metadata=res://*/CloudAdmin.csdl|res://*/CloudAdmin.ssdl|res://*/CloudAdmin.msl;provider=System.Data.SqlClient;provider connection string=&quot;Data Source={1};Integrated Security=True;Initial Catalog={2};&quot;\" />",
-                  CLOUD_ADMIN_ENTITIES_NAME, ServerInstance, DatabaseName));
+                  CLOUD_ADMIN_ENTITIES_NAME, SecurityElement.Escape(ServerInstance), SecurityElement.Escape(DatabaseName)));
             }
             else
             {
                writer.WriteLine(String.Format("<setParameter name=\"{0}\" value=\"metadata=res://*/CloudAdmin.csdl|res://*/CloudAdmin.ssdl|res://*/CloudAdmin.msl;provider=System.Data.SqlClient;provider connection string=&quot;Data Source={1};Initial Catalog={2};User ID={3};Password={4};&quot;\" />",
-                  CLOUD_ADMIN_ENTITIES_NAME, ServerInstance, DatabaseName, UserID, Password));
+                  CLOUD_ADMIN_ENTITIES_NAME, SecurityElement.Escape(ServerInstance), SecurityElement.Escape(DatabaseName), SecurityElement.Escape(UserID), SecurityElement.Escape(Password)));
             }
 
             writer.WriteLine(SetParameter.SerializeParameter(BASE_URL, WebSiteURL));
@@ -275,7 +276,7 @@ namespace TouchAppsServerInstaller
             "\"-skip:skipAction=Delete,objectName=filePath,absolutePath=\\\\Downloads\\\\.*\"",
             "\"-skip:skipAction=Delete,objectName=filePath,absolutePath=\\\\Downloads\\\\.*\\\\*\"" };
 
-         return commandHandeler.ExecuteScript(CommandFileName, useShell, (deploy ? "/y" : "/t"), arguments[0], arguments[1]);
+         return commandHandeler.ExecuteScript(CommandFileName, useShell, (deploy ? "/y" : "/t"), arguments[0], arguments[1], arguments[2], arguments[3]);
       }
 
       public static bool ReadConfiguration(string basePath, out String error)
@@ -298,6 +299,12 @@ namespace TouchAppsServerInstaller
          if (setParametersFilename == null)
          {
             error = "Coudldn't find a SetParameters.xml file";
+            return false;
+         }
+
+         if (Parameters == null)
+         {
+            error = String.Format("Could not read parameters file: '{0}'.", setParametersFilename);
             return false;
          }
 
