@@ -118,7 +118,7 @@ namespace Weltador.Cloud.Scripting
 
       public override string ToScript(bool debugOutput)
       {
-         bool quoted = mCustomerUplinkVersionMajor >= 4 && !(mCustomerUplinkVersionMinor < 4);
+         bool quoted = mCustomerUplinkVersionMajor > 4 || (mCustomerUplinkVersionMajor == 4 && mCustomerUplinkVersionMinor >= 4);
          string script = "ServerTransaction " + mName + "\n";
          script += "{\n";
          script += "\tRunAs" + (quoted ? " \"" : " ") + ScriptUtils.UrlEncode(mRunAs) + (quoted ? "\"\n" : "\n");
