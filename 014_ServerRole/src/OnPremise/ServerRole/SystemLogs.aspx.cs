@@ -107,8 +107,22 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
         private void PopulateSystemLog()
         {
-            DateTime from = (SvrFrom.Value != null && SvrFrom.Value.Length > 0) ? DateTime.Parse(SvrFrom.Value) : DateTime.MinValue;
-            DateTime to = (SvrTo.Value != null && SvrTo.Value.Length > 0) ? DateTime.Parse(SvrTo.Value).AddDays(1) : DateTime.MaxValue;
+            DateTime from = DateTime.MinValue;
+            if (SvrFrom.Value != null && SvrFrom.Value.Length > 0 && !DateTime.TryParse(SvrFrom.Value, out from))
+            {
+                LabelMessage.Text = "Invalid From date.";
+                return;
+            }
+            DateTime to = DateTime.MaxValue;
+            if (SvrTo.Value != null && SvrTo.Value.Length > 0)
+            {
+                if (!DateTime.TryParse(SvrTo.Value, out to))
+                {
+                    LabelMessage.Text = "Invalid To date.";
+                    return;
+                }
+                to = to.AddDays(1);
+            }
             
             LogData = AppManagerBase.Instance.SystemLogger.Select(CategoryList.SelectedItem.Value, SourceList.SelectedItem.Value, null, from, to).ToList();
 
