@@ -56,6 +56,13 @@ namespace Installer.Tests
                 Assert.Equal("cloudadmin", WebDeployPackageHandler.DatabaseName);
                 Assert.Equal("https://server:443", WebDeployPackageHandler.WebSiteURL);
                 Assert.Contains("<setParameter name=\"Other\" value=\"kept\" />", File.ReadAllText(setParameters));
+
+                WebDeployPackageHandler.IntegratedSecurity = false;
+                WebDeployPackageHandler.UserID = "tas";
+                WebDeployPackageHandler.Password = "s&cr<t";
+                WebDeployPackageHandler.SaveConfiguration();
+                Assert.True(WebDeployPackageHandler.ReadConfiguration(basePath, out error), error);
+                Assert.Equal("s&cr<t", WebDeployPackageHandler.Password);
             }
             finally
             {

@@ -13,7 +13,7 @@ namespace Weltador.Cloud.Scripting.Tests
          var commands = new ServerCommandCollection("PutNew", "en-US") { RunAs = "ALAIN" };
 
          var select = new ServerSelect("CustomerSelect");
-         select.Statement = "SELECT name, credit\nFROM customer_tab WHERE id = :id AND note = :note";
+         select.Statement = "SELECT name, credit, selection\nFROM customer_tab WHERE id = :id AND note = :note";
          select.PageSize = 25;
          select.Page = 2;
          select.SetBindVariable("id", 42.5);
@@ -42,7 +42,7 @@ namespace Weltador.Cloud.Scripting.Tests
          Assert.Equal(2, read.ServerCalls.Count);
 
          var select = (ServerSelect)read["CustomerSelect"];
-         Assert.Equal("select name, credit FROM customer_tab WHERE id = :id AND note = :note", select.Statement);
+         Assert.Equal("select name, credit, selection FROM customer_tab WHERE id = :id AND note = :note", select.Statement);
          Assert.Equal(25, select.PageSize);
          Assert.Equal(2, select.Page);
          var id = (StorageNamedLiteral)select.BindVariables[0].Storage;

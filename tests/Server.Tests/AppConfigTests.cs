@@ -47,6 +47,11 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
 
             html = session.PostBack(PAGE, DeployMeta(session), APP_BOX, new Dictionary<string, string>() { { APP_BOX, "on" } });
             Assert.True(AppBoxChecked(html));
+
+            // the ERP tells the version active again
+            HttpRequestMessage request = mServer.Request(HttpMethod.Post, "resource/Weltador.Cloud.BaseResources.AppActivation?pageSize=1&page=0", mServer.Connect("SARAH", "sarah").SessionID);
+            request.Content = new StringContent("{\"AppName\":\"ExampleApp\",\"AppVersion\":\"1.0\",\"AppSecret\":\"FNDMOB\"}");
+            Assert.True((bool)Newtonsoft.Json.Linq.JArray.Parse(mServer.Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)[0]["Active"]);
          }
       }
 

@@ -56,7 +56,8 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                SignInRefused(second.device_id, CloudAuthorizationException.ErrorType.AppPendingApproval);
                Assert.Contains(Mails(since), mail => mail.Contains("for the system <b>" + ServerFixture.SYSTEM_ID + "</b> is pending approval"));
 
-               string html = session.Get(page);
+               // sorted by device (descending, the second device first): a row's command acts on the device shown in that row
+               string html = session.PostBack(page, session.Get(page), "GridViewDeviceRegister", null, "Sort$device_id");
                string reject = Regex.Match(html, "<td>" + first.device_id + "</td>.*?&#39;(REJECT\\$\\d+)&#39;", RegexOptions.Singleline).Groups[1].Value;
                html = session.PostBack(page, html, "GridViewDeviceRegister", null, reject);
                session.PostBack(page, html, "approveButton");
@@ -110,6 +111,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
          {
             string html = session.PostBack("UsageLog.aspx", session.Get("UsageLog.aspx"), "btn_generate", new Dictionary<string, string>() { { "SystemList", ServerFixture.SYSTEM_ID } });
             Assert.Contains("<td>ExampleOrder GET</td>", html);
+            Assert.Contains("Invalid From date.", session.PostBack("UsageLog.aspx", html, "btn_generate", new Dictionary<string, string>() { { "SvrFrom", "not a date" } }));
 
             List<string[]> rows = Export(session, "UsageLog.aspx", html, "btn_export", new Dictionary<string, string>() { { "btn_export.x", "1" }, { "btn_export.y", "1" } });
 

@@ -165,6 +165,12 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                CloudadminDataSource.Context = new cloudadminEntities();
                Assert.True(configurations.Get("ExampleApp", "1.0.1", ServerFixture.SYSTEM_ID).enabled);
                Assert.False(configurations.Get("ExampleApp", "1.0.0", ServerFixture.SYSTEM_ID).enabled);
+
+               // a version with no other minor version beside it is enabled on its own
+               configurations.Insert("ExampleApp", "2.0.0", ServerFixture.SYSTEM_ID, null, false);
+               session.Redirect("CustomerPortal.aspx?command=enableAppVersion&appName=ExampleApp&version=2.0.0&systemID=" + ServerFixture.SYSTEM_ID);
+               CloudadminDataSource.Context = new cloudadminEntities();
+               Assert.True(configurations.Get("ExampleApp", "2.0.0", ServerFixture.SYSTEM_ID).enabled);
             }
             finally
             {
@@ -172,6 +178,11 @@ namespace Weltador.TouchApps.OnPremise.ServerRole.Tests
                session.Redirect("CustomerPortal.aspx?command=enableAppVersion&appName=ExampleApp&version=1.0.0&systemID=" + ServerFixture.SYSTEM_ID);
                CloudadminDataSource.Context = new cloudadminEntities();
                configurations.Delete(configurations.Get("ExampleApp", "1.0.1", ServerFixture.SYSTEM_ID));
+               InstanceAppConfiguration lone = configurations.Get("ExampleApp", "2.0.0", ServerFixture.SYSTEM_ID);
+               if (lone != null)
+               {
+                  configurations.Delete(lone);
+               }
             }
          }
       }
