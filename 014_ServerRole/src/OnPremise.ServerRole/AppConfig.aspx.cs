@@ -337,14 +337,14 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             blockedUsersTable.Rows.Add(tableHeaders);
 
             // get blocked users
-            foreach (string gridtUsername in ProductionStorageUtil.BlockedUsers(instance))
+            foreach (string blockedUser in ProductionStorageUtil.BlockedUsers(instance))
             {
                 TableRow blockedUserEntryRow = new TableRow();
-                blockedUserEntryRow.Cells.Add(new TableCell() { Text = gridtUsername});
+                blockedUserEntryRow.Cells.Add(new TableCell() { Text = blockedUser});
 
                 LinkButton unblockLink = new LinkButton();
                 unblockLink.Text = "Unblock";
-                unblockLink.CommandArgument = gridtUsername;
+                unblockLink.CommandArgument = blockedUser;
                 unblockLink.Command += new CommandEventHandler(lbUnblockUser_Click);
                 TableCell linkCell = new TableCell();
                 linkCell.Controls.Add(unblockLink);

@@ -87,13 +87,13 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                                 using (var searcher = user.GetAuthorizationGroups())
                                 {
                                     var admin = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.BuiltinAdministratorsSid, null);
-                                    using (var principalenu = searcher.GetEnumerator())
+                                    using (var principalEnumerator = searcher.GetEnumerator())
                                     {
-                                        while (principalenu.MoveNext())
+                                        while (principalEnumerator.MoveNext())
                                         {
                                             try
                                             {
-                                                if (principalenu.Current.Sid == admin)
+                                                if (principalEnumerator.Current.Sid == admin)
                                                 {
                                                     isValid = true;
                                                     break;

@@ -70,25 +70,25 @@ namespace Weltador.Cloud.AdminDb
       /// <returns></returns>
       public IEnumerable<SystemLogView> Select(string category, string source, List<string> customers, DateTime? fromDate, DateTime? toDate)
       {
-         IQueryable<SystemLog> siteMapsettingsCloudAdminLogs = Context.system_log_tab;
+         IQueryable<SystemLog> systemLogs = Context.system_log_tab;
 
          if (!string.IsNullOrEmpty(category) && !category.Equals("all", StringComparison.OrdinalIgnoreCase))
-            siteMapsettingsCloudAdminLogs = siteMapsettingsCloudAdminLogs.Where(x => x.Category == category);
+            systemLogs = systemLogs.Where(x => x.Category == category);
 
          if (!string.IsNullOrEmpty(source) && !source.Equals("all", StringComparison.OrdinalIgnoreCase))
-            siteMapsettingsCloudAdminLogs = siteMapsettingsCloudAdminLogs.Where(x => x.Source == source);
+            systemLogs = systemLogs.Where(x => x.Source == source);
 
          if (customers != null && customers.Count > 0)   // if it's an WELTADOR employee, show all events.
-            siteMapsettingsCloudAdminLogs = siteMapsettingsCloudAdminLogs.Where(x => customers.Contains(x.WeltadorCustomerID));
+            systemLogs = systemLogs.Where(x => customers.Contains(x.WeltadorCustomerID));
 
          if (fromDate != null)
-            siteMapsettingsCloudAdminLogs = siteMapsettingsCloudAdminLogs.Where(x => x.LogDate > fromDate);
+            systemLogs = systemLogs.Where(x => x.LogDate > fromDate);
 
          if (toDate != null)
-            siteMapsettingsCloudAdminLogs = siteMapsettingsCloudAdminLogs.Where(x => x.LogDate < toDate);
+            systemLogs = systemLogs.Where(x => x.LogDate < toDate);
 
-         siteMapsettingsCloudAdminLogs = siteMapsettingsCloudAdminLogs.OrderByDescending(x => x.LogDate);
-         return siteMapsettingsCloudAdminLogs.ToList().Select(x => new SystemLogView
+         systemLogs = systemLogs.OrderByDescending(x => x.LogDate);
+         return systemLogs.ToList().Select(x => new SystemLogView
          {
             LogDate = x.LogDate,
             Category = SystemLogUtil.ToStringEnums(SystemLogUtil.ParseEnum<LogCategory>(x.Category, LogCategory.Other)),

@@ -743,11 +743,11 @@ namespace Weltador.Cloud.Base
             Assembly assemblyToLoad;
 
 			BinaryReader reader = new BinaryReader(new FileStream(file, FileMode.Open, FileAccess.Read));
-            byte[] mydllimageraw = reader.ReadBytes((int) reader.BaseStream.Length);
+            byte[] assemblyImage = reader.ReadBytes((int) reader.BaseStream.Length);
 
 			try
 			{
-                assemblyToLoad = Assembly.Load(mydllimageraw);
+                assemblyToLoad = Assembly.Load(assemblyImage);
 			}
 			catch (BadImageFormatException bie)
 			{

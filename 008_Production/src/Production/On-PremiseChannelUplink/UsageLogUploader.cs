@@ -27,11 +27,11 @@ namespace Weltador.Cloud.Production
             m_maxEntries = 200;
             m_devScaffold = false;
 
-            double dlfc;
-            if (Double.TryParse(System.Configuration.ConfigurationManager.AppSettings["UsageLogUploadDays"], out dlfc)
-                && dlfc > 0)
+            double uploadDays;
+            if (Double.TryParse(System.Configuration.ConfigurationManager.AppSettings["UsageLogUploadDays"], out uploadDays)
+                && uploadDays > 0)
             {
-                m_uploadPeriod = TimeSpan.FromDays(dlfc);
+                m_uploadPeriod = TimeSpan.FromDays(uploadDays);
             }
 
             string s = System.Configuration.ConfigurationManager.AppSettings["UsageLogUploadBaseDue"];

@@ -208,9 +208,9 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
             ServiceInstance serviceInstance = ProductionStorageUtil.GetServiceInstance(Request.QueryString["systemID"]);
 
-            InstanceAppDeviceRegisterDataSource Dataregister = new InstanceAppDeviceRegisterDataSource();
+            InstanceAppDeviceRegisterDataSource deviceRegister = new InstanceAppDeviceRegisterDataSource();
 
-            List<InstanceAppDeviceRegister> instanceAppDevices = Dataregister.SelectForInstance(serviceInstance.service_instance_id);
+            List<InstanceAppDeviceRegister> instanceAppDevices = deviceRegister.SelectForInstance(serviceInstance.service_instance_id);
 
 
             foreach (InstanceAppDeviceRegister item in instanceAppDevices )

@@ -158,26 +158,26 @@ namespace JalreLio.WebRole
         protected void GridView_Sorting(Object sender, GridViewSortEventArgs e)
         {
             // Retrieve the table from the session object.
-            System.Collections.Generic.List<TransactionLogView> sam = (System.Collections.Generic.List<TransactionLogView>)Session[SESSION_DATA];
+            System.Collections.Generic.List<TransactionLogView> transactionLogs = (System.Collections.Generic.List<TransactionLogView>)Session[SESSION_DATA];
 
             // Sort the data.
             string sortdir = GetSortDirection(e.SortExpression);
             switch (e.SortExpression)
             {
                 case "timestamp":
-                    sam = (sortdir == "DESC" ? sam.OrderByDescending(item => item.timestamp).ToList() : sam.OrderBy(item => item.timestamp).ToList()); break;
+                    transactionLogs = (sortdir == "DESC" ? transactionLogs.OrderByDescending(item => item.timestamp).ToList() : transactionLogs.OrderBy(item => item.timestamp).ToList()); break;
                 case "user_id":
-                    sam = (sortdir == "DESC" ? sam.OrderByDescending(item => item.user_id).ToList() : sam.OrderBy(item => item.user_id).ToList()); break;
+                    transactionLogs = (sortdir == "DESC" ? transactionLogs.OrderByDescending(item => item.user_id).ToList() : transactionLogs.OrderBy(item => item.user_id).ToList()); break;
                 case "application_name":
-                    sam = (sortdir == "DESC" ? sam.OrderByDescending(item => item.application_name).ToList() : sam.OrderBy(item => item.application_name).ToList()); break;
+                    transactionLogs = (sortdir == "DESC" ? transactionLogs.OrderByDescending(item => item.application_name).ToList() : transactionLogs.OrderBy(item => item.application_name).ToList()); break;
                 case "client_platform":
-                    sam = (sortdir == "DESC" ? sam.OrderByDescending(item => item.client_platform).ToList() : sam.OrderBy(item => item.client_platform).ToList()); break;
+                    transactionLogs = (sortdir == "DESC" ? transactionLogs.OrderByDescending(item => item.client_platform).ToList() : transactionLogs.OrderBy(item => item.client_platform).ToList()); break;
                 case "transaction_desc":
-                    sam = (sortdir == "DESC" ? sam.OrderByDescending(item => item.transaction_desc).ToList() : sam.OrderBy(item => item.transaction_desc).ToList()); break;
+                    transactionLogs = (sortdir == "DESC" ? transactionLogs.OrderByDescending(item => item.transaction_desc).ToList() : transactionLogs.OrderBy(item => item.transaction_desc).ToList()); break;
             }
 
             // Update the Session object.
-            Session[SESSION_DATA] = sam;
+            Session[SESSION_DATA] = transactionLogs;
 
             // Display Data
             this.BindGridview();

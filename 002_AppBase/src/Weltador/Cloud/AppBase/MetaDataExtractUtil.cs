@@ -117,7 +117,7 @@ namespace Weltador.Cloud.AppBase
                   string queryStatement = GetQueryStatement(entityInstance, entityType, entityAttribute.QueryStatement);
                   string defaultWhere = GetDefaultWhere(entityInstance, entityAttribute.DefaultWhere, entityAttribute.FilterOnEntity);
                   bool existConn = connAttributes.Length > 0 ? true : false;
-                  bool liinkedDetails = defaultWhere != null && defaultWhere.StartsWith("ENTITY:") ? true : false;
+                  bool linkedDetails = defaultWhere != null && defaultWhere.StartsWith("ENTITY:") ? true : false;
                   string luNameColumn = null;
                   string keyRefColumn = null;
 
@@ -236,7 +236,7 @@ namespace Weltador.Cloud.AppBase
 
                      AddMobileSyncRule(appVersionInfo, appNameToPublish, appVersionToPublish, luName, entityAttribute.HandlerName, "",
                         "", entityAttribute.SystemEntity ? "System" : "Application", entityAttribute.DeliveryMethod.ToString(), GetOwnershipQuery(entityInstance, entityAttribute.OwnershipQuery),
-                        defaultFreq, entityAttribute.DefaultSchedule, liinkedDetails ? 3 : existConn ? 2 : 1,
+                        defaultFreq, entityAttribute.DefaultSchedule, linkedDetails ? 3 : existConn ? 2 : 1,
                         entityAttribute.PushGuardFunction, entityAttribute.SynchronizationGroup, entityAttribute.PushNotifyOnCreate,
                         entityAttribute.PushNotifyOnModify, entityAttribute.PushNotifyOnRemove, entityAttribute.PushNotifyHook);
                   }
@@ -536,63 +536,63 @@ namespace Weltador.Cloud.AppBase
       private static FndDataRow AddMobileEntityAttribute(AppVersionAttribute appAttribute, Type entityType, EntityAttribute entityAttribute, FndDataRow entityRec, string appName, string appVersion, int ordinal, FieldAttribute field, PropertyInfo property)
       {
          // create entity item     
-         FndDataRow attification = new FndDataRow("MOBILE_ENTITY_ATTR");
+         FndDataRow entityAttributeRow = new FndDataRow("MOBILE_ENTITY_ATTR");
 
-         attification.Add("APP_NAME", new FndTextAttribute(appName));
-         attification.Add("APP_VERSION", new FndTextAttribute(appVersion));
-         attification.Add("ENTITY", new FndTextAttribute(((FndTextAttribute)entityRec["ENTITY"]).ToString()));
-         attification.Add("ATTRIBUTE_NAME", new FndTextAttribute(field.ColumnName));
-         attification.Add("ORDINAL", new FndNumberAttribute(ordinal));
-         attification.Add("DATATYPE", new FndEnumAttribute(GetFieldType(property.PropertyType, field.DataType)));
-         attification.Add("LENGTH", new FndNumberAttribute(field.Length));
-         attification.Add("MANDATORY", new FndBoolAttribute(field.Mandatory));
-         attification.Add("IS_KEY", new FndBoolAttribute(field.Key || field.ParentKey));
-         attification.Add("IS_PARENT_KEY", new FndBoolAttribute(field.ParentKey));
-         attification.Add("OWNED_BY_CLIENT", new FndBoolAttribute(field.OwnedByClient));
-         attification.Add("TEMPORARY_CLIENT_KEY", new FndBoolAttribute(field.TemporaryClientKey));
-         attification.Add("ADDED_BY_CUSTOMER", new FndBoolAttribute(false));
-         attification.Add("PUBLISHED", new FndBoolAttribute(true));
-         attification.Add("SQL_EXPRESSION", new FndTextAttribute(field.SqlExpression));
-         attification.Add("TABLE_COLUMN_NAME", new FndTextAttribute(field.TableColumnName != null ? field.TableColumnName : field.ColumnName));
-         attification.Add("CLIENT_COLUMN_NAME", new FndTextAttribute(property.Name));
-         attification.Add("IGNORE_IN_RESULT", new FndBoolAttribute(field.IgnoreInResult));
-         attification.Add("IGNORE_IN_ATTR", new FndBoolAttribute(field.IgnoreInAttr));
-         attification.Add("UPDATE_ALLOWED_EXPRESSION", new FndTextAttribute(field.UpdateAllowedExpression));
-         attification.Add("MANDATORY_EXPRESSION", new FndTextAttribute(field.MandatoryExpression));
+         entityAttributeRow.Add("APP_NAME", new FndTextAttribute(appName));
+         entityAttributeRow.Add("APP_VERSION", new FndTextAttribute(appVersion));
+         entityAttributeRow.Add("ENTITY", new FndTextAttribute(((FndTextAttribute)entityRec["ENTITY"]).ToString()));
+         entityAttributeRow.Add("ATTRIBUTE_NAME", new FndTextAttribute(field.ColumnName));
+         entityAttributeRow.Add("ORDINAL", new FndNumberAttribute(ordinal));
+         entityAttributeRow.Add("DATATYPE", new FndEnumAttribute(GetFieldType(property.PropertyType, field.DataType)));
+         entityAttributeRow.Add("LENGTH", new FndNumberAttribute(field.Length));
+         entityAttributeRow.Add("MANDATORY", new FndBoolAttribute(field.Mandatory));
+         entityAttributeRow.Add("IS_KEY", new FndBoolAttribute(field.Key || field.ParentKey));
+         entityAttributeRow.Add("IS_PARENT_KEY", new FndBoolAttribute(field.ParentKey));
+         entityAttributeRow.Add("OWNED_BY_CLIENT", new FndBoolAttribute(field.OwnedByClient));
+         entityAttributeRow.Add("TEMPORARY_CLIENT_KEY", new FndBoolAttribute(field.TemporaryClientKey));
+         entityAttributeRow.Add("ADDED_BY_CUSTOMER", new FndBoolAttribute(false));
+         entityAttributeRow.Add("PUBLISHED", new FndBoolAttribute(true));
+         entityAttributeRow.Add("SQL_EXPRESSION", new FndTextAttribute(field.SqlExpression));
+         entityAttributeRow.Add("TABLE_COLUMN_NAME", new FndTextAttribute(field.TableColumnName != null ? field.TableColumnName : field.ColumnName));
+         entityAttributeRow.Add("CLIENT_COLUMN_NAME", new FndTextAttribute(property.Name));
+         entityAttributeRow.Add("IGNORE_IN_RESULT", new FndBoolAttribute(field.IgnoreInResult));
+         entityAttributeRow.Add("IGNORE_IN_ATTR", new FndBoolAttribute(field.IgnoreInAttr));
+         entityAttributeRow.Add("UPDATE_ALLOWED_EXPRESSION", new FndTextAttribute(field.UpdateAllowedExpression));
+         entityAttributeRow.Add("MANDATORY_EXPRESSION", new FndTextAttribute(field.MandatoryExpression));
 
          if (typeof(BooleanFieldAttribute).IsAssignableFrom(field.GetType()))
          {
             BooleanFieldAttribute boolField = (BooleanFieldAttribute)field;
-            attification.Add("BOOLEAN_TRUE", new FndTextAttribute(boolField.BooleanTrue));
-            attification.Add("BOOLEAN_FALSE", new FndTextAttribute(boolField.BooleanFalse));
+            entityAttributeRow.Add("BOOLEAN_TRUE", new FndTextAttribute(boolField.BooleanTrue));
+            entityAttributeRow.Add("BOOLEAN_FALSE", new FndTextAttribute(boolField.BooleanFalse));
          }
          if (typeof(EnumerationLookupFieldAttribute).IsAssignableFrom(field.GetType()))
          {
             EnumerationLookupFieldAttribute enumField = (EnumerationLookupFieldAttribute)field;
-            attification.Add("LOOKUP_VIEW", new FndTextAttribute(enumField.LookupViewName));
-            attification.Add("LOOKUP_KEY_COLUMN", new FndTextAttribute(enumField.LookupKeyColumnName));
-            attification.Add("LOOKUP_VALUE_COLUMN", new FndTextAttribute(enumField.LookupValueColumnName));
+            entityAttributeRow.Add("LOOKUP_VIEW", new FndTextAttribute(enumField.LookupViewName));
+            entityAttributeRow.Add("LOOKUP_KEY_COLUMN", new FndTextAttribute(enumField.LookupKeyColumnName));
+            entityAttributeRow.Add("LOOKUP_VALUE_COLUMN", new FndTextAttribute(enumField.LookupValueColumnName));
          }
          if (field.ClientFlags != ClientFlags.None)
          {
-            attification.Add("CLIENT_FLAGS", new FndIntegerAttribute((int)field.ClientFlags));
+            entityAttributeRow.Add("CLIENT_FLAGS", new FndIntegerAttribute((int)field.ClientFlags));
          }
 
-         attification.Add("PROMPT", new FndTextAttribute(field.Prompt));
+         entityAttributeRow.Add("PROMPT", new FndTextAttribute(field.Prompt));
 
          FndDataTable attArray = new FndDataTable();
          if (entityRec.GetValue("ATTRIBUTES") != null)
          {
             attArray = (FndDataTable)entityRec.GetValue("ATTRIBUTES");
-            attArray.Rows.Add(attification);
+            attArray.Rows.Add(entityAttributeRow);
          }
          else
          {
-            attArray.Rows.Add(attification);
+            attArray.Rows.Add(entityAttributeRow);
             entityRec.Add("ATTRIBUTES", new FndArrayAttribute(attArray));
          }
-         attification.Add("TRANSLATION_PATH", new FndTextAttribute(GetTranslationPath(appAttribute, entityType, entityAttribute, field)));
-         return attification;
+         entityAttributeRow.Add("TRANSLATION_PATH", new FndTextAttribute(GetTranslationPath(appAttribute, entityType, entityAttribute, field)));
+         return entityAttributeRow;
       }
 
       private static string GetTranslationPath(AppVersionAttribute app, Type entityType, EntityAttribute entity, FieldAttribute field)

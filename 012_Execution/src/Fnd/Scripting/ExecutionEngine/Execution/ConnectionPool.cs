@@ -249,12 +249,12 @@ namespace Weltador.Cloud.Scripting.Execution
          {
             try
             {
-               TimeSpan losselessness = (TimeSpan)state;
+               TimeSpan poolDuration = (TimeSpan)state;
                lock (mConnectionPool)
                {
                   // Create a list of candidates for removal ...
                   ICollection<string> culls = new List<string>();
-                  DateTime boundary = DateTime.UtcNow - losselessness;
+                  DateTime boundary = DateTime.UtcNow - poolDuration;
                   foreach (var entry in mConnectionPool)
                   {
                      PoolItem poolItem = entry.Value;

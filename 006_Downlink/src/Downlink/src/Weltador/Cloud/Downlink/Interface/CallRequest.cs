@@ -310,12 +310,12 @@ namespace Weltador.Cloud.Downlink.Interface
                 json = sr.ReadToEnd();
 			}
 
-			List<T> returnedayArray = null;
+			List<T> resources = null;
 			if (json != null)
 			{
-				returnedayArray = (List<T>) JsonConvert.DeserializeObject(json, typeof(List<T>));
+				resources = (List<T>) JsonConvert.DeserializeObject(json, typeof(List<T>));
 			}
-			return returnedayArray;
+			return resources;
         }
 
         internal Stream ExecuteCloudBinaryRequestUnhandled<T>(T resource) where T : Resource
