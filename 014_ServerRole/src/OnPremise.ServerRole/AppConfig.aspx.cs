@@ -1120,20 +1120,18 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
                 }
 
-                var sdddd = instanceAppApprovalConfiguration;
-
                 if (cssClass.Equals("checkBoxButtonClicked"))
                 {
-                    sdddd.approval_required = true;
+                    instanceAppApprovalConfiguration.approval_required = true;
                 }
                 else
                 {
 
-                    sdddd.approval_required = false;
+                    instanceAppApprovalConfiguration.approval_required = false;
 
                 }
 
-                DataSourceUtil.Update(sdddd);
+                DataSourceUtil.Update(instanceAppApprovalConfiguration);
                 GridViewInstanceAppApprovalConfiguration.DataBind();
 
             }

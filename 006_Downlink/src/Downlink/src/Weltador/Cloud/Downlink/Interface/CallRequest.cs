@@ -313,7 +313,7 @@ namespace Weltador.Cloud.Downlink.Interface
 			List<T> resources = null;
 			if (json != null)
 			{
-				resources = (List<T>) JsonConvert.DeserializeObject(json, typeof(List<T>));
+				resources = JsonConvert.DeserializeObject<List<T>>(json);
 			}
 			return resources;
         }
