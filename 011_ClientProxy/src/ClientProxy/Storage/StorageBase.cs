@@ -10,13 +10,13 @@ namespace Weltador.Cloud.Scripting
 
    public class StorageBase : ICloudScript
    {
-      private const int THE_MEANING_OF_LIFE_UNIVERSE_AND_EVERYTHING = 42;
+      private const int EMPTY_BLOB_MARKER = 42;
 
       public static byte[] EmptyBlob
       {
          get
          {
-            return new byte[] { THE_MEANING_OF_LIFE_UNIVERSE_AND_EVERYTHING };
+            return new byte[] { EMPTY_BLOB_MARKER };
          }
       }
 
@@ -31,7 +31,7 @@ namespace Weltador.Cloud.Scripting
 
       internal static bool IsEmptyBlob(byte[] blob)
       {
-         return (blob != null && blob.Length == 1) ? blob[0] == THE_MEANING_OF_LIFE_UNIVERSE_AND_EVERYTHING : false;
+         return (blob != null && blob.Length == 1) ? blob[0] == EMPTY_BLOB_MARKER : false;
       }
 
       public static StorageBase FromScript(ILex lex)
