@@ -11,6 +11,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Weltador.Cloud.AdminDb;
 using Weltador.Cloud.SharedWebItems;
+using Weltador.TouchApps.OnPremise.ServerRole;
 
 namespace Weltador.Cloud.SharedWebItems
 {
@@ -107,22 +108,12 @@ namespace Weltador.Cloud.SharedWebItems
 
         protected void PopulateUsageLog(String system_id, string from, string to)
         {
-            DateTime f = DateTime.MinValue;
-            if (from != null && from.Length > 0 && !DateTime.TryParse(from, out f))
+            DateTime f, t;
+            string dateError = WebUtils.ParseDateRange(from, to, out f, out t);
+            if (dateError != null)
             {
-                LabelMessage.Text = "Invalid From date.";
+                LabelMessage.Text = dateError;
                 return;
-            }
-
-            DateTime t = DateTime.MaxValue;
-            if (to != null && to.Length > 0)
-            {
-                if (!DateTime.TryParse(to, out t))
-                {
-                    LabelMessage.Text = "Invalid To date.";
-                    return;
-                }
-                t = t.AddDays(1);
             }
 
             if (string.IsNullOrEmpty(system_id))

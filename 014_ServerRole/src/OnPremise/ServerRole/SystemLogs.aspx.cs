@@ -107,21 +107,12 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
 
         private void PopulateSystemLog()
         {
-            DateTime from = DateTime.MinValue;
-            if (SvrFrom.Value != null && SvrFrom.Value.Length > 0 && !DateTime.TryParse(SvrFrom.Value, out from))
+            DateTime from, to;
+            string dateError = WebUtils.ParseDateRange(SvrFrom.Value, SvrTo.Value, out from, out to);
+            if (dateError != null)
             {
-                LabelMessage.Text = "Invalid From date.";
+                LabelMessage.Text = dateError;
                 return;
-            }
-            DateTime to = DateTime.MaxValue;
-            if (SvrTo.Value != null && SvrTo.Value.Length > 0)
-            {
-                if (!DateTime.TryParse(SvrTo.Value, out to))
-                {
-                    LabelMessage.Text = "Invalid To date.";
-                    return;
-                }
-                to = to.AddDays(1);
             }
             
             LogData = AppManagerBase.Instance.SystemLogger.Select(CategoryList.SelectedItem.Value, SourceList.SelectedItem.Value, null, from, to).ToList();
