@@ -108,6 +108,24 @@ namespace Weltador.Cloud.BaseResources.Tests
          Assert.Equal("example-app-hub", notification.NotificationHubPath);
       }
 
+      [Fact]
+      public void AppActivationAnswersTheConfiguredAppSecretOnly()
+      {
+         var server = new OnPremiseCustomerServer(ServerFixture.SystemID);
+         server.AuthenticateUser(ProductionStorageUtil.GetServiceInstance(ServerFixture.SystemID), USER, mServer.Keys.Encrypt("sarah"), "en-US", "device-1");
+         Func<string, AppActivation> activation = secret =>
+         {
+            AppActivation query = mServer.Resource<AppActivation>(Client(null), USER, server);
+            query.AppName = APP_NAME;
+            query.AppVersion = "1.0";
+            query.AppSecret = secret;
+            return query;
+         };
+
+         Assert.Throws<CloudAppException>(() => activation("FNDMOB").Get(0, 0));
+         Assert.Single(activation("app-secret-of-the-tests").Get(0, 0));
+      }
+
       /// <summary>The code an authenticator app shows now for a Base32 secret (RFC 6238: HMAC-SHA1, 30 s, 6 digits).</summary>
       private static string AuthenticatorApp(string secret)
       {

@@ -27,7 +27,7 @@ namespace Weltador.Cloud.BaseResources
 
       public override ResourceList Put()
       {
-         if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
+         if (AppSecret == null || !AppSecret.Equals(Weltador.Cloud.Base.AppManagerBase.FNDSvrAppSecret))
             throw new Weltador.Cloud.ObjectModel.Exceptions.CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.ValidationError, "App Secret must be specified");
          var app = m_appManager.GetApp(AppName, AppVersion);
          var version = string.Format("{0}.{1}", app.Major, app.Minor);
@@ -46,7 +46,7 @@ namespace Weltador.Cloud.BaseResources
 
       public override ResourceList Get(int pageSize, int page)
       {
-         if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
+         if (AppSecret == null || !AppSecret.Equals(Weltador.Cloud.Base.AppManagerBase.FNDSvrAppSecret))
             throw new Weltador.Cloud.ObjectModel.Exceptions.CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.ValidationError, "App Secret must be specified");
          bool active = Weltador.Cloud.AppBase.MobileApplicationUtil.GetInstance(this).IsAppActive(AppName, AppVersion);
          Active = active;

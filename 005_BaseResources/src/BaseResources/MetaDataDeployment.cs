@@ -32,7 +32,7 @@ namespace Weltador.Cloud.BaseResources
 
       public override ResourceList Get(int pageSize, int page)
       {
-         if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
+         if (AppSecret == null || !AppSecret.Equals(AppManagerBase.FNDSvrAppSecret))
             throw new CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.ValidationError, "App Secret must be specified");
          FndDataRow result = MetaDataExtractUtil.GetMeta(m_appManager, AppName, AppVersion, SystemId, Prefix, CreateAppEvents);
          App appInfo = m_appManager.GetApp(AppName, AppVersion);
@@ -46,7 +46,7 @@ namespace Weltador.Cloud.BaseResources
 
       public override ResourceList Put()
       {
-         if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
+         if (AppSecret == null || !AppSecret.Equals(AppManagerBase.FNDSvrAppSecret))
             throw new CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.ValidationError, "App Secret must be specified");
          FndDataRow result = MetaDataExtractUtil.GetMeta(m_appManager, AppName, AppVersion, SystemId, Prefix, CreateAppEvents);
          if (result != null)

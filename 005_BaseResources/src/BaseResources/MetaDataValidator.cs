@@ -39,7 +39,7 @@ namespace Weltador.Cloud.BaseResources
 
       public override ResourceList Get(int pageSize, int page)
       {
-         if (AppSecret == null || !AppSecret.Equals("FNDMOB"))
+         if (AppSecret == null || !AppSecret.Equals(AppManagerBase.FNDSvrAppSecret))
             throw new CloudAppException(ObjectModel.Exceptions.CloudAppException.ErrorType.APPLICATION_ERROR, "App Secret must be specified");
 
          bool isValidOSMetaServerVersion = false;

@@ -47,7 +47,7 @@ namespace Weltador.Cloud.BaseResources
 
         public override ResourceList Get(int pageSize, int page)
         {
-            if ((AppSecret == null) || (AppSecret != null) && (AppSecret.Equals("FNDMOB") == false))
+            if ((AppSecret == null) || (AppSecret != null) && (AppSecret.Equals(AppManagerBase.FNDSvrAppSecret) == false))
             {
                 throw new CloudAppException(CloudAppException.ErrorType.APPLICATION_ERROR, "App Secret must be specified");
             }

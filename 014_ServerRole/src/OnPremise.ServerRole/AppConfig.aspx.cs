@@ -586,7 +586,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
                             appActivation.AppName = appName;
                             appActivation.AppVersion = version;
                             appActivation.SystemId = systemId;
-                            appActivation.AppSecret = "FNDMOB";
+                            appActivation.AppSecret = AppManagerBase.FNDSvrAppSecret;
                             appActivation.Active = true;
 
                             cloudConnection.Put(appActivation);
@@ -684,7 +684,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             appActivation.AppName = appName;
             appActivation.AppVersion = appVersion;
             appActivation.SystemId = systemId;
-            appActivation.AppSecret = "FNDMOB";
+            appActivation.AppSecret = AppManagerBase.FNDSvrAppSecret;
             appActivation.CreateAppEvents = true;
 
             cloudConnection.Put(appActivation);
@@ -696,7 +696,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             query.AppName = appName;
             query.AppVersion = appVersion;
             query.SystemId = systemId;
-            query.AppSecret = "FNDMOB";
+            query.AppSecret = AppManagerBase.FNDSvrAppSecret;
             query.CreateAppEvents = true;
 
             var metaDataDeployment = cloudConnection.Get(query, 0, 0);
@@ -709,7 +709,7 @@ namespace Weltador.TouchApps.OnPremise.ServerRole
             query.AppName = appName;
             query.AppVersion = appVersion;
             query.SystemId = systemId;
-            query.AppSecret = "FNDMOB";
+            query.AppSecret = AppManagerBase.FNDSvrAppSecret;
 
             var metaDataValidation = cloudConnection.Get(query, 0, 0);
             if(metaDataValidation != null && metaDataValidation.Count() > 0 && metaDataValidation.First().Errors != null)

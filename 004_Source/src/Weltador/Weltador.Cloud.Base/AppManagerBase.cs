@@ -2,6 +2,7 @@ using Weltador.Cloud.ObjectModel;
 using Weltador.Cloud.ObjectModel.Exceptions;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,9 +20,13 @@ namespace Weltador.Cloud.Base
 		private const int AgentCleanupTimer = 600000;
 
 		/// <summary>
-		/// The app secret that the admin portal sends to the app activation and meta data resources.
+		/// The app secret that the admin portal sends to the app activation and meta data resources: the setting
+		/// FNDSvrAppSecret, null when it is not set (then every call is refused).
 		/// </summary>
-		public const string FNDSvrAppSecret = "FNDMOB";
+		public static string FNDSvrAppSecret
+		{
+			get { return ConfigurationManager.AppSettings["FNDSvrAppSecret"]; }
+		}
 		protected ResourceTypeDictionary mResourceTypes;
         protected Dictionary<string, AppConfigurationBase> appConfigurations;
         protected List<App> apps;
