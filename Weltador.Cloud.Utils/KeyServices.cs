@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -8,7 +9,8 @@ namespace Weltador.Cloud.Utils
    /// <summary>
    /// Storage of two-factor registrations: the authenticator settings, shared secret and PIN of a
    /// registration are packed into one block (<see cref="GetData"/>), which is kept encrypted with AES
-   /// under a key and IV derived from the registration's system, app, user and device.
+   /// under a key and IV derived from this server's two-factor secret (the setting TwoFactorSecret) and the
+   /// registration's system, app, user and device.
    /// </summary>
    public static class KeyServices
    {
@@ -18,6 +20,11 @@ namespace Weltador.Cloud.Utils
       /// Version of the registration data layout.
       /// </summary>
       private const byte DATA_VERSION = 1;
+
+      /// <summary>
+      /// The setting that holds this server's two-factor secret.
+      /// </summary>
+      private const string SECRET_SETTING = "TwoFactorSecret";
 
       private const int DERIVE_ITERATIONS = 10000;
       private static readonly byte[] KEY_SALT = Encoding.UTF8.GetBytes("Weltador.Cloud.Utils.KeyServices.Key");
@@ -120,7 +127,8 @@ namespace Weltador.Cloud.Utils
       }
 
       /// <summary>
-      /// Derive the 256 bit AES key of a registration (PBKDF2 over the system, app, user and device).
+      /// Derive the 256 bit AES key of a registration (PBKDF2 over the server's two-factor secret, the system, app,
+      /// user and device).
       /// </summary>
       /// <param name="serviceInstanceID">The system.</param>
       /// <param name="appName">The app.</param>
@@ -133,7 +141,8 @@ namespace Weltador.Cloud.Utils
       }
 
       /// <summary>
-      /// Derive the 128 bit AES IV of a registration (PBKDF2 over the system, app, user and device).
+      /// Derive the 128 bit AES IV of a registration (PBKDF2 over the server's two-factor secret, the system, app,
+      /// user and device).
       /// </summary>
       /// <param name="serviceInstanceID">The system.</param>
       /// <param name="appName">The app.</param>
@@ -147,7 +156,12 @@ namespace Weltador.Cloud.Utils
 
       private static byte[] Derive(byte[] salt, int length, int serviceInstanceID, string appName, string userName, string deviceID)
       {
-         byte[] password = Encoding.UTF8.GetBytes(String.Join("\n", serviceInstanceID, appName, userName, deviceID));
+         string secret = ConfigurationManager.AppSettings[SECRET_SETTING];
+         if (String.IsNullOrEmpty(secret))
+         {
+            throw new ConfigurationErrorsException(String.Format("The setting {0} is missing.", SECRET_SETTING));
+         }
+         byte[] password = Encoding.UTF8.GetBytes(String.Join("\n", secret, serviceInstanceID, appName, userName, deviceID));
          using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(password, salt, DERIVE_ITERATIONS))
          {
             return pbkdf2.GetBytes(length);

@@ -14,6 +14,8 @@
 #                     http://127.0.0.1:TAS_PORT + 3/Authenticate.svc, where the stand-in stubs/Authenticate is started
 #                     when nothing answers there)
 #   TAS_CACHE_SECRET  the secret of CacheItem calls, setting CacheSecret (default: a new random one)
+#   TAS_TWO_FACTOR_SECRET  the secret the two-factor registrations are encrypted with, setting TwoFactorSecret (default:
+#                     a random one made at the first start and kept in build/two-factor-secret)
 #   TAS_ERP_USER, TAS_ERP_PASSWORD  the system's ERP user, as the installer's customer step takes it (default
 #                     IFSMOBILITY/ifsmobility, a user of the ERP seed): the server registers its downlink URL with the ERP
 #   TAS_UPLOAD_USAGE_LOG=1  upload the usage log to the WELTADOR Cloud (the installer's "Upload Usage Log")
@@ -28,6 +30,10 @@ erp_url="${TAS_ERP_URL:-http://localhost:58080}"
 cloud_url="${TAS_CLOUD_URL:-http://127.0.0.1:$((port + 2))}"
 authenticate_url="${TAS_AUTHENTICATE_URL:-http://127.0.0.1:$((port + 3))/Authenticate.svc}"
 cache_secret="${TAS_CACHE_SECRET:-$(cat /proc/sys/kernel/random/uuid)}"
+if [ -z "${TAS_TWO_FACTOR_SECRET:-}" ] && [ ! -s build/two-factor-secret ]; then
+   mkdir -p build && cat /proc/sys/kernel/random/uuid > build/two-factor-secret
+fi
+two_factor_secret="${TAS_TWO_FACTOR_SECRET:-$(cat build/two-factor-secret)}"
 erp_user="${TAS_ERP_USER:-IFSMOBILITY}"
 erp_password="${TAS_ERP_PASSWORD:-ifsmobility}"
 upload_usage_log=false
@@ -67,7 +73,7 @@ find 014_ServerRole/web -maxdepth 1 -type f \( -name '*.aspx' -o -name '*.ascx' 
 find 014_ServerRole/web -mindepth 1 -maxdepth 1 -type d -exec cp -r {} "$web/" \;
 sed -e "s|@BASE_URL@|$url|g" -e "s|@CLOUD_URL@|$cloud_url|g" \
    -e "s|@AUTHENTICATE_URL@|$authenticate_url|g" \
-   -e "s|@CACHE_SECRET@|$cache_secret|g" -e "s|@MAIL_DIRECTORY@|$root/build/mail|g" 014_ServerRole/web/Web.config > "$web/Web.config"
+   -e "s|@CACHE_SECRET@|$cache_secret|g" -e "s|@TWO_FACTOR_SECRET@|$two_factor_secret|g" -e "s|@MAIL_DIRECTORY@|$root/build/mail|g" 014_ServerRole/web/Web.config > "$web/Web.config"
 rm -f "$web/Apps/"*.dll
 cp "$bin/ExampleApp/Debug/ExampleApp.dll" "$web/Apps/"
 
